@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class WorldObjectBrick : WorldObjectBase
+{
+	public override WorldObjectType WorldObjectType { get { return WorldObjectType.Brick; } }
+}

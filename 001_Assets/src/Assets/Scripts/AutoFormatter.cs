@@ -1,0 +1,7 @@
+#if UNITY_EDITOR
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class AutoFormatter : MonoBehaviour {
+}
+#endif

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class PowerUpLightningBall : PowerUpBall
+{
+	public override PlayerResourceType PlayerResourceType
+	{
+		get { return PlayerResourceType.PowerUpLightningBall; }
+	}
+
+    public override int RequiredProgressionIndex
+    {
+        get { return ABVariables.POWER_UP_REQUIRED_PROGRESSION_INDEX_LIGHTNING_BALL.Value; }
+    }
+
+    public override PowerUpBall.EffectType Effect
+    {
+        get { return PowerUpBall.EffectType.Lightning; }
+    }
+}

@@ -1,0 +1,9 @@
+public class PopupPowerUpPreLevel : PopupPowerUpProduct
+{
+	// Methods
+	protected override void on_dismiss_start()
+	{
+		base.on_dismiss_start();
+		MonoBehaviourSingleton<PopupManager>.Instance.get<PopupLevelReady>().show();
+	}
+}

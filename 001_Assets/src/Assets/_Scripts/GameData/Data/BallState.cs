@@ -1,0 +1,6 @@
+public enum BallState
+{
+	Idle,
+	PendingLaunch,
+	InPlay
+}

@@ -1,0 +1,9 @@
+public enum BorderVariant
+{	
+	Invalid = -1,
+
+	A,
+	B,
+	C,
+	D
+}

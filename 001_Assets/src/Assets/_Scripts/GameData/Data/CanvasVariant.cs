@@ -1,0 +1,9 @@
+public enum CanvasVariant
+{
+	Invalid = -1,
+	
+	A,
+	B,
+	C,
+	D
+}

@@ -1,0 +1,7 @@
+public enum CellAvailability
+{
+	FootPrintInvalid = 0,
+	OutOfBounds,
+	Occupied,
+	Available
+}

@@ -1,0 +1,9 @@
+public enum DamageType
+{
+	Impact = 0,
+	Projectile,
+	Explosive,
+	Unlock,
+	FriendlyFire,
+	LevelCelebration
+}

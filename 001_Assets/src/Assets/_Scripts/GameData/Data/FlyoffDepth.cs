@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum FlyoffDepth
+{	
+	World,
+	Screens,
+	Popups
+}

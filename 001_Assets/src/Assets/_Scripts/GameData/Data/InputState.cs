@@ -1,0 +1,9 @@
+public enum InputState
+{
+	None = 0,
+	NewTouch,
+	Hold,
+	Drag,
+	SwipeRelease,
+	Release
+}

@@ -1,0 +1,9 @@
+public enum InterstitialPlacement
+{
+	Debug = 0,
+	GameStart,
+	Idle,
+	OnQuitGame,
+	OnLevelAttempted,
+	OnLevelCompleted
+}

@@ -1,0 +1,5 @@
+public enum LaunchDirection
+{
+	Direct = 0,
+	Inverse
+}

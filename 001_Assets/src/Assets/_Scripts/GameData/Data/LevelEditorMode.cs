@@ -1,0 +1,7 @@
+public enum LevelEditorMode
+{
+	Admin = 0,
+	Art,
+	Design,
+	Enemy
+}

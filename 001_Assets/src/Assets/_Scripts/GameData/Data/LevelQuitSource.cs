@@ -1,0 +1,7 @@
+public enum LevelQuitSource
+{
+	LevelAbandoned,
+	LevelComplete,
+	LevelFailed,
+	LevelRetry
+}

@@ -1,0 +1,6 @@
+public enum PathType
+{
+	Bezier = 0,
+	Linear,
+	LinearUniform
+}

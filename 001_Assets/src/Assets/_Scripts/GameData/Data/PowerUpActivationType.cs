@@ -1,0 +1,8 @@
+public enum PowerUpActivationType
+{
+	Invalid = -1,
+
+	PreLevel = 0,
+	PreLaunch,
+	Loot
+}

@@ -1,0 +1,4 @@
+public interface IPoolResource
+{
+	int ResourceID { get; set; }
+}

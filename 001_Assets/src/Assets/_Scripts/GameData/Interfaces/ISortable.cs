@@ -1,0 +1,7 @@
+public interface ISortable
+{
+	string DisplayName { get; }
+	string ObjectName { get; }
+	
+	int SortWeight { get; }
+}

@@ -1,0 +1,4 @@
+public interface IWeightedObject
+{
+	int Weight { get; }
+}

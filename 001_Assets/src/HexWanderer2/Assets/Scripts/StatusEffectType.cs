@@ -1,0 +1,8 @@
+public enum StatusEffectType
+{
+	Invalid = -1,
+	Stun,
+	Knockback,
+	Slow,
+	Damage
+}

@@ -1,0 +1,9 @@
+public enum TuningTableEntryType
+{
+	Invalid = -1,
+	BallAcceleration = 0,
+	DynamicFloat = 1,
+	Loot = 2,
+	WorldObject = 3,
+	PaddleLength = 4,
+}

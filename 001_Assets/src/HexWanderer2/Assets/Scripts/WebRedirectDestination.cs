@@ -1,0 +1,6 @@
+public enum WebRedirectDestination
+{
+	Invalid = -1,
+	Tapjoy,
+	VideoProvider
+}

@@ -1,0 +1,7 @@
+public enum WebRedirectSource
+{
+	Invalid = -1,
+	FreeCurrencyPremium,
+	DailyGift,
+	IncentPowerUp
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[IAPSaleName("SaleCurrencyPremium01")]
+public class SaleCurrencyPremium01 : SaleCurrencyPremiumBase
+{	
+}

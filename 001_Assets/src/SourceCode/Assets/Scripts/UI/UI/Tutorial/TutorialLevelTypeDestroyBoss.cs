@@ -1,0 +1,48 @@
+using UnityEngine;
+
+
+public class TutorialLevelTypeDestroyBoss : TutorialBase
+{
+	public static void register()
+	{
+		if (MonoBehaviourSingleton<TutorialManager>.Instance.has_completed_tutorial<TutorialLevelTypeDestroyBoss>())
+		{
+			return;
+		}
+
+		PopupBase.on_popup_dismiss_event += on_popup_dismiss_listener;
+		TutorialBase.on_tutorial_dismiss_event += on_tutorial_dismiss_listener;
+    }
+
+	static void on_popup_dismiss_listener(PopupBase popup)
+	{
+		if (popup is PopupLevelObjective)
+		{
+			unsubscribe_and_show();
+		}
+	}
+
+	static void on_tutorial_dismiss_listener(TutorialBase tutorial)
+	{
+		unsubscribe_and_show();
+	}
+
+	static void unsubscribe_and_show()
+	{
+		if (LevelManager.Instance.CurrentLevelDefinition == null ||
+			LevelManager.Instance.CurrentLevelDefinition.LevelType != LevelType.DestroyBoss)
+		{
+			return;
+		}
+
+		if (is_ui_busy())
+		{
+			return;
+		}
+
+		PopupBase.on_popup_dismiss_event -= on_popup_dismiss_listener;
+		TutorialBase.on_tutorial_dismiss_event -= on_tutorial_dismiss_listener;
+
+		MonoBehaviourSingleton<TutorialManager>.Instance.show_tutorial<TutorialLevelTypeDestroyBoss>();
+    }
+}

@@ -1,0 +1,109 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class WorldObjectSaveDataCommon
+{
+  [SerializeField]
+  protected WorldObjectType m_world_object_type = WorldObjectType.Invalid;
+
+  [SerializeField]
+  protected Vitality m_vitality = Vitality.Invulnerable;
+
+  [SerializeField]
+  protected VisualVariant m_visaul_variant = VisualVariant.Invalid;
+
+  [SerializeField]
+  protected bool m_flipped = false;
+
+  [HideInInspector]
+  [SerializeField]
+  protected int m_resource_id = -1;
+
+  [SerializeField]
+  [HideInInspector]
+  protected int m_column = -1;
+
+  [HideInInspector]
+  [SerializeField]
+  protected int m_row = -1;
+
+  private ResourceID m_resource_id_object = null;
+
+  public WorldObjectSaveDataCommon(WorldObjectBase world_object)
+  {
+    m_world_object_type = world_object.WorldObjectType;
+    m_vitality = world_object.Vitality;
+    m_visaul_variant = world_object.VisualVariant;
+
+    m_column = world_object.Cells[0, 0].Column;
+    m_row = world_object.Cells[0, 0].Row;
+
+    m_resource_id = world_object.ResourceID;
+    m_flipped = world_object.Flipped;
+  }
+
+  public WorldObjectSaveDataCommon(WorldObjectSaveDataCommon world_object_save_data)
+  {
+    m_world_object_type = world_object_save_data.WorldObjectType;
+    m_vitality = world_object_save_data.Vitality;
+    m_visaul_variant = world_object_save_data.VisualVariant;
+    m_flipped = world_object_save_data.Flipped;
+
+    m_column = world_object_save_data.Column;
+    m_row = world_object_save_data.Row;
+    m_resource_id = world_object_save_data.ResourceID.ID;
+  }
+
+  public WorldObjectType WorldObjectType
+  {
+    get { return m_world_object_type; }
+  }
+
+  public Vitality Vitality
+  {
+    get { return m_vitality; }
+  }
+
+  public VisualVariant VisualVariant
+  {
+    get { return m_visaul_variant; }
+  }
+
+  public bool Flipped
+  {
+    get { return m_flipped; }
+  }
+
+  public ResourceID ResourceID
+  {
+    get
+    {
+      if (m_resource_id_object == null)
+        m_resource_id_object = new ResourceID(m_resource_id);
+      return m_resource_id_object;
+    }
+  }
+
+  public int Column
+  {
+    get { return m_column; }
+  }
+
+  public int Row
+  {
+    get { return m_row; }
+  }
+
+  public void change_world_object_type(ResourceID resource_id, WorldObjectType world_object_type, Vitality vitality)
+  {
+    if (world_object_type == WorldObjectType.Invalid ||
+        resource_id == null || !resource_id.IsValid
+       )
+      return;
+
+    m_resource_id_object = new ResourceID(resource_id);
+    m_world_object_type = world_object_type;
+    m_vitality = vitality;
+  }
+}

@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class ProjectileLauncherData : MonoBehaviour
+{
+	[SerializeField] private ProjectileType 				m_projectile_type = ProjectileType.Invalid;
+	[SerializeField] private ProjectileDirection 			m_direction = ProjectileDirection.Invalid;
+	[SerializeField] private ProjectileTargetType			m_projectile_target_type = ProjectileTargetType.Invalid;
+	[SerializeField] private ProjectileHomingType			m_homing_type = ProjectileHomingType.Invalid;
+	[SerializeField] private List<WorldObjectType>			m_target_world_object_types;
+	[SerializeField] private List<IntVector2>				m_target_cells;
+	[SerializeField] private DynamicDifficultyFloat 		m_launch_delay = default(DynamicDifficultyFloat);
+	[SerializeField] private DynamicDifficultyFloat 		m_projectile_speed = default(DynamicDifficultyFloat);
+	[SerializeField] private DynamicDifficultyFloat			m_status_effect_duration = default(DynamicDifficultyFloat);
+
+	public ProjectileType									ProjectileType 				{ get { return m_projectile_type; } }
+	public ProjectileDirection								ProjectileDirection 		{ get { return m_direction; } }
+	public ProjectileTargetType								ProjectileTargetType		{ get { return m_projectile_target_type; } }
+	public ProjectileHomingType								ProjectileHomingType		{ get { return m_homing_type; } }
+	public List<WorldObjectType>							TargetWorldObjectTypes		{ get { return m_target_world_object_types; } }
+	public List<IntVector2>									TargetCells					{ get { return m_target_cells; } }
+	public DynamicDifficultyFloat							LaunchDelay					{ get { return m_launch_delay; } }
+	public DynamicDifficultyFloat							ProjectileSpeed				{ get { return m_projectile_speed; } }
+	public DynamicDifficultyFloat							StatusEffectDuration		{ get { return m_status_effect_duration; } }
+
+	public void apply_data(WorldObjectSaveDataProjectile data)
+	{
+		m_projectile_type = data.ProjectileType;
+		m_direction = data.ProjectileDirection;
+		m_projectile_target_type = data.ProjectileTargetType;
+		m_homing_type = data.ProjectileHomingType;
+		m_target_world_object_types = data.TargetWorldObjectTypes;
+		m_target_cells = data.TargetCells;
+		m_launch_delay = new DynamicDifficultyFloat(data.LaunchDelay);
+		m_projectile_speed = new DynamicDifficultyFloat(data.ProjectileSpeed);
+		m_status_effect_duration = new DynamicDifficultyFloat(data.StatusEffectDuration);
+	}
+
+	public List<DynamicDifficultyFloat> fetch_dynamic_dificulty_floats()
+	{
+		List<DynamicDifficultyFloat> dynamic_difficulty_floats = new List<DynamicDifficultyFloat>();
+
+		dynamic_difficulty_floats.Add(m_launch_delay);
+		dynamic_difficulty_floats.Add(m_projectile_speed);
+		dynamic_difficulty_floats.Add(m_status_effect_duration);
+		
+		return dynamic_difficulty_floats;
+	}
+}

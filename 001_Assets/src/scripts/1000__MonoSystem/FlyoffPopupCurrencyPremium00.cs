@@ -1,0 +1,2 @@
+public class FlyoffPopupCurrencyPremium00 : FlyoffPlayerResource
+{}

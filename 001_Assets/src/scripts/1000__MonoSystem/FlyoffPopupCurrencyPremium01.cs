@@ -1,0 +1,2 @@
+public class FlyoffPopupCurrencyPremium01 : FlyoffPlayerResource
+{}

@@ -1,0 +1,2 @@
+public class FlyoffPopupLives : FlyoffPlayerResource
+{}

@@ -1,0 +1,2 @@
+public class FlyoffScreenCurrencyPremium : FlyoffPlayerResource
+{}

@@ -1,0 +1,4 @@
+public class FlyoffScreenLevelScore00 : FlyoffPlayerResource
+{
+	public static int LIMIT =  200;
+}

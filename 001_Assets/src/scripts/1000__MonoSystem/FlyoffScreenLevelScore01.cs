@@ -1,0 +1,4 @@
+public class FlyoffScreenLevelScore01 : FlyoffPlayerResource
+{
+	public static int LIMIT =  500;
+}

@@ -1,0 +1,2 @@
+public class FlyoffScreenLevelScore02 : FlyoffPlayerResource
+{}

@@ -1,0 +1,2 @@
+public class FlyoffTextDownPaddle : FlyoffTextDown
+{}

@@ -1,0 +1,40 @@
+using UnityEngine;
+
+public class FlyoffTextUp : FlyoffBase
+{
+	protected Vector3[] m_path_default;
+	protected Vector3[] m_path_shifted;
+
+	public override void play(Choreography.Options options)
+	{
+		if (m_path_default == null)
+		{
+			build_paths();
+		}
+
+		if (options.BezierOptions.End != null && 
+			((Transform)(options.BezierOptions.End)).position.y <= options.ChoreographyOrigin.transform.position.y)
+		{
+			m_bezier.Points = m_path_shifted;
+		}
+		else
+		{
+			m_bezier.Points = m_path_default;
+		}
+
+		base.play(options);
+	}
+
+	protected void build_paths()
+	{
+		Vector3 difference = m_bezier.Points[0] - m_bezier.Points[m_bezier.Points.Length - 1];
+
+		m_path_default = new Vector3[m_bezier.Points.Length];
+		m_path_shifted = new Vector3[m_bezier.Points.Length];
+		for (int i=0; i<m_bezier.Points.Length; ++i)
+		{
+			m_path_default[i] = m_bezier.Points[i];
+			m_path_shifted[i] = m_bezier.Points[i] + difference;
+		}
+	}
+}

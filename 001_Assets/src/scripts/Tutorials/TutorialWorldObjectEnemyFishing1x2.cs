@@ -1,0 +1,45 @@
+public class TutorialWorldObjectEnemyFishing1x2 : TutorialBase {
+    #region Static
+
+    public static void register() {
+        if (MonoBehaviourSingleton<TutorialManager>.Instance.has_completed_tutorial<TutorialWorldObjectEnemyFishing1x2>()) {
+            return;
+        }
+
+        PopupBase.on_popup_dismiss_event += on_popup_dismiss_listener;
+        TutorialBase.on_tutorial_dismiss_event += on_tutorial_dismiss_listener;
+    }
+
+    private static void on_popup_dismiss_listener(PopupBase popup) {
+        if (popup is PopupLevelObjective) {
+            unsubscribe_and_show();
+        }
+    }
+
+    private static void on_tutorial_dismiss_listener(TutorialBase tutorial) {
+        unsubscribe_and_show();
+    }
+
+    private static void unsubscribe_and_show() {
+        if (MonoBehaviourSingleton<KingdomManager>.Instance.CurrentKingdomType != KingdomType.Fishing) {
+            return;
+        }
+
+        if (MonoBehaviourSingleton<WorldObjectManager>.Instance.get_world_objects(delegate (WorldObjectBase x) {
+            return x.WorldObjectType == WorldObjectType.Enemy && x.Footprint == Footprint._1x2;
+        }).Count == 0) {
+            return;
+        }
+
+        if (TutorialBase.is_ui_busy()) {
+            return;
+        }
+
+        PopupBase.on_popup_dismiss_event -= on_popup_dismiss_listener;
+        TutorialBase.on_tutorial_dismiss_event -= on_tutorial_dismiss_listener;
+
+        MonoBehaviourSingleton<TutorialManager>.Instance.show_tutorial<TutorialWorldObjectEnemyFishing1x2>();
+    }
+
+    #endregion
+}
