@@ -314,7 +314,7 @@ public class Paddle : MonoBehaviourSingleton<Paddle>
 
     private void on_power_up_activation_start_listener(PowerUpBase power_up)
     {
-        if (power_up.PowerUpActivationType == PowerUpManager.ActivationType.Deferred)
+        if (power_up.PowerUpActivationType == PowerUpActivationType.PreLevel)
         {
             play_animation(m_anim_cast_spell_loop);
         }
@@ -347,7 +347,7 @@ public class Paddle : MonoBehaviourSingleton<Paddle>
 
     private void on_power_up_activation_complete_listener(PowerUpBase power_up)
     {
-        if (power_up.PowerUpActivationType == PowerUpManager.ActivationType.Deferred)
+        if (power_up.PowerUpActivationType == PowerUpActivationType.PreLevel)
         {
             play_animation(m_anim_idle);
         }

@@ -625,6 +625,12 @@ public static class GameHelper
         return UICamera.mainCamera.ScreenToWorldPoint(world_vec);
     }
 
+    public static Vector3 world_position(this Transform transform)
+    {
+        Vector3 screen_vec = UICamera.mainCamera.WorldToScreenPoint(transform.position);
+        return Main.Camera.ScreenToWorldPoint(screen_vec);
+    }
+
     public static int total_change_amount(this IList<PlayerResourceChangeData> data, PlayerResourceType resource_type)
     {
         int result = 0;

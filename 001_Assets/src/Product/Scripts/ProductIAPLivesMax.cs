@@ -12,6 +12,7 @@ public class ProductIAPLivesMax : ProductIAP
 		Four = 4,
 		Five = 5,
 		Six = 6,
+		NoVariant = Invalid,
 	}
 	
 	private const string OFFER_KEY = "MaxLives";

@@ -45,7 +45,7 @@ public class ProductManager : MonoBehaviourSingleton<ProductManager>
 	
 	public ProductStandardPlayerResource[] ProductsStandardCurrencyLives
 	{
-		get{ return System.Array.FindAll(m_products_standard_player_resource, delegate(ProductStandardPlayerResource x){ return x.Amount.PlayerResourceType > PlayerResourceType.ShieldPowerUp_Max; }); }
+		get{ return System.Array.FindAll(m_products_standard_player_resource, delegate(ProductStandardPlayerResource x){ return x.Amount.PlayerResourceType < PlayerResourceType.PowerUpInvalid; }); }
 	}
 	
 	public ProductIAPCurrencyPremium[] ProductsIAPCurrencyPremium

@@ -91,7 +91,7 @@ public class PathBaseSimple
             return Vector3.zero;
         }
 
-        if (m_path_type == PathType.Bezier)
+        if (m_path_type == PathType.Bezier || m_path_type == PathType.Arc)
         {
             return evaluate_bezier(raw_t);
         }

@@ -601,7 +601,7 @@ public class DynamicDifficultyManager : MonoBehaviourSingleton<DynamicDifficulty
             return;
         }
 
-        Int32 par = MonoBehaviourSingleton<LevelManager>.Instance.CurrentLevelDefinition.Par;
+        Single par = MonoBehaviourSingleton<LevelManager>.Instance.CurrentLevelDefinition.Par;
         Single par_deaths = par * m_max_death_multiplier;
         if (par_deaths == 0) {
             return;

@@ -30,5 +30,9 @@ public enum WorldObjectType
 	BossVolcano = 306,
 	
 	// loot (power-ups, premium currency, etc.):
-	Loot = 400
+	Loot = 400,
+
+	BossMin = BossMinotaur,
+	BossMax = BossVolcano + 1,
+	COUNT = Loot + 1
 }

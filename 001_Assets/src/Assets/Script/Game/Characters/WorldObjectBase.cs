@@ -286,7 +286,7 @@ public abstract class WorldObjectBase : MonoBehaviour, IPoolResource
 			visual_definition.Footprint != this.Footprint ||
 			visual_definition.Vitality != this.Vitality)
 			return;
-		visual_definition.assign_effects(this.m_visual_variant, out m_effect_type_impact, out m_effect_type_murder, out m_sound_impact, out m_sound_murder);
+		visual_definition.assign_effects(this.m_visual_variant, ref m_effect_type_impact, ref m_effect_type_murder, ref m_sound_impact, ref m_sound_murder);
 		bool attached_mesh = false;
 		if(this.m_mesh_attach != null)
 			attached_mesh = this.attach_mesh(visual_definition);

@@ -2,5 +2,11 @@ public enum BallState
 {
 	Idle,
 	PendingLaunch,
-	InPlay
+	InPlay,
+
+	None = Idle,
+	Dead = Idle,
+	Lost = Idle,
+	Void = Idle,
+	Attached = PendingLaunch
 }

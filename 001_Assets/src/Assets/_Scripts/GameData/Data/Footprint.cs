@@ -11,5 +11,9 @@ public enum Footprint
 	_3x3 = 8, 	//8
 	_4x3 = 11, 	//11
 	_4x4 = 12, 	//12
-	_5x4 = 18 	//18
+	_5x4 = 18, 	//18
+
+	None = Invalid,
+	One = _1x1,
+	Single_Block = _1x1
 }

@@ -5,5 +5,8 @@ public enum InputState
 	Hold,
 	Drag,
 	SwipeRelease,
-	Release
+	Release,
+
+	Idle = None,
+	Game = None
 }

@@ -3,5 +3,8 @@ public enum LevelQuitSource
 	LevelAbandoned,
 	LevelComplete,
 	LevelFailed,
-	LevelRetry
+	LevelRetry,
+
+	User = LevelAbandoned,
+	UserInteraction = LevelAbandoned
 }

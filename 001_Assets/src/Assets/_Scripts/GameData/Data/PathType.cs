@@ -2,5 +2,6 @@ public enum PathType
 {
 	Bezier = 0,
 	Linear,
-	LinearUniform
+	LinearUniform,
+	Arc
 }

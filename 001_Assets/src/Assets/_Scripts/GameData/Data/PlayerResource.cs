@@ -25,5 +25,9 @@ public enum PlayerResourceSource
 	Shop,
 	Tutorial,
 	UnlockLevel,
-	WorldObject
+	WorldObject,
+
+	TutorialAdPreLevel = Tutorial,
+	TutorialRewardPowerUpPreLaunch = Tutorial,
+	Reward = AdOfferWall
 }

@@ -17,5 +17,13 @@ public enum PlayerResourceType
 	PowerUpMeteorStorm,
 	PowerUpMagicMissile,
 	PowerUpLevelBalls,
-	PowerUpSlowField
+	PowerUpSlowField,
+
+	_POWER_UP_START = PowerUpInvalid,
+	PowerUpStart = PowerUpInvalid,
+	PowerUpFirst = PowerUpInvalid,
+	__PowerUpElemental__ = PowerUpInvalid,
+	__PowerUpPassive__ = PowerUpInvalid,
+	CurrencyLifetime = PowerUpInvalid,
+	Lives_Max = PowerUpInvalid
 }

@@ -1,48 +1,6 @@
 using UnityEngine;
 using System;
 
-//--------------------------------- Classes and Enumerations ---------------------------------
-public enum KingdomType {
-    ForestKingdom,
-    WinterKingdom,
-	CrystalKingdom,
-    Invalid = -1
-}
-
-public enum BorderVariant {
-    //First
-    D044,
-    //Second
-    E041,
-    //Third
-    G014,
-    F000,
-
-    //Final
-    MAPFINAL,
-
-    Invalid = -1
-}
-
-public enum CanvasVariant {
-    //Common
-    ForestR01,
-
-    //First
-    ForestSea,
-
-    //Second
-    ForestHill,
-
-    //Third
-    ForestTown,
-
-    //Final
-    ForestCastle,
-
-    Invalid = -1
-}
-
 //--------------------------------- Public Methods ---------------------------------
 public partial class KingdomManager : MonoBehaviourSingleton<KingdomManager> {
     //--------------------------------- Public Methods ---------------------------------

@@ -29,7 +29,7 @@ public class PowerUpLightningBallLogic : MonoBehaviour
 	
 	private bool fire_bolt(float range)
 	{
-		const int layer_mask = 1 << LayerDefinitions.Projectile | 1 << LayerDefinitions.WorldObject;
+		int layer_mask = 1 << LayerDefinitions.Projectile | 1 << LayerDefinitions.WorldObject;
 		int num_candidates = Physics2D.OverlapCircleNonAlloc(m_ball.Position, range * 0.75f, m_bolt_candidates, layer_mask);
         if(num_candidates == 0)
         {

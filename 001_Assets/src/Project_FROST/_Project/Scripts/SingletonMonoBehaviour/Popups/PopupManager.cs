@@ -351,7 +351,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 
     private void on_ball_state_changed_listener(BallState state)
     {
-        if (!(MonoBehaviourSingleton<LevelManager>.Instance.CurrentLevel == null) && !LevelCelebration.IsPlaying && state == BallState.Dead && !MonoBehaviourSingleton<PlayerResourceManager>.Instance.has_amount(PlayerResourceType.LevelBalls))
+        if (!(MonoBehaviourSingleton<LevelManager>.Instance.CurrentLevel == null) && !LevelCelebration.IsPlaying && state == BallState.Dead && !MonoBehaviourSingleton<PlayerResourceManager>.Instance.has_amount(PlayerResourceType.LevelBalls, 1))
         {
             if (!MonoBehaviourSingleton<PowerUpManager>.Instance.get_power_up(PlayerResourceType.PowerUpLightningBall).IsUnlocked)
             {

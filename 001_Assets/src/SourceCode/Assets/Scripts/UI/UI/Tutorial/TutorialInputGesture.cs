@@ -40,7 +40,7 @@ public class TutorialInputGesture : TutorialBase
 			state == BallState.PendingLaunch && !Main.IsWorldPaused);
 
 		// once the ball is launched, future states do not require this tutorial
-		if (state == BallState.Invalid)
+		if (state == BallState.InPlay)
 		{
 			BallManager.on_ball_state_changed_event -= on_ball_state_change_listener;
 			Main.on_world_pause_event -= on_world_pause_listener;
