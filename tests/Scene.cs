@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -7,13 +9,14 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Builds what a scene or a prefab would hold for a test: a fresh engine with its own persistentDataPath, objects with their
-/// components and inspector values, and prefabs registered with Resources.
+/// Builds what a scene or a prefab would hold for a test: a fresh run of the game with its own persistentDataPath, objects with
+/// their components and inspector values (through the start's Host), and prefabs registered with Resources.
 /// </summary>
 public static class Scene
 {
 	/// <summary>
-	/// Destroys every object, resets time and input, and points persistentDataPath at a new empty folder.
+	/// A new run, as a new start of the app would be: every object destroyed, time and input reset, the game's static state back
+	/// to its initial values (as Unity's domain reload leaves it), and persistentDataPath pointed at a new empty folder.
 	/// </summary>
 	public static string reset()
 	{
@@ -21,11 +24,48 @@ public static class Scene
 		Directory.CreateDirectory(path);
 		Environment.SetEnvironmentVariable(Application.PERSISTENT_DATA_PATH_SETTING, path);
 		PlayerLoop.Reset();
+		reset_statics(typeof(Main).Assembly);
 		return path;
 	}
 
 	/// <summary>
-	/// A new object in the scene with a component whose serialized fields are set from JSON, as the inspector would.
+	/// Restarts the app on the same persistentDataPath: what was saved stays, everything else starts afresh.
+	/// </summary>
+	public static void restart()
+	{
+		PlayerLoop.Reset();
+		reset_statics(typeof(Main).Assembly);
+	}
+
+	// A new run starts with no handlers on the game's static events (its scripts subscribe for the app's lifetime) and with the
+	// save state not yet loaded: the first read loads it from the run's own folder.
+	static void reset_statics(Assembly assembly)
+	{
+		foreach (Type type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+		{
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly)
+				{
+					field.SetValue(null, null);
+				}
+			}
+		}
+		typeof(SaveSystem).GetField("s_is_loaded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+	}
+
+	/// <summary>
+	/// The boot scene of the start, then frames until Main.Start has run to its end.
+	/// </summary>
+	public static Main boot()
+	{
+		Main main = Host.build_boot_scene();
+		PlayerLoop.Run(3);
+		return main;
+	}
+
+	/// <summary>
+	/// A new object in the scene with a plain component (no placeholders) whose serialized fields are then set from JSON.
 	/// </summary>
 	public static T create<T>(string name, string json = null, Transform parent = null) where T : Component
 	{
@@ -52,13 +92,32 @@ public static class Scene
 		return go;
 	}
 
-	/// <summary>
-	/// A child object under a parent (for a prefab's parts).
-	/// </summary>
 	public static GameObject child(Transform parent, string name)
 	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		return go;
+		return Host.child(parent, name);
+	}
+
+	/// <summary>
+	/// Main, with its recycling bin, for scenes that do not boot: Main.Awake holds the world paused until the boot (Main.Start)
+	/// ends, so Main is disabled (no Start) and the world unpaused.
+	/// </summary>
+	public static Main main(out Transform recycling_bin)
+	{
+		recycling_bin = new GameObject("RecyclingBin").transform;
+		GameObject main_object = new GameObject("Main");
+		main_object.SetActive(false);
+		Main main = add<Main>(main_object, "{\"m_recycling_bin\":" + reference(recycling_bin) + "}");
+		main.enabled = false;
+		main_object.SetActive(true);
+		Main.unpause_world(main);
+		return main;
+	}
+
+	/// <summary>
+	/// An inspector reference to an object, as JSON.
+	/// </summary>
+	public static string reference(UnityEngine.Object target)
+	{
+		return "{\"instanceID\":" + target.GetInstanceID() + "}";
 	}
 }

@@ -111,6 +111,7 @@ namespace UnityEngine
 			{
 				if (go != null) go.destroy_now();
 			}
+			foreach (Object obj in s_live.Values.ToList()) obj.mark_destroyed();
 			s_live.Clear();
 		}
 		#endregion

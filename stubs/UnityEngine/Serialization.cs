@@ -17,6 +17,16 @@ namespace UnityEngine
 
 		static bool is_engine_type(Type type) { return type.Assembly == typeof(Object).Assembly; }
 
+		// A new instance as Unity's deserializer makes one: through the parameterless constructor where there is one.
+		internal static object create_instance(Type type)
+		{
+			if (type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+			{
+				return Activator.CreateInstance(type, true);
+			}
+			return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+		}
+
 		// The fields Unity serializes on a game type, down to the engine's base classes.
 		internal static FieldInfo[] serialized_fields(Type type)
 		{
@@ -84,7 +94,7 @@ namespace UnityEngine
 				{
 					if (type.IsArray) value = Array.CreateInstance(type.GetElementType(), 0);
 					else if (type.IsGenericType) value = Activator.CreateInstance(type);
-					else if (is_serializable_class(type)) value = Activator.CreateInstance(type, true);
+					else if (is_serializable_class(type)) value = create_instance(type);
 					else continue;
 					field.SetValue(target, value);
 				}
@@ -146,7 +156,7 @@ namespace UnityEngine
 			}
 			if (!is_engine_type(type) && is_serializable_class(type))
 			{
-				object copy = Activator.CreateInstance(type, true);
+				object copy = create_instance(type);
 				copy_fields(value, copy, map, depth + 1);
 				return copy;
 			}

@@ -1,0 +1,10 @@
+public enum VisualVariant
+{
+	Invalid = -1,
+
+	A,
+	B,
+	C,
+
+	Fireball
+}

@@ -1,0 +1,7 @@
+public enum LogLevel
+{
+	Verbose		= 0,
+	Warning		= 1,
+	Error		= 2,
+	EXCEPTION	= 3,
+}

@@ -1,0 +1,6 @@
+public class ABVariableBool : ABVariable<bool>
+{
+    public ABVariableBool(string name, bool default_value) : base(name, default_value)
+    {
+    }
+}

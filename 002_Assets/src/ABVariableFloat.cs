@@ -1,0 +1,6 @@
+public class ABVariableFloat : ABVariable<float>
+{
+    public ABVariableFloat(string name, float default_value) : base(name, default_value)
+    {
+    }
+}

@@ -1,0 +1,6 @@
+public class ABVariableInt : ABVariable<int>
+{
+    public ABVariableInt(string name, int default_value) : base(name, default_value)
+    {
+    }
+}
