@@ -132,7 +132,7 @@ public static class Host
 
 	static string normalized(string name)
 	{
-		return name.Replace("m_", "").Replace("_", "").ToLowerInvariant();
+		return (name.StartsWith("m_") ? name.Substring(2) : name).Replace("_", "").ToLowerInvariant();
 	}
 
 	/// <summary>
@@ -180,13 +180,20 @@ public static class Host
 		{
 			records.Add(new KeyValuePair<int, string>(LEVEL_RESOURCE_ID_BASE + i, level_path(i)));
 		}
+		level_scene_records(records);
+		map_records(records);
 		register_resource_records(records);
 
-		ui_prefab<HUDBottom>();
-		ui_prefab<HUDTop>();
-		ui_prefab<Toaster>();
+		ui_prefab<HUDBottom>(NOT_PAUSING_WORLD);
+		ui_prefab<HUDTop>(NOT_PAUSING_WORLD);
+		ui_prefab<Toaster>(NOT_PAUSING_WORLD);
 		ui_prefab<ScreenLogin>();
 		prefab<GCFacebookManager>("GCFacebook");
+		register_map_prefabs();
+		ui_prefab<PopupQuitGame>();
+		ui_prefab<PopupSettings>();
+		register_popup_story_progression();
+		register_widget_debug();
 
 		Camera camera = create<Camera>("Main Camera", "{\"m_orthographic\":true}");
 		camera.tag = "MainCamera";
@@ -194,9 +201,9 @@ public static class Host
 		create<SessionManager>("SessionManager");
 		create<ResourceManager>("ResourceManager");
 		create<UIPrefabReferences>("UIPrefabReferences", prefab_ids);
-		create<UIManager>("UIManager");
+		create_ui_manager();
 		create<ScreenManager>("ScreenManager");
-		create<PopupManager>("PopupManager");
+		create<PopupManager>("PopupManager", "{\"m_web_redirect_timeout\":10}");
 		create<TutorialManager>("TutorialManager");
 		create<FlyoffManager>("FlyoffManager");
 		create<InputHandler>("InputHandler");
@@ -204,16 +211,23 @@ public static class Host
 		create<AdManager>("AdManager");
 		create<GameMetrics>("GameMetrics");
 		create<SocialManager>("SocialManager");
-		create<ProductManager>("ProductManager");
+		create_products();
 		create<KingdomManager>("KingdomManager", kingdoms_json());
-		create<DynamicDifficultyManager>("DynamicDifficultyManager");
+		create<DynamicDifficultyManager>("DynamicDifficultyManager", dynamic_difficulty_json());
 		create<LevelManager>("LevelManager", levels_json());
 		create_player_resources();
+		create_power_ups();
+		create_level_celebration();
+		register_level_end_popups();
+		create_level_scene();
 
 		Main main = create<Main>("Main", null, null, false);
 		main.gameObject.SetActive(true);
 		return main;
 	}
+
+	// The HUD and the toaster stay up during play: they do not pause the world as screens and popups do.
+	const string NOT_PAUSING_WORLD = "{\"m_pauses_world\":false}";
 
 	/// <summary>The number of levels of the boot scene's one kingdom.</summary>
 	public const int LEVEL_COUNT = 10;
@@ -237,9 +251,38 @@ public static class Host
 		return "{\"m_level_definitions\":[" + string.Join(",", levels) + "]}";
 	}
 
+	// The one kingdom with the levels, then the "coming soon" kingdom that closes the map (no levels), each with its map's id.
 	static string kingdoms_json()
 	{
-		return string.Format("{{\"m_kingdom_definitions\":[{{\"m_index\":0,\"m_kingdom_type\":{0},\"m_num_levels\":{1}}}]}}", (int)KingdomType.Meadow, LEVEL_COUNT);
+		List<string> kingdoms = new List<string>();
+		for (int i = 0; i < MAP_KINGDOMS.Length; i++)
+		{
+			kingdoms.Add(string.Format("{{\"m_index\":{0},\"m_kingdom_type\":{1},\"m_num_levels\":{2},\"m_resource_id_map\":{{\"m_id\":{3}}}}}",
+				i, (int)MAP_KINGDOMS[i], MAP_KINGDOMS[i] == KingdomType.ComingSoon ? 0 : LEVEL_COUNT, MAP_RESOURCE_ID_BASE + i));
+		}
+		return "{\"m_kingdom_definitions\":[" + string.Join(",", kingdoms) + "]}";
+	}
+
+	// UIManager with its loading display and its debug error panel hidden, as the scene holds them.
+	static void create_ui_manager()
+	{
+		UIManager ui_manager = create<UIManager>("UIManager");
+		ui_manager.transform.Find("m_loading_display").gameObject.SetActive(false);
+		ui_manager.transform.Find("m_error_display").gameObject.SetActive(false);
+	}
+
+	// DynamicDifficultyManager's tuning: no assist points at the start of each level, and the weights with which it spends the
+	// points it earns on the ball's acceleration, the paddle's length, the world objects' floats, their loot and the objects themselves.
+	static string dynamic_difficulty_json()
+	{
+		List<string> base_points = Enumerable.Repeat("0", LEVEL_COUNT).ToList();
+		List<string> weights = new List<string>();
+		foreach (TuningTableEntryType type in new[] { TuningTableEntryType.BallAcceleration, TuningTableEntryType.DynamicFloat, TuningTableEntryType.Loot,
+			TuningTableEntryType.WorldObject, TuningTableEntryType.PaddleLength })
+		{
+			weights.Add(string.Format("{{\"m_table_entry_type\":{0},\"m_weight\":10}}", (int)type));
+		}
+		return string.Format("{{\"m_base_assist_points\":[{0}],\"m_tuning_table_weights\":[{1}]}}", string.Join(",", base_points), string.Join(",", weights));
 	}
 
 	// PlayerResourceManager and the PlayerResource children it reads: one per resource the game keeps.
@@ -252,10 +295,448 @@ public static class Host
 			{
 				continue;
 			}
-			string json = string.Format("{{\"m_player_resource_type\":{0},\"m_save_key_id\":\"{1}\"}}", (int)type, type);
+			// A new player starts with full lives.
+			int amount_start = (type == PlayerResourceType.Lives) ? ABVariables.PLAYER_RESOURCE_LIVES_MAX.Value : 0;
+			string json = string.Format("{{\"m_player_resource_type\":{0},\"m_save_key_id\":\"{1}\",\"m_amount_start\":{2}}}", (int)type, type, amount_start);
 			create<PlayerResource>(type.ToString(), json, manager.transform);
 		}
 		manager.gameObject.SetActive(true);
+	}
+
+	#endregion
+
+	#region The world map
+
+	/// <summary>The kingdoms of the map, in order.</summary>
+	static readonly KingdomType[] MAP_KINGDOMS = { KingdomType.Meadow, KingdomType.ComingSoon };
+
+	/// <summary>The resource id of the first kingdom's map prefab; the others follow.</summary>
+	public const int MAP_RESOURCE_ID_BASE = 2000;
+
+	static string map_path(int index)
+	{
+		return "Maps/WidgetMap" + MAP_KINGDOMS[index];
+	}
+
+	static void map_records(List<KeyValuePair<int, string>> records)
+	{
+		for (int i = 0; i < MAP_KINGDOMS.Length; i++)
+		{
+			records.Add(new KeyValuePair<int, string>(MAP_RESOURCE_ID_BASE + i, map_path(i)));
+		}
+	}
+
+	// ScreenMap on its scrollable: a scroll view (with its panel) whose vertical grid holds the kingdom widgets, the label of the
+	// Facebook notification; and a map per kingdom, a pip and a friend widget per level.
+	static void register_map_prefabs()
+	{
+		ScreenMap screen = ui_prefab<ScreenMap>();
+		add<UIScrollableBase>(screen.gameObject);
+		screen.transform.Find("m_display_facebook_notif").gameObject.AddComponent<UILabel>();
+		Transform scroll_view = screen.transform.Find("m_scroll_view");
+		scroll_view.gameObject.AddComponent<UIPanel>();
+		UIGrid grid = child(scroll_view, "Grid").AddComponent<UIGrid>();
+		grid.arrangement = UIGrid.Arrangement.Vertical;
+		for (int i = 0; i < MAP_KINGDOMS.Length; i++)
+		{
+			add<WidgetMapScrollable>(child(grid.transform, "WidgetMapScrollable" + i));
+		}
+
+		// The hero walking the map: its clips, and an idle picked at random.
+		WidgetMapHero hero = screen.transform.Find("m_widget_hero").GetComponent<WidgetMapHero>();
+		Animation animation = hero.transform.Find("m_animation").GetComponent<Animation>();
+		AnimationClip celebration = animation_clip(animation, "Celebration");
+		AnimationClip walking = animation_clip(animation, "Walking");
+		AnimationClip idle = animation_clip(animation, "Idle");
+		JsonUtility.FromJsonOverwrite(string.Format("{{\"m_clip_celebration\":{0},\"m_clip_walking\":{1}}}", reference(celebration), reference(walking)), hero);
+		JsonUtility.FromJsonOverwrite(string.Format("{{\"m_animation\":{0},\"m_branches\":[{{\"m_clip\":{1},\"m_weight\":1,\"m_can_repeat\":true}}]}}", reference(animation), reference(idle)),
+			hero.transform.Find("m_random_idle").GetComponent<AnimationRandom>());
+
+		for (int i = 0; i < MAP_KINGDOMS.Length; i++)
+		{
+			int num_levels = MAP_KINGDOMS[i] == KingdomType.ComingSoon ? 0 : LEVEL_COUNT;
+			GameObject map = new GameObject("WidgetMap" + MAP_KINGDOMS[i]);
+			Resources.Register(map_path(i), map);
+			map.AddComponent<UIPanel>();
+			List<string> pips = new List<string>();
+			List<string> friends = new List<string>();
+			for (int j = 0; j < num_levels; j++)
+			{
+				pips.Add(reference(add<WidgetMapPip>(child(map.transform, string.Format("WidgetMapPip{0:00}", j)))));
+				friends.Add(reference(add<WidgetFacebookFriend>(child(map.transform, string.Format("WidgetFacebookFriend{0:00}", j)))));
+			}
+			add<WidgetMap>(map, string.Format("{{\"m_kingdom_type\":{0},\"m_widgets_map_pip\":[{1}],\"m_widgets_facebook_friend\":[{2}]}}",
+				(int)MAP_KINGDOMS[i], string.Join(",", pips), string.Join(",", friends)));
+			JsonUtility.FromJsonOverwrite("{\"m_points\":[{\"x\":0,\"y\":0,\"z\":0},{\"x\":0,\"y\":100,\"z\":0},{\"x\":0,\"y\":200,\"z\":0}],\"m_duration\":1.0}",
+				map.transform.Find("m_hero_path").GetComponent<BezierPath>());
+		}
+	}
+
+	/// <summary>The pages of the story, one per story entry (PopupStoryProgression's LEVELS).</summary>
+	const int STORY_PAGE_COUNT = 8;
+
+	// The story told on the map: a display per page.
+	static void register_popup_story_progression()
+	{
+		PopupStoryProgression popup = ui_prefab<PopupStoryProgression>();
+		List<string> displays = new List<string>();
+		for (int i = 0; i < STORY_PAGE_COUNT; i++)
+		{
+			displays.Add(reference(child(popup.transform, "Story" + i)));
+		}
+		JsonUtility.FromJsonOverwrite("{\"m_displays\":[" + string.Join(",", displays) + "]}", popup);
+	}
+
+	// The debug widget (a debug build's HUD opens it): its menu list calls the widget when an item is picked, and the info
+	// label holds its background.
+	static void register_widget_debug()
+	{
+		WidgetDebug widget = ui_prefab<WidgetDebug>();
+		GCPopupList popup_list = widget.transform.Find("m_popup_list").GetComponent<GCPopupList>();
+		popup_list.onChangeTarget = widget;
+		popup_list.onChangeMethod = "on_menu_item_selected";
+		child(widget.transform.Find("m_label_info"), "Background").AddComponent<UISprite>();
+	}
+
+	static AnimationClip animation_clip(Animation animation, string name)
+	{
+		AnimationClip clip = new AnimationClip();
+		clip.name = name;
+		clip.length = 1.0f;
+		animation.AddClip(clip, name);
+		return clip;
+	}
+
+	static string reference(UnityEngine.Object target)
+	{
+		return "{\"instanceID\":" + target.GetInstanceID() + "}";
+	}
+
+	#endregion
+
+	#region Products
+
+	/// <summary>
+	/// ProductManager and the products it lists from its children: lives and power-ups for gems (their prices come from the
+	/// A/B tables at setup), gem packs and Max Lives for money (their prices and amounts come from the store's offers).
+	/// </summary>
+	static void create_products()
+	{
+		ProductManager manager = create<ProductManager>("ProductManager");
+		product_standard(manager, PlayerResourceType.Lives, 1, 5);
+		product_standard(manager, PlayerResourceType.LevelBalls, 1, 5);
+		PlayerResourceType[] power_ups = { PlayerResourceType.PowerUpExplosiveBarrel, PlayerResourceType.PowerUpFireball, PlayerResourceType.PowerUpLightningBall,
+			PlayerResourceType.PowerUpMagnetPaddle, PlayerResourceType.PowerUpMeteorStorm, PlayerResourceType.PowerUpLevelBalls };
+		int[] power_up_amounts = { 1, 3, 7 };
+		foreach (PlayerResourceType type in power_ups)
+		{
+			for (int variant = 1; variant <= power_up_amounts.Length; variant++)
+			{
+				product_standard(manager, type, variant, power_up_amounts[variant - 1]);
+			}
+		}
+		foreach (ProductIAPCurrencyPremium.Variant variant in new[] { ProductIAPCurrencyPremium.Variant.One, ProductIAPCurrencyPremium.Variant.Two,
+			ProductIAPCurrencyPremium.Variant.Three, ProductIAPCurrencyPremium.Variant.Four, ProductIAPCurrencyPremium.Variant.Five,
+			ProductIAPCurrencyPremium.Variant.Six, ProductIAPCurrencyPremium.Variant.Seven, ProductIAPCurrencyPremium.Variant.PackOne })
+		{
+			ProductIAPCurrencyPremium product = create<ProductIAPCurrencyPremium>("CurrencyPremium" + variant, string.Format("{{\"m_variant\":{0},\"m_sort_weight\":{0}}}", (int)variant), manager.transform);
+			if (variant == ProductIAPCurrencyPremium.Variant.PackOne)
+			{
+				// The starter pack's gifts, as ABVariables.STARTER_PACK_CONTENTS lists them.
+				add<GiftWithPurchase>(product.gameObject, string.Format("{{\"m_resources\":[{{\"m_type\":{0},\"m_change_amount\":100}},{{\"m_type\":{1},\"m_change_amount\":2}},{{\"m_type\":{2},\"m_change_amount\":1}}]}}",
+					(int)PlayerResourceType.CurrencyPremium, (int)PlayerResourceType.PowerUpFireball, (int)PlayerResourceType.PowerUpExplosiveBarrel));
+			}
+		}
+		create<ProductIAPLivesMax>("MaxLivesOne", string.Format("{{\"m_variant\":{0}}}", (int)ProductIAPLivesMax.Variant.One), manager.transform);
+	}
+
+	static ProductStandardPlayerResource product_standard(ProductManager manager, PlayerResourceType type, int variant, int amount)
+	{
+		string json = string.Format("{{\"m_amount\":{{\"m_type\":{0},\"m_change_amount\":{1}}},\"m_variant\":{2},\"m_sort_weight\":{2},\"m_price\":{{\"m_type\":{3},\"m_change_amount\":0}}}}",
+			(int)type, amount, variant, (int)PlayerResourceType.CurrencyPremium);
+		return create<ProductStandardPlayerResource>(type + "Variant" + variant, json, manager.transform);
+	}
+
+	#endregion
+
+	#region The level celebration
+
+	/// <summary>
+	/// LevelManager's LevelCelebration: when a level's objectives are complete its explosions go off one after another, each
+	/// throwing celebration loot, then the remaining balls fly off; it ends when all is collected, or after its longest time.
+	/// </summary>
+	static void create_level_celebration()
+	{
+		Transform level_manager = MonoBehaviourSingleton<LevelManager>.Instance.transform;
+		GameObject go = child(level_manager, "LevelCelebration");
+		go.SetActive(false);
+		for (int i = 0; i < LEVEL_CELEBRATION_EXPLOSIONS; i++)
+		{
+			child(go.transform, "LevelCelebrationExplosion" + i).AddComponent<LevelCelebrationExplosion>().gameObject.SetActive(false);
+		}
+		string loot = "{{\"m_loot_table_variant\":{0},\"m_radius\":1,\"m_path_duration\":0.5,\"m_spawn_delay\":0.1,\"m_count_min\":1,\"m_count_max\":3}}";
+		List<string> explosion_loot = new List<string>();
+		List<string> ball_loot = new List<string>();
+		for (int i = 0; i < LEVEL_CELEBRATION_EXPLOSIONS; i++)
+		{
+			explosion_loot.Add(string.Format(loot, (int)LootTableVariant.Celebration_Explosion_A + i));
+		}
+		for (int i = 0; i < 5; i++)
+		{
+			ball_loot.Add(string.Format(loot, (int)LootTableVariant.Celebration_Ball_A + i));
+		}
+		add<LevelCelebration>(go, string.Format("{{\"m_max_duration\":{0},\"m_loot_options_ball\":[{1}],\"m_explosion_options\":[{{\"m_level_type\":{2},\"m_delay\":0.3,\"m_loot_options\":[{3}]}}]}}",
+			LEVEL_CELEBRATION_MAX_DURATION, string.Join(",", ball_loot), (int)LevelType.DestroyAll, string.Join(",", explosion_loot)));
+		go.SetActive(true);
+	}
+
+	// The popups that end a level, won, lost or abandoned, those that start it again, and the power-up unlocked on the way.
+	static void register_level_end_popups()
+	{
+		ui_prefab<PopupLevelWon>("{\"m_dismiss_delay\":" + LEVEL_END_POPUP_DELAY + "}");
+		ui_prefab<PopupLevelComplete>("{\"m_delay\":0.2,\"m_frame_delta\":0.05}");
+		ui_prefab<PopupLevelLose>("{\"m_dismiss_delay\":" + LEVEL_END_POPUP_DELAY + "}");
+		ui_prefab<PopupLevelFailed>();
+		ui_prefab<PopupQuitLevel>();
+		ui_prefab<PopupLevelReady>();
+		ui_prefab<PopupLives>();
+		ui_prefab<PopupPowerUpUnlocked>();
+	}
+
+	/// <summary>How long the "level won" and "level lost" popups stay before they give way (seconds).</summary>
+	public const float LEVEL_END_POPUP_DELAY = 1.5f;
+
+	/// <summary>The celebration's explosions, and the longest it lasts (seconds).</summary>
+	public const int LEVEL_CELEBRATION_EXPLOSIONS = 3;
+	public const float LEVEL_CELEBRATION_MAX_DURATION = 8f;
+
+	#endregion
+
+	#region Power-ups
+
+	/// <summary>
+	/// PowerUpManager and its power-ups, one child each: the pre-level ones fire when a level starts, the pre-launch ones when
+	/// the ball is launched; each is a gift when the progression reaches the level that unlocks it.
+	/// </summary>
+	static void create_power_ups()
+	{
+		PowerUpManager manager = create<PowerUpManager>("PowerUpManager", null, null, false);
+		power_up<PowerUpExplosiveBarrel>(manager, PowerUpActivationType.PreLevel, 3, "\"m_num_barrels_min\":2,\"m_num_barrels_max\":3,\"m_placement_delay\":0.2");
+		power_up<PowerUpLevelBalls>(manager, PowerUpActivationType.PreLevel, 2, "\"m_num_balls\":3,\"m_delay_start\":0.2,\"m_delay_per_ball\":0.2,\"m_delay_end\":0.2");
+		power_up<PowerUpMeteorStorm>(manager, PowerUpActivationType.PreLevel, 1, "\"m_meteor_count\":3,\"m_min_spawn_delay\":0.1,\"m_max_spawn_delay\":0.2");
+		power_up<PowerUpFireball>(manager, PowerUpActivationType.PreLaunch, 6, "\"m_damage\":2");
+		power_up<PowerUpLightningBall>(manager, PowerUpActivationType.PreLaunch, 5, "\"m_damage\":1");
+		power_up<PowerUpMultiBall>(manager, PowerUpActivationType.PreLaunch, 4, null);
+		power_up<PowerUpMagnetPaddle>(manager, PowerUpActivationType.PreLaunch, 3, null);
+		power_up<PowerUpSlowField>(manager, PowerUpActivationType.PreLaunch, 2, "\"m_duration\":10,\"m_max_slowdown_percent\":0.5,\"m_acceleration_time\":1");
+		power_up<PowerUpMagicMissile>(manager, PowerUpActivationType.PreLaunch, 1, "\"m_num_missiles\":3,\"m_launch_delay\":0.1,\"m_missile_speed\":10");
+		manager.gameObject.SetActive(true);
+	}
+
+	static T power_up<T>(PowerUpManager manager, PowerUpActivationType activation_type, int priority, string values) where T : PowerUpBase
+	{
+		string json = string.Format("{{\"m_activation_type\":{0},\"m_activation_priority\":{1},\"m_unlock_gift_amount\":{2}{3}}}",
+			(int)activation_type, priority, POWER_UP_UNLOCK_GIFT_AMOUNT, values == null ? "" : "," + values);
+		return create<T>(typeof(T).Name, json, manager.transform);
+	}
+
+	/// <summary>How many of a power-up the player is given when it unlocks.</summary>
+	public const int POWER_UP_UNLOCK_GIFT_AMOUNT = 3;
+
+	#endregion
+	#region The level scene
+
+	/// <summary>The resource ids of the prefabs a level is built from: the world objects, the ball.</summary>
+	public const int BRICK_1X1_RESOURCE_ID = 1100;
+	public const int BALL_RESOURCE_ID = 1101;
+
+	/// <summary>The level's bounds: the side and top edges the ball bounces off, the fail zone below the paddle.</summary>
+	public const float EDGE_X = 5.25f;
+	public const float EDGE_TOP_Y = 8.1f;
+	public const float PADDLE_Y = -6.5f;
+	public const float FAIL_ZONE_Y = -8.5f;
+
+	/// <summary>The cells (column, row) of the bricks each level holds.</summary>
+	public static readonly int[][] LEVEL_BRICK_CELLS = { new[] { 5, 10 }, new[] { 7, 10 }, new[] { 9, 10 } };
+
+	/// <summary>The points a one-hit brick scores.</summary>
+	public const int BRICK_POINTS = 100;
+
+	static void level_scene_records(List<KeyValuePair<int, string>> records)
+	{
+		records.Add(new KeyValuePair<int, string>(BRICK_1X1_RESOURCE_ID, "WorldObjects/Brick_1x1"));
+		records.Add(new KeyValuePair<int, string>(BALL_RESOURCE_ID, "Balls/Ball"));
+		records.Add(new KeyValuePair<int, string>(KINGDOM_VISUALS_RESOURCE_ID, "Kingdoms/DefaultVisuals"));
+		records.Add(new KeyValuePair<int, string>(KINGDOM_BEHAVIOURS_RESOURCE_ID, "Kingdoms/DefaultBehaviours"));
+	}
+
+	public const int KINGDOM_VISUALS_RESOURCE_ID = 1102;
+	public const int KINGDOM_BEHAVIOURS_RESOURCE_ID = 1103;
+
+	// The default kingdom's visuals and behaviours, which KingdomManager falls back on: a sprite for each brick's vitality.
+	static void kingdom_prefabs()
+	{
+		JsonUtility.FromJsonOverwrite(string.Format("{{\"m_default_definition\":{{\"m_kingdom_type\":-1,\"m_resource_id_visuals\":{{\"m_id\":{0}}},\"m_resource_id_behaviours\":{{\"m_id\":{1}}}}}}}",
+			KINGDOM_VISUALS_RESOURCE_ID, KINGDOM_BEHAVIOURS_RESOURCE_ID), MonoBehaviourSingleton<KingdomManager>.Instance);
+		KingdomDefinitionVisuals visuals = prefab<KingdomDefinitionVisuals>("Kingdoms/DefaultVisuals");
+		foreach (Vitality vitality in new[] { Vitality.One, Vitality.Two, Vitality.Three })
+		{
+			visual_definition(visuals.transform, WorldObjectType.Brick, Footprint._1x1, vitality);
+		}
+		prefab<KingdomDefinitionBehaviours>("Kingdoms/DefaultBehaviours");
+	}
+
+	// A world object's looks for one vitality: a sprite per hit point left.
+	public static WorldObjectVisualDefinition visual_definition(Transform visuals, WorldObjectType type, Footprint footprint, Vitality vitality)
+	{
+		List<string> mappings = new List<string>();
+		for (int hp = 1; hp <= (int)vitality; hp++)
+		{
+			Sprite sprite = Resources.Load<Sprite>(string.Format("Sprites/{0}{1}_HP{2}", type, footprint, hp));
+			mappings.Add(string.Format("{{\"m_hp_threshold\":{0},\"m_mesh_id\":{{\"m_id\":-1}},\"m_sprite\":{1}}}", hp, "{\"instanceID\":" + sprite.GetInstanceID() + "}"));
+		}
+		WorldObjectVisualDefinition definition = child(visuals, string.Format("{0}{1}_{2}", type, footprint, vitality)).AddComponent<WorldObjectVisualDefinition>();
+		JsonUtility.FromJsonOverwrite(string.Format("{{\"m_world_object_type\":{0},\"m_footprint\":{1},\"m_vitality\":{2},\"m_variants\":[{{\"m_variant\":0,\"m_mappings\":[{3}]}}]}}",
+			(int)type, (int)footprint, (int)vitality, string.Join(",", mappings)), definition);
+		return definition;
+	}
+
+	/// <summary>
+	/// What the boot scene holds for play: the level's bounds on LevelManager, the gameplay managers, the paddle, and the
+	/// prefabs of the levels, their world objects and the ball.
+	/// </summary>
+	static void create_level_scene()
+	{
+		Camera.main.orthographicSize = 9.6f;
+		LevelManager level_manager = MonoBehaviourSingleton<LevelManager>.Instance;
+		edge(level_manager.EdgeLeft, new Vector3(-EDGE_X, 0f), new Vector2(0f, -20f), new Vector2(0f, 20f));
+		edge(level_manager.EdgeRight, new Vector3(EDGE_X, 0f), new Vector2(0f, -20f), new Vector2(0f, 20f));
+		edge(level_manager.EdgeTop, new Vector3(0f, EDGE_TOP_Y), new Vector2(-10f, 0f), new Vector2(10f, 0f));
+		level_manager.FailZone.transform.position = new Vector3(0f, FAIL_ZONE_Y);
+		level_manager.FailZone.size = new Vector2(20f, 1f);
+		level_manager.FailZone.isTrigger = true;
+
+		create<WorldObjectManager>("WorldObjectManager", string.Format("{{\"m_doomed_queue_rate_min\":0.05,\"m_doomed_queue_rate_max\":0.1,\"m_brick_1x1\":{{\"m_id\":{0}}}}}", BRICK_1X1_RESOURCE_ID));
+		BallManager ball_manager = create<BallManager>("BallManager", string.Format("{{\"m_min_launch_touch_y\":0.5,\"m_ball_resource_id\":{{\"m_id\":{0}}},\"m_ball_boost_decay_modifier\":{{\"m_value_easy\":1,\"m_value_hard\":1}}}}", BALL_RESOURCE_ID));
+		BallTrajectory trajectory = (BallTrajectory)typeof(BallManager).GetField("m_ball_trajectory", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ball_manager);
+		JsonUtility.FromJsonOverwrite("{\"m_circle_cast_radius\":0.15,\"m_duration\":1,\"m_max_distance\":10,\"m_fade_distance\":2," +
+			"\"m_power_up_visuals\":[{\"m_power_up_effect_type\":0},{\"m_power_up_effect_type\":1},{\"m_power_up_effect_type\":2},{\"m_power_up_effect_type\":3}]}", trajectory);
+		create<ScoreManager>("ScoreManager", string.Format("{{\"m_default_points\":10,\"m_points_incremental_units\":10,\"m_bonus_per_ball\":500,\"m_bonus_perfect\":1000,\"m_tier_two_percent\":0.5,\"m_tier_three_percent\":0.8,\"m_points_per_vitality\":[{{\"m_points\":{0},\"m_world_object_type\":0,\"m_vitality\":1}}]}}", BRICK_POINTS));
+		create<LootManager>("LootManager", "{\"m_loot_path_min_row\":2,\"m_loot_path_radius\":1,\"m_loot_path_duration\":1,\"m_loot_homing_factor\":0.5}");
+		create<ProjectileManager>("ProjectileManager", "{\"m_random_target_x_min\":-4,\"m_random_target_x_max\":4}");
+		create<VillagerManager>("VillagerManager");
+		create<CameraShaker>("CameraShaker");
+		create<VisualEffectsManager>("VisualEffectsManager");
+		create_paddle();
+		kingdom_prefabs();
+		// DynamicDifficultyManager's weights for spending assist points at level start.
+		JsonUtility.FromJsonOverwrite("{\"m_tuning_table_weights\":[{\"m_weight\":1,\"m_table_entry_type\":0},{\"m_weight\":1,\"m_table_entry_type\":1}," +
+			"{\"m_weight\":1,\"m_table_entry_type\":2},{\"m_weight\":1,\"m_table_entry_type\":3},{\"m_weight\":1,\"m_table_entry_type\":4}]}",
+			MonoBehaviourSingleton<DynamicDifficultyManager>.Instance);
+
+		// The toast of the level's balls: its background's width for each number of starting balls.
+		FieldInfo toaster_field = ui_prefab_fields().First(f => normalized(f.Name) == "toaster");
+		ToastLevelBalls toast_level_balls = Resources.Load<GameObject>(UI_PREFAB_PATH + toaster_field.Name).GetComponentInChildren<ToastLevelBalls>(true);
+		JsonUtility.FromJsonOverwrite("{\"m_flyoff_delay\":0.1,\"m_background_widths\":[100,150,200,250,300,350,400,450,500,550]}", toast_level_balls);
+
+		// The message a pin shows for a level not yet unlocked.
+		ui_prefab<PopupGenericMessage>();
+
+		// The level's objective, shown for a moment once the level is set up.
+		ui_prefab<PopupLevelObjective>("{\"m_dismiss_delay\":1.5}");
+
+		// The flyoffs FlyoffManager preloads when a level is set up.
+		ui_prefab<FlyoffScreenLevelBall>();
+		ui_prefab<FlyoffPopupCurrencyPremium00>();
+		ui_prefab<FlyoffPopupCurrencyPremium01>();
+		ui_prefab<FlyoffTextDown>();
+		ui_prefab<FlyoffTextDownPaddle>();
+		ui_prefab<FlyoffTextUp>();
+
+		for (int i = 0; i < LEVEL_COUNT; i++)
+		{
+			level_prefab(level_path(i));
+		}
+		world_object_prefab<WorldObjectBrick>("WorldObjects/Brick_1x1", Footprint._1x1);
+		ball_prefab("Balls/Ball");
+	}
+
+	static void edge(EdgeCollider2D edge, Vector3 position, Vector2 from, Vector2 to)
+	{
+		edge.transform.position = position;
+		edge.points = new[] { from, to };
+		edge.gameObject.layer = LayerDefinitions.WorldBounds;
+	}
+
+	// The paddle: its collider (which reports what touches it), launch points and hero visual, at its starting height.
+	static void create_paddle()
+	{
+		string json = "{\"m_collider_length\":{\"m_value_easy\":2,\"m_value_hard\":1.5},\"m_bounce_extent\":0.1,\"m_bounce_duration\":0.2," +
+			"\"m_reflection_arc_radians\":1.2,\"m_reflection_normal_exponent\":1,\"m_movement_range\":9,\"m_min_speed\":5,\"m_max_speed\":40," +
+			"\"m_smoothing_duration\":0.1,\"m_speed_smoothing_exponent\":1,\"m_status_recovery_factor\":0.1,\"m_recovery_swipe_threshold\":0.5}";
+		Paddle paddle = create<Paddle>("Paddle", json, null, false);
+		paddle.transform.position = new Vector3(0f, PADDLE_Y);
+		BoxCollider2D collider = (BoxCollider2D)typeof(Paddle).GetField("m_paddle_collider", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(paddle);
+		collider.size = new Vector2(2f, 0.3f);
+		collider.gameObject.layer = LayerDefinitions.Paddle;
+		collider.gameObject.AddComponent<PaddleCollision>();
+		paddle.LaunchTransformCenter.localPosition = new Vector3(0f, 0.4f);
+		paddle.LaunchTransformLeft.localPosition = new Vector3(-0.5f, 0.4f);
+		paddle.LaunchTransformRight.localPosition = new Vector3(0.5f, 0.4f);
+		Transform hero_visual = (Transform)typeof(Paddle).GetField("m_hero_visual", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(paddle);
+		hero_visual.gameObject.AddComponent<Animation>();
+		paddle.gameObject.SetActive(true);
+	}
+
+	// A level in its plainest form: a destroy-all level (no objectives given) of a few one-hit bricks.
+	static LevelBase level_prefab(string path)
+	{
+		string bricks = string.Join(",", LEVEL_BRICK_CELLS.Select(cell => string.Format(
+			"{{\"m_world_object_type\":{0},\"m_vitality\":{1},\"m_visaul_variant\":0,\"m_resource_id\":{2},\"m_column\":{3},\"m_row\":{4}}}",
+			(int)WorldObjectType.Brick, (int)Vitality.One, BRICK_1X1_RESOURCE_ID, cell[0], cell[1])));
+		LevelBase level = prefab<LevelBase>(path, "{\"m_starting_balls\":3,\"m_world_object_data\":[" + bricks + "]}");
+		ScoreDefinition score = level.gameObject.AddComponent<ScoreDefinition>();
+		JsonUtility.FromJsonOverwrite("{\"m_score_total\":300,\"m_score_tier_one\":100,\"m_score_tier_two\":200,\"m_score_tier_three\":300}", score);
+		return level;
+	}
+
+	// A world object: its component and its box collider on the world objects' layer, sized to its footprint.
+	public static T world_object_prefab<T>(string path, Footprint footprint, string json = null) where T : WorldObjectBase
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		Resources.Register(path, go);
+		go.layer = LayerDefinitions.WorldObject;
+		BoxCollider2D collider = go.AddComponent<BoxCollider2D>();
+		collider.size = new Vector2(WorldObjectVisualDefinition.NUM_COLUMNS[footprint], WorldObjectVisualDefinition.NUM_ROWS[footprint]) * Cell.SIZE;
+		child(go.transform, "Sprite").AddComponent<SpriteRenderer>();
+		T world_object = add<T>(go, json);
+		JsonUtility.FromJsonOverwrite(string.Format("{{\"m_footprint\":{0}}}", (int)footprint), world_object);
+		return world_object;
+	}
+
+	static Ball ball_prefab(string path)
+	{
+		GameObject go = new GameObject("Ball");
+		Resources.Register(path, go);
+		go.layer = LayerDefinitions.Ball;
+		go.AddComponent<CircleCollider2D>().radius = 0.15f;
+		go.AddComponent<Rigidbody2D>();
+		return add<Ball>(go, "{\"m_acceleration_curve\":{\"m_keys\":[{\"time\":0,\"value\":0},{\"time\":1,\"value\":1}]},\"m_minimum_paddle_bounce_angle\":20," +
+			"\"m_minimum_world_object_angle\":10,\"m_max_bounce_angle_adjustment\":0,\"m_bounce_angle_adjustment_delay\":1,\"m_max_assistance_angle\":0," +
+			"\"m_assistance_threshold\":0,\"m_assistance_threshold_angle\":0,\"m_damage_base\":1}");
+	}
+
+	/// <summary>
+	/// Starts a level from the map as the player does (a tap on its pin, then Play on PopupLevelReady) and runs frames until
+	/// it is set up with its first ball waiting on the paddle. Call after the boot (e.g. Scene.boot()).
+	/// </summary>
+	public static LevelBase start_level(int index)
+	{
+		LevelManager level_manager = MonoBehaviourSingleton<LevelManager>.Instance;
+		level_manager.prep_level(level_manager.LevelDefinitions[index]);
+		level_manager.load_pending_level();
+		PlayerLoop.RunUntil(() => level_manager.CurrentLevel != null && MonoBehaviourSingleton<BallManager>.Instance.BallState == BallState.PendingLaunch && !Main.IsWorldPaused, 400);
+		return level_manager.CurrentLevel;
 	}
 
 	#endregion

@@ -37,8 +37,8 @@ public static class Scene
 		reset_statics(typeof(Main).Assembly);
 	}
 
-	// A new run starts with no handlers on the game's static events (its scripts subscribe for the app's lifetime) and with the
-	// save state not yet loaded: the first read loads it from the run's own folder.
+	// A new run starts with no handlers on the game's static events (its scripts subscribe for the app's lifetime), its static
+	// auto-properties at their defaults, and with the save state not yet loaded: the first read loads it from the run's own folder.
 	static void reset_statics(Assembly assembly)
 	{
 		foreach (Type type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
@@ -47,11 +47,25 @@ public static class Scene
 			{
 				if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly)
 				{
-					field.SetValue(null, null);
+					field.SetValue(null, initial_handlers(field));
+				}
+				// Static auto-properties (LevelCelebration.IsPlaying, the popups' Pending flags...) start at their default again.
+				else if (field.Name.EndsWith(">k__BackingField") && !field.IsInitOnly)
+				{
+					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
 				}
 			}
 		}
 		typeof(SaveSystem).GetField("s_is_loaded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+	}
+
+	// What the field's own initializer put there stays (e.g. GCFacebookManager's `= delegate { }`, made by the static constructor),
+	// as a domain reload leaves it; every handler added since is dropped.
+	static Delegate initial_handlers(FieldInfo field)
+	{
+		Delegate value = field.GetValue(null) as Delegate;
+		if (value == null) return null;
+		return Delegate.Combine(value.GetInvocationList().Where(d => d.Method.Name.Contains("<.cctor>")).ToArray());
 	}
 
 	/// <summary>

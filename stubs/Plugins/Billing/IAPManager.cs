@@ -4,7 +4,8 @@
 //   price text and the consumable it grants; the real catalogue was store/server data that the project does not hold;
 // - initialize connects at once and reports it on the next frame;
 // - a purchase is reported initiated, then failed (unpaid) on the next frame. Only a test's own call,
-//   IAPManager.allow_next_purchase_for_test, makes the next purchase succeed;
+//   IAPManager.allow_next_purchase_for_test, makes the next purchase succeed, and a paid purchase delivers the offer's
+//   consumables that are player resources ("CurrencyPremium") to PlayerResourceManager before reporting success;
 // - process_sales runs the game's [IAPSaleName] sales: the first that should activate becomes the active sale, and
 //   while one is active the "...Sale..." offers replace their regular offers;
 // - every offer is consumable, so restoring transactions finds nothing to restore.
@@ -151,6 +152,7 @@ public class IAPManager : MonoBehaviour
 
 		PluginCallbackQueue.post(() => {
 			if (is_paid) {
+				deliver_consumables(offer);
 				if (on_purchase_successful_event != null) {
 					on_purchase_successful_event(offer);
 				}
@@ -163,6 +165,18 @@ public class IAPManager : MonoBehaviour
 	#endregion
 
 	#region Internal
+
+	// A paid purchase delivers the offer's consumables to the player's balance, as the store library did: the game's own
+	// code only adds the products' extra gifts (GiftWithPurchase). "MaxLives" is not a balance: the game raises the maximum.
+	private void deliver_consumables(IAPOffer offer)
+	{
+		foreach (KeyValuePair<string, int> consumable in offer.consumable_info) {
+			PlayerResourceType resource_type;
+			if (Enum.TryParse(consumable.Key, out resource_type) && Enum.IsDefined(typeof(PlayerResourceType), consumable.Key)) {
+				MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(resource_type, consumable.Value, PlayerResourceSource.IAP);
+			}
+		}
+	}
 
 	private void build_offers()
 	{

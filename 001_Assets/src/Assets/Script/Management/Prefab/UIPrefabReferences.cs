@@ -110,7 +110,7 @@ public class UIPrefabReferences : MonoBehaviourSingleton<UIPrefabReferences>
 	/// </summary>
 	/// <returns>A component of the instantiated <c>T</c> type.</returns>
 	/// <param name="singleton">If set to <c>false</c> the instance not a singleton.</param>
-	public static T instantiate<T>(bool singleton = true)
+	public static T instantiate<T>(bool singleton = false)
 		where T : MonoBehaviour
 	{
 		ResourceID resource = null;

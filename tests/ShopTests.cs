@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// Jobs 23, 27, 28: power-ups bought with gems, gems and Max Lives bought with money, the starter pack.
+public class ShopTests : IDisposable
+{
+	readonly List<string> m_errors = new List<string>();
+
+	public ShopTests()
+	{
+		Scene.reset();
+		Scene.boot();
+		Application.logMessageReceived += on_log;
+	}
+
+	public void Dispose()
+	{
+		Application.logMessageReceived -= on_log;
+	}
+
+	void on_log(string condition, string stack_trace, LogType type)
+	{
+		if (type == LogType.Exception || type == LogType.Error) m_errors.Add(condition + "\n" + stack_trace);
+	}
+
+	static PlayerResourceManager Resources { get { return MonoBehaviourSingleton<PlayerResourceManager>.Instance; } }
+
+	static PopupManager Popups { get { return MonoBehaviourSingleton<PopupManager>.Instance; } }
+
+	// A products popup's prefab with product widgets under its widget parent, as the prefab holds them.
+	static void products_popup<TPopup, TWidget>(int widgets) where TPopup : PopupProducts where TWidget : WidgetProductBase
+	{
+		TPopup popup = Host.ui_prefab<TPopup>();
+		for (int i = 0; i < widgets; i++)
+		{
+			Host.create<TWidget>("Widget" + i, null, popup.transform.Find("m_widget_product_parent"));
+		}
+	}
+
+	static T first_widget<T>(PopupBase popup) where T : WidgetProductBase
+	{
+		return popup.GetComponentInChildren<T>();
+	}
+
+	[Fact]
+	public void buying_a_power_up_with_gems_spends_the_price_and_queues_it()
+	{
+		products_popup<PopupPowerUpPreLevel, WidgetProductPlayerResource>(1);
+		Host.ui_prefab<PopupLevelReady>();
+		Resources.add_amount(PlayerResourceType.CurrencyPremium, 100, PlayerResourceSource.DebugMenu);
+		PowerUpBase barrel = MonoBehaviourSingleton<PowerUpManager>.Instance.get_power_up(PlayerResourceType.PowerUpExplosiveBarrel);
+		WidgetPowerUp widget = Host.create<WidgetPowerUp>("WidgetPowerUp");
+		widget.populate(barrel);
+
+		widget.on_add_click();
+		PlayerLoop.Run(2);
+		PopupPowerUpPreLevel popup = Popups.get<PopupPowerUpPreLevel>();
+		Assert.True(popup.IsShowing);
+		first_widget<WidgetProductPlayerResource>(popup).on_purchase_click();
+		PlayerLoop.Run(2);
+
+		Assert.Equal(100 - ABVariables.POWER_UP_PRICES_EXPLOSIVE_BARREL[0].Value, Resources.get_amount(PlayerResourceType.CurrencyPremium));
+		Assert.Equal(1, Resources.get_amount(PlayerResourceType.PowerUpExplosiveBarrel));
+		Assert.True(MonoBehaviourSingleton<PowerUpManager>.Instance.is_queued(barrel));
+		Assert.False(popup.IsShowing);
+		Assert.Empty(m_errors);
+	}
+
+	[Fact]
+	public void a_power_up_without_enough_gems_grants_nothing_and_offers_gems()
+	{
+		products_popup<PopupPowerUpPreLevel, WidgetProductPlayerResource>(1);
+		products_popup<PopupCurrencyPremium, WidgetProductIAP>(1);
+		Resources.add_amount(PlayerResourceType.CurrencyPremium, 10, PlayerResourceSource.DebugMenu);
+		PowerUpBase barrel = MonoBehaviourSingleton<PowerUpManager>.Instance.get_power_up(PlayerResourceType.PowerUpExplosiveBarrel);
+
+		Popups.get<PopupPowerUpPreLevel>().show(barrel);
+		PlayerLoop.Run(2);
+		first_widget<WidgetProductPlayerResource>(Popups.get<PopupPowerUpPreLevel>()).on_purchase_click();
+		PlayerLoop.Run(2);
+
+		Assert.Equal(10, Resources.get_amount(PlayerResourceType.CurrencyPremium));
+		Assert.Equal(0, Resources.get_amount(PlayerResourceType.PowerUpExplosiveBarrel));
+		Assert.True(Popups.get<PopupCurrencyPremium>().IsShowing);
+		Assert.Empty(m_errors);
+	}
+
+	[Fact]
+	public void buying_gems_with_money_fails_unpaid_and_grants_nothing()
+	{
+		products_popup<PopupCurrencyPremium, WidgetProductIAP>(1);
+		PopupCurrencyPremium popup = Popups.get<PopupCurrencyPremium>();
+		popup.show();
+		PlayerLoop.Run(2);
+
+		first_widget<WidgetProductIAP>(popup).on_purchase_click();
+		PlayerLoop.Run(3);
+
+		Assert.Equal(0, Resources.get_amount(PlayerResourceType.CurrencyPremium));
+		Assert.False(MonoBehaviourSingleton<ProductManager>.Instance.HasPurchasedProductIAP);
+		Assert.True(popup.IsShowing);
+		Assert.False(popup.InputDisabled);
+		Assert.Empty(m_errors);
+	}
+
+	[Fact]
+	public void a_paid_gem_purchase_grants_the_gems_and_ends_the_starter_pack()
+	{
+		products_popup<PopupCurrencyPremium, WidgetProductIAP>(1);
+		Host.ui_prefab<PopupPurchaseSuccessful>();
+		PopupCurrencyPremium popup = Popups.get<PopupCurrencyPremium>();
+		popup.show();
+		PlayerLoop.Run(2);
+		WidgetProductIAP widget = first_widget<WidgetProductIAP>(popup);
+		Assert.True(StarterPack.IsAvailable);
+
+		IAPManager.allow_next_purchase_for_test();
+		widget.on_purchase_click();
+		PlayerLoop.Run(3);
+
+		Assert.Equal(widget.Product.Amount, Resources.get_amount(PlayerResourceType.CurrencyPremium));
+		Assert.Equal(1, widget.Product.NumPurchases);
+		Assert.True(MonoBehaviourSingleton<ProductManager>.Instance.HasPurchasedProductIAP);
+		Assert.False(StarterPack.IsAvailable);
+		Assert.True(Popups.get<PopupPurchaseSuccessful>().IsShowing);
+		Assert.Empty(m_errors);
+	}
+
+	[Fact]
+	public void the_starter_pack_grants_its_gems_and_gifts_when_paid()
+	{
+		PopupStarterPack prefab = Host.ui_prefab<PopupStarterPack>();
+		Host.ui_prefab<PopupPurchaseSuccessful>();
+		Transform widget_object = prefab.transform.Find("m_widget_starter_pack");
+		UnityEngine.Object.DestroyImmediate(widget_object.GetComponent<WidgetProductStarterPack>());
+		List<string> attach = new List<string>(), labels = new List<string>();
+		for (int i = 0; i < 3; i++)
+		{
+			attach.Add(Scene.reference(Host.child(widget_object, "Attach" + i).transform));
+			labels.Add(Scene.reference(Host.create<UILabel>("Label" + i, null, widget_object)));
+		}
+		Host.add<WidgetProductStarterPack>(widget_object.gameObject, "{\"m_widgets_attach\":[" + string.Join(",", attach) + "],\"m_labels_amount\":[" + string.Join(",", labels) + "]}");
+		typeof(PopupStarterPack).GetField("m_widget_starter_pack", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(prefab, widget_object.GetComponent<WidgetProductStarterPack>());
+
+		PopupStarterPack popup = Popups.get<PopupStarterPack>();
+		popup.show();
+		PlayerLoop.Run(2);
+		IAPManager.allow_next_purchase_for_test();
+		popup.GetComponentInChildren<WidgetProductStarterPack>().on_purchase_click();
+		PlayerLoop.Run(3);
+
+		Assert.Equal(StarterPack.Product.Amount + 100, Resources.get_amount(PlayerResourceType.CurrencyPremium));
+		Assert.Equal(2, Resources.get_amount(PlayerResourceType.PowerUpFireball));
+		Assert.Equal(1, Resources.get_amount(PlayerResourceType.PowerUpExplosiveBarrel));
+		Assert.False(StarterPack.IsAvailable);
+		Assert.Empty(m_errors);
+	}
+}

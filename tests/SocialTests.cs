@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// Job 32: connecting Facebook (PopupFacebookConnecting -> GCFacebookManager.login). Sign-in is not available here unless a
+// test signs a user in.
+public class SocialTests : IDisposable
+{
+	readonly List<string> m_errors = new List<string>();
+
+	public SocialTests()
+	{
+		Scene.reset();
+		Scene.boot();
+		PlayerLoop.Run(2);
+		Host.ui_prefab<PopupFacebookConnecting>("{\"m_time_out\":10}");
+		Host.ui_prefab<PopupFacebookConnected>();
+		Host.ui_prefab<PopupGenericMessage>();
+		Application.logMessageReceived += on_log;
+	}
+
+	public void Dispose()
+	{
+		Application.logMessageReceived -= on_log;
+		FB.sign_in_for_test(null, null);
+	}
+
+	void on_log(string condition, string stack_trace, LogType type)
+	{
+		if (type == LogType.Exception || type == LogType.Error) m_errors.Add(condition + "\n" + stack_trace);
+	}
+
+	static PopupManager Popups { get { return MonoBehaviourSingleton<PopupManager>.Instance; } }
+
+	[Fact]
+	public void connecting_facebook_without_sign_in_shows_the_error_and_stays_logged_out()
+	{
+		Popups.get<PopupFacebookConnecting>().show();
+		PlayerLoop.Run(10);
+
+		Assert.False(GCFacebookManager.Instance.IsLoggedIn);
+		Assert.False(Popups.get<PopupFacebookConnecting>().IsShowing);
+		Assert.True(Popups.get<PopupGenericMessage>().IsShowing);
+		Assert.False(Popups.get<PopupFacebookConnected>().IsShowing);
+		Assert.Empty(m_errors);
+	}
+
+	[Fact]
+	public void a_signed_in_player_connects_and_the_cloud_save_loads()
+	{
+		FB.sign_in_for_test("1001", "token");
+
+		Popups.get<PopupFacebookConnecting>().show();
+		PlayerLoop.Run(60);
+
+		Assert.True(GCFacebookManager.Instance.IsLoggedIn);
+		Assert.False(Popups.get<PopupFacebookConnecting>().IsShowing);
+		Assert.True(Popups.get<PopupFacebookConnected>().IsShowing);
+		Assert.False(Popups.get<PopupGenericMessage>().IsShowing);
+		Assert.Empty(m_errors);
+	}
+}
