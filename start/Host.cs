@@ -181,6 +181,8 @@ public static class Host
 			records.Add(new KeyValuePair<int, string>(LEVEL_RESOURCE_ID_BASE + i, level_path(i)));
 		}
 		level_scene_records(records);
+		power_up_records(records);
+		world_object_records(records);
 		map_records(records);
 		register_resource_records(records);
 
@@ -219,7 +221,10 @@ public static class Host
 		create_power_ups();
 		create_level_celebration();
 		register_level_end_popups();
+		register_facebook_popups();
 		create_level_scene();
+		power_up_prefabs();
+		register_out_of_balls_popups();
 
 		Main main = create<Main>("Main", null, null, false);
 		main.gameObject.SetActive(true);
@@ -494,11 +499,11 @@ public static class Host
 	static void register_level_end_popups()
 	{
 		ui_prefab<PopupLevelWon>("{\"m_dismiss_delay\":" + LEVEL_END_POPUP_DELAY + "}");
-		ui_prefab<PopupLevelComplete>("{\"m_delay\":0.2,\"m_frame_delta\":0.05}");
+		leaderboard_friends(ui_prefab<PopupLevelComplete>("{\"m_delay\":0.2,\"m_frame_delta\":0.05}"));
 		ui_prefab<PopupLevelLose>("{\"m_dismiss_delay\":" + LEVEL_END_POPUP_DELAY + "}");
-		ui_prefab<PopupLevelFailed>();
+		leaderboard_friends(ui_prefab<PopupLevelFailed>());
 		ui_prefab<PopupQuitLevel>();
-		ui_prefab<PopupLevelReady>();
+		leaderboard_friends(ui_prefab<PopupLevelReady>());
 		ui_prefab<PopupLives>();
 		ui_prefab<PopupPowerUpUnlocked>();
 	}
@@ -509,6 +514,54 @@ public static class Host
 	/// <summary>The celebration's explosions, and the longest it lasts (seconds).</summary>
 	public const int LEVEL_CELEBRATION_EXPLOSIONS = 3;
 	public const float LEVEL_CELEBRATION_MAX_DURATION = 8f;
+
+	#endregion
+
+	#region The Facebook popups
+
+	/// <summary>The friend widgets a Facebook list popup's grid holds (the list scrolls through them).</summary>
+	public const int FACEBOOK_LIST_WIDGETS = 5;
+
+	// The popups that ask friends for help and answer their requests (PopupLives, PopupUnlockLevel and the map's inbox open
+	// them), and the one that tells a daily limit is reached. A list popup holds its UIScrollableBase, which binds the scroll
+	// view (with its panel) and the grid of friend widgets under it.
+	static void register_facebook_popups()
+	{
+		facebook_list_popup<PopupFacebookRequest>();
+		facebook_list_popup<PopupFacebookInbox>();
+		ui_prefab<PopupFacebookLimitReached>();
+		// The lives a friend's agreement gives fly off the inbox.
+		ui_prefab<FlyoffPopupLives>();
+	}
+
+	/// <summary>The friend widgets a level popup's leaderboard holds.</summary>
+	public const int LEADERBOARD_WIDGETS = 3;
+
+	// A level popup's leaderboard display holds the friend widgets it fills with the level's best scores.
+	static void leaderboard_friends(PopupLevelLeaderboards popup)
+	{
+		Transform display = popup.transform.Find("m_display_leaderboard");
+		for (int i = 0; i < LEADERBOARD_WIDGETS; i++)
+		{
+			add<WidgetFacebookFriend>(child(display, string.Format("WidgetFacebookFriend{0:00}", i)));
+		}
+	}
+
+	static T facebook_list_popup<T>() where T : PopupFacebookScrollable
+	{
+		T popup = ui_prefab<T>();
+		GameObject scroll_view = child(popup.transform, "ScrollView");
+		scroll_view.AddComponent<UIPanel>();
+		UIScrollView scroll = scroll_view.AddComponent<UIScrollView>();
+		Transform grid = child(scroll_view.transform, "Grid").transform;
+		grid.gameObject.AddComponent<UIGrid>();
+		for (int i = 0; i < FACEBOOK_LIST_WIDGETS; i++)
+		{
+			add<WidgetScrollableFacebook>(child(grid, string.Format("WidgetFriend{0:00}", i)));
+		}
+		add<UIScrollableBase>(popup.gameObject, "{\"m_scroll_view\":" + reference(scroll) + "}");
+		return popup;
+	}
 
 	#endregion
 
@@ -530,6 +583,7 @@ public static class Host
 		power_up<PowerUpMagnetPaddle>(manager, PowerUpActivationType.PreLaunch, 3, null);
 		power_up<PowerUpSlowField>(manager, PowerUpActivationType.PreLaunch, 2, "\"m_duration\":10,\"m_max_slowdown_percent\":0.5,\"m_acceleration_time\":1");
 		power_up<PowerUpMagicMissile>(manager, PowerUpActivationType.PreLaunch, 1, "\"m_num_missiles\":3,\"m_launch_delay\":0.1,\"m_missile_speed\":10");
+		slow_field(manager.GetComponentInChildren<PowerUpSlowField>(true));
 		manager.gameObject.SetActive(true);
 	}
 
@@ -542,6 +596,129 @@ public static class Host
 
 	/// <summary>How many of a power-up the player is given when it unlocks.</summary>
 	public const int POWER_UP_UNLOCK_GIFT_AMOUNT = 3;
+
+	#endregion
+
+	#region The power-ups' prefabs
+
+	/// <summary>The resource ids of what the power-ups spawn: the meteor, the magic missile, and the effects they play.</summary>
+	public const int METEOR_RESOURCE_ID = 1140;
+	public const int MAGIC_MISSILE_RESOURCE_ID = 1141;
+	public const int EFFECT_BARREL_PROJECTILE_RESOURCE_ID = 1142;
+	public const int EFFECT_METEOR_IMPACT_RESOURCE_ID = 1143;
+	public const int EFFECT_LIGHTNING_BEAM_RESOURCE_ID = 1144;
+	public const int EFFECT_EXPLOSION_RESOURCE_ID = 1145;
+
+	/// <summary>The slow field: the band above the paddle where it slows what moves, by half at most.</summary>
+	public const float SLOW_FIELD_BOTTOM_Y = -7f;
+	public const float SLOW_FIELD_TOP_Y = 0f;
+
+	// The slow field's area and its show animation, which its Awake finds on the object.
+	static void slow_field(PowerUpSlowField slow_field)
+	{
+		BoxCollider2D area = slow_field.gameObject.AddComponent<BoxCollider2D>();
+		area.isTrigger = true;
+		area.offset = new Vector2(0f, (SLOW_FIELD_BOTTOM_Y + SLOW_FIELD_TOP_Y) * 0.5f);
+		area.size = new Vector2(EDGE_X * 2f, SLOW_FIELD_TOP_Y - SLOW_FIELD_BOTTOM_Y);
+		Animation animation = child(slow_field.transform, "Visual").AddComponent<Animation>();
+		animation.clip = animation_clip(animation, "SlowFieldShow");
+		JsonUtility.FromJsonOverwrite("{\"m_acceleration_curve\":{\"keys\":[{\"time\":0,\"value\":0},{\"time\":1,\"value\":1}]}}", slow_field);
+	}
+
+	static void power_up_records(List<KeyValuePair<int, string>> records)
+	{
+		records.Add(new KeyValuePair<int, string>(METEOR_RESOURCE_ID, "PowerUps/Meteor"));
+		records.Add(new KeyValuePair<int, string>(MAGIC_MISSILE_RESOURCE_ID, "Projectiles/MagicMissile"));
+		records.Add(new KeyValuePair<int, string>(EFFECT_BARREL_PROJECTILE_RESOURCE_ID, "Effects/ExplosiveBarrelProjectile"));
+		records.Add(new KeyValuePair<int, string>(EFFECT_METEOR_IMPACT_RESOURCE_ID, "Effects/ImpactMeteor"));
+		records.Add(new KeyValuePair<int, string>(EFFECT_LIGHTNING_BEAM_RESOURCE_ID, "Effects/BeamLightning"));
+		records.Add(new KeyValuePair<int, string>(EFFECT_EXPLOSION_RESOURCE_ID, "Effects/Explosion01"));
+	}
+
+	/// <summary>
+	/// What the power-ups spawn when they fire: the barrels thrown onto bricks, the meteors, the extra balls' angles, the magic
+	/// missile, the lightning ball's bolts on the ball prefab, and the effects VisualEffectsManager plays for them.
+	/// </summary>
+	static void power_up_prefabs()
+	{
+		PowerUpManager manager = MonoBehaviourSingleton<PowerUpManager>.Instance;
+		JsonUtility.FromJsonOverwrite(string.Format("{{\"m_target_whitelist\":[{0}],\"m_projectile_speed\":{{\"keys\":[{{\"time\":0,\"value\":0}},{{\"time\":1,\"value\":1}}]}}}}",
+			(int)WorldObjectType.Brick), manager.get_power_up<PowerUpExplosiveBarrel>());
+		JsonUtility.FromJsonOverwrite(string.Format("{{\"m_meteor_resource_ids\":[{{\"m_id\":{0}}}],\"m_weights\":[{{\"m_weight\":10,\"m_world_object_type\":{1}}}]," +
+			"\"m_indestructable_weight\":0,\"m_boss_hp_threshold\":0.5,\"m_min_meteor_speed\":20,\"m_max_meteor_speed\":30}}", METEOR_RESOURCE_ID, (int)WorldObjectType.Brick),
+			manager.get_power_up<PowerUpMeteorStorm>());
+		JsonUtility.FromJsonOverwrite("{\"m_angles\":[{\"m_min_angle\":30,\"m_max_angle\":60},{\"m_min_angle\":120,\"m_max_angle\":150}]}", manager.get_power_up<PowerUpMultiBall>());
+		prefab<PowerUpMeteor>("PowerUps/Meteor", "{\"m_camera_shake_intensity\":0.2,\"m_camera_shake_duration\":0.2}");
+
+		// The magic missile: a projectile that damages the world object it hits.
+		GameObject missile = new GameObject("MagicMissile");
+		Resources.Register("Projectiles/MagicMissile", missile);
+		missile.layer = LayerDefinitions.Projectile;
+		missile.AddComponent<CircleCollider2D>().radius = 0.2f;
+		missile.AddComponent<Rigidbody2D>().isKinematic = true;
+		add<ProjectileBase>(missile, string.Format("{{\"m_effect_description\":{{\"m_effect_value\":1,\"m_effect_source\":{0}}}}}", (int)StatusEffectSource.Damage));
+		append_entry(MonoBehaviourSingleton<ProjectileManager>.Instance, "m_resource_ids",
+			string.Format("{{\"m_resource_id\":{{\"m_id\":{0}}},\"m_projectile_type\":{1}}}", MAGIC_MISSILE_RESOURCE_ID, (int)ProjectileType.MagicMissile));
+
+		// The lightning ball: the ball's lightning look, whose behaviour throws a bolt at the nearest world object each second.
+		Ball ball = Resources.Load<GameObject>("Balls/Ball").GetComponent<Ball>();
+		GameObject bolts = child(ball.transform, "LightningBehaviour");
+		bolts.SetActive(false);
+		add<PowerUpLightningBallLogic>(bolts, string.Format("{{\"m_bolt_damage\":1,\"m_beam_type\":{0},\"m_bolt_slots\":[{{\"m_charge_duration\":1,\"m_range\":20}}]}}",
+			(int)VisualEffectBeamType.Lightning));
+		append_entry(ball, "m_power_up_visuals", string.Format("{{\"m_power_up_effect_type\":{0},\"m_visual_idle\":{1},\"m_visual_in_play\":{2},\"m_behaviour\":{3}}}",
+			(int)PowerUpBall.EffectType.Lightning, reference(child(ball.transform, "LightningIdle")), reference(child(ball.transform, "LightningInPlay")), reference(bolts)));
+
+		VisualEffectsManager effects = MonoBehaviourSingleton<VisualEffectsManager>.Instance;
+		effect_prefab("Effects/ExplosiveBarrelProjectile", 0.5f);
+		append_entry(effects, "m_miscellaneous_effects", effect_entry(EFFECT_BARREL_PROJECTILE_RESOURCE_ID, (int)VisualEffectMiscellaneousType.PowerUpExplosiveBarrelProjectile));
+		effect_prefab("Effects/ImpactMeteor", 0.5f);
+		append_entry(effects, "m_impact_effects", effect_entry(EFFECT_METEOR_IMPACT_RESOURCE_ID, (int)VisualEffectImpactType.Meteor));
+		effect_prefab("Effects/BeamLightning", 0.3f);
+		append_entry(effects, "m_beam_effects", effect_entry(EFFECT_LIGHTNING_BEAM_RESOURCE_ID, (int)VisualEffectBeamType.Lightning));
+		effect_prefab("Effects/Explosion01", 0.5f);
+		append_entry(effects, "m_murder_effects", effect_entry(EFFECT_EXPLOSION_RESOURCE_ID, (int)VisualEffectMurderType.Explosion_01));
+	}
+
+	// The popups that offer more balls once the level's balls are spent (the lightning ball unlocked), each with a product widget.
+	static void register_out_of_balls_popups()
+	{
+		foreach (PopupOutOfBalls popup in new PopupOutOfBalls[] { ui_prefab<PopupOutOfBalls>(), ui_prefab<PopupSoClose>() })
+		{
+			create<WidgetProductPlayerResource>("WidgetProduct", null, popup.transform.Find("m_widget_product_parent"));
+		}
+	}
+
+	static void effect_prefab(string path, float life_span)
+	{
+		prefab<VisualEffectBase>(path, "{\"m_life_span\":" + life_span.ToString(System.Globalization.CultureInfo.InvariantCulture) + "}");
+	}
+
+	static string effect_entry(int resource_id, int type)
+	{
+		return string.Format("{{\"m_resource_id\":{{\"m_id\":{0}}},\"m_type\":{1}}}", resource_id, type);
+	}
+
+	// One more entry in a serialized list or array of a component, as the inspector adds one; the entries already there stay.
+	static void append_entry(Component component, string field_name, string entry_json)
+	{
+		FieldInfo field = component.GetType().GetField(field_name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+		Type entry_type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.GetGenericArguments()[0];
+		object entry = Activator.CreateInstance(entry_type, true);
+		JsonUtility.FromJsonOverwrite(entry_json, entry);
+		System.Collections.IList entries = (System.Collections.IList)field.GetValue(component);
+		if (field.FieldType.IsArray)
+		{
+			Array grown = Array.CreateInstance(entry_type, entries.Count + 1);
+			entries.CopyTo(grown, 0);
+			grown.SetValue(entry, entries.Count);
+			field.SetValue(component, grown);
+		}
+		else
+		{
+			entries.Add(entry);
+		}
+	}
 
 	#endregion
 	#region The level scene
@@ -658,6 +835,7 @@ public static class Host
 			level_prefab(level_path(i));
 		}
 		world_object_prefab<WorldObjectBrick>("WorldObjects/Brick_1x1", Footprint._1x1);
+		create_world_object_prefabs();
 		ball_prefab("Balls/Ball");
 	}
 
@@ -685,6 +863,7 @@ public static class Host
 		paddle.LaunchTransformRight.localPosition = new Vector3(0.5f, 0.4f);
 		Transform hero_visual = (Transform)typeof(Paddle).GetField("m_hero_visual", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(paddle);
 		hero_visual.gameObject.AddComponent<Animation>();
+		paddle_status_effects(paddle);
 		paddle.gameObject.SetActive(true);
 	}
 
@@ -737,6 +916,194 @@ public static class Host
 		level_manager.load_pending_level();
 		PlayerLoop.RunUntil(() => level_manager.CurrentLevel != null && MonoBehaviourSingleton<BallManager>.Instance.BallState == BallState.PendingLaunch && !Main.IsWorldPaused, 400);
 		return level_manager.CurrentLevel;
+	}
+
+	// Special blocks, enemies, projectiles and loot.
+
+	/// <summary>The resource ids of the special blocks', the enemy's and the turret's prefabs.</summary>
+	public const int EXPLOSIVE_1X1_RESOURCE_ID = 1110;
+	public const int SWITCH_1X1_RESOURCE_ID = 1111;
+	public const int LOCK_1X1_RESOURCE_ID = 1112;
+	public const int SPAWNER_1X1_RESOURCE_ID = 1113;
+	public const int TREASURE_CHEST_1X1_RESOURCE_ID = 1114;
+	public const int RESCUE_2X2_RESOURCE_ID = 1115;
+	public const int ANISOTROPIC_1X1_RESOURCE_ID = 1116;
+	public const int ELEMENTAL_1X1_RESOURCE_ID = 1117;
+	public const int TURRET_1X1_RESOURCE_ID = 1118;
+	public const int ENEMY_1X1_RESOURCE_ID = 1119;
+
+	/// <summary>The turrets' projectiles: Turret_00 stuns the paddle, Turret_01 slows it, Turret_02 knocks it back.</summary>
+	public const int PROJECTILE_STUN_RESOURCE_ID = 1120;
+	public const int PROJECTILE_SLOW_RESOURCE_ID = 1121;
+	public const int PROJECTILE_KNOCKBACK_RESOURCE_ID = 1122;
+
+	/// <summary>The loot: level score and gems; the villager a rescue frees.</summary>
+	public const int LOOT_LEVEL_SCORE_RESOURCE_ID = 1123;
+	public const int LOOT_GEMS_RESOURCE_ID = 1124;
+	public const int VILLAGER_RESOURCE_ID = 1125;
+
+	/// <summary>The loot tables: a brick of the score variant drops LOOT_SCORE points, one of the gems variant LOOT_GEMS gems.</summary>
+	public const LootTableVariant LOOT_VARIANT_SCORE = LootTableVariant.Brick_1x1_VitalityOne;
+	public const LootTableVariant LOOT_VARIANT_GEMS = LootTableVariant.Brick_1x1_VitalityTwo;
+	public const int LOOT_SCORE = 50;
+	public const int LOOT_GEMS = 2;
+
+	/// <summary>How much a slowing projectile slows the paddle (its effect value).</summary>
+	public const float SLOW_EFFECT_VALUE = 0.75f;
+
+	static readonly object[][] WORLD_OBJECT_PREFABS =
+	{
+		new object[] { EXPLOSIVE_1X1_RESOURCE_ID, "WorldObjects/Explosive_1x1", typeof(WorldObjectExplosive), Footprint._1x1, "m_explosive_1x1" },
+		new object[] { SWITCH_1X1_RESOURCE_ID, "WorldObjects/Switch_1x1", typeof(WorldObjectSwitch), Footprint._1x1, "m_switch_1x1" },
+		new object[] { LOCK_1X1_RESOURCE_ID, "WorldObjects/Lock_1x1", typeof(WorldObjectLock), Footprint._1x1, "m_lock_1x1" },
+		new object[] { SPAWNER_1X1_RESOURCE_ID, "WorldObjects/Spawner_1x1", typeof(WorldObjectSpawner), Footprint._1x1, "m_spawner_1x1" },
+		new object[] { TREASURE_CHEST_1X1_RESOURCE_ID, "WorldObjects/TreasureChest_1x1", typeof(WorldObjectTreasureChest), Footprint._1x1, "m_treasure_chest_1x1" },
+		new object[] { RESCUE_2X2_RESOURCE_ID, "WorldObjects/Rescue_2x2", typeof(WorldObjectRescue), Footprint._2x2, "m_rescue_2x2" },
+		new object[] { ANISOTROPIC_1X1_RESOURCE_ID, "WorldObjects/Anisotropic_1x1", typeof(WorldObjectAnisotropic), Footprint._1x1, "m_anisotropic_1x1" },
+		new object[] { ELEMENTAL_1X1_RESOURCE_ID, "WorldObjects/Elemental_1x1", typeof(WorldObjectElemental), Footprint._1x1, "m_elemental_1x1" },
+		new object[] { TURRET_1X1_RESOURCE_ID, "WorldObjects/Turret_1x1", typeof(WorldObjectTurret), Footprint._1x1, "m_turret_1x1" },
+		new object[] { ENEMY_1X1_RESOURCE_ID, "WorldObjects/Enemy_1x1", typeof(WorldObjectEnemy), Footprint._1x1, "m_enemy_1x1" },
+	};
+
+	static void world_object_records(List<KeyValuePair<int, string>> records)
+	{
+		foreach (object[] entry in WORLD_OBJECT_PREFABS)
+		{
+			records.Add(new KeyValuePair<int, string>((int)entry[0], (string)entry[1]));
+		}
+		records.Add(new KeyValuePair<int, string>(PROJECTILE_STUN_RESOURCE_ID, "Projectiles/Turret_00"));
+		records.Add(new KeyValuePair<int, string>(PROJECTILE_SLOW_RESOURCE_ID, "Projectiles/Turret_01"));
+		records.Add(new KeyValuePair<int, string>(PROJECTILE_KNOCKBACK_RESOURCE_ID, "Projectiles/Turret_02"));
+		records.Add(new KeyValuePair<int, string>(LOOT_LEVEL_SCORE_RESOURCE_ID, "Loot/LevelScore"));
+		records.Add(new KeyValuePair<int, string>(LOOT_GEMS_RESOURCE_ID, "Loot/Gems"));
+		records.Add(new KeyValuePair<int, string>(VILLAGER_RESOURCE_ID, "Villagers/Villager"));
+	}
+
+	// The special blocks, the enemy and the turret (WorldObjectManager's ids for each type and footprint, their looks in the
+	// default kingdom), the turrets' projectiles, the loot and its tables, and the villager.
+	static void create_world_object_prefabs()
+	{
+		WorldObjectManager world_object_manager = MonoBehaviourSingleton<WorldObjectManager>.Instance;
+		Transform visuals = Resources.Load<GameObject>("Kingdoms/DefaultVisuals").transform;
+		MethodInfo world_object_prefab_method = typeof(Host).GetMethod("world_object_prefab");
+		foreach (object[] entry in WORLD_OBJECT_PREFABS)
+		{
+			JsonUtility.FromJsonOverwrite(string.Format("{{\"{0}\":{{\"m_id\":{1}}}}}", entry[4], entry[0]), world_object_manager);
+			WorldObjectBase world_object = (WorldObjectBase)world_object_prefab_method.MakeGenericMethod((Type)entry[2]).Invoke(null, new object[] { entry[1], entry[3], null });
+			visual_definition(visuals, world_object.WorldObjectType, (Footprint)entry[3], Vitality.One);
+			// A ball passes through an elemental, taking its power-up.
+			world_object.GetComponent<BoxCollider2D>().isTrigger = world_object is WorldObjectElemental;
+		}
+		visual_definition(visuals, WorldObjectType.Enemy, Footprint._1x1, Vitality.Two);
+		visual_definition(visuals, WorldObjectType.Anisotropic, Footprint._1x1, Vitality.Two);
+		visual_definition(visuals, WorldObjectType.Lock, Footprint._1x1, Vitality.Invulnerable);
+
+		projectile_prefabs();
+		loot_prefabs();
+		// The gems flying from caught loot to the gems toast.
+		ui_prefab<FlyoffScreenCurrencyPremium>();
+		create_ui_camera();
+		flyoff_text_paths();
+
+		JsonUtility.FromJsonOverwrite(string.Format("{{\"m_villager_resource_ids\":[{{\"m_resource_id\":{{\"m_id\":{0}}},\"m_variant\":0}}]}}", VILLAGER_RESOURCE_ID),
+			MonoBehaviourSingleton<VillagerManager>.Instance);
+		GameObject villager = new GameObject("Villager");
+		Resources.Register("Villagers/Villager", villager);
+		add<Villager>(villager, "{\"m_speed\":2}");
+	}
+
+	// NGUI's camera, which draws the UI (its layer only): loot and world objects give their screen position through it.
+	static void create_ui_camera()
+	{
+		GameObject go = new GameObject("UICamera");
+		go.SetActive(false);
+		Camera camera = go.AddComponent<Camera>();
+		camera.orthographic = true;
+		camera.cullingMask = 1 << LayerMask.NameToLayer("UI");
+		go.AddComponent<UICamera>();
+		go.SetActive(true);
+	}
+
+	// The text flyoffs' paths (rising from where the loot was caught), which they shift by when they drop instead.
+	static void flyoff_text_paths()
+	{
+		foreach (Type type in new[] { typeof(FlyoffTextDown), typeof(FlyoffTextDownPaddle), typeof(FlyoffTextUp) })
+		{
+			FieldInfo field = ui_prefab_fields().First(f => normalized(f.Name) == type.Name.ToLowerInvariant());
+			Choreography flyoff = (Choreography)Resources.Load<GameObject>(UI_PREFAB_PATH + field.Name).GetComponentInChildren(type, true);
+			JsonUtility.FromJsonOverwrite("{\"m_points\":[{\"x\":0,\"y\":0,\"z\":0},{\"x\":0,\"y\":40,\"z\":0},{\"x\":0,\"y\":80,\"z\":0}],\"m_duration\":0.5}", flyoff.BezierPath);
+		}
+	}
+
+	// A projectile for each turret type: a circle collider on the projectiles' layer and the status effect it puts on the paddle.
+	static void projectile_prefabs()
+	{
+		projectile_prefab("Projectiles/Turret_00", StatusEffectSource.Basic, 0f);
+		projectile_prefab("Projectiles/Turret_01", StatusEffectSource.Slime, SLOW_EFFECT_VALUE);
+		projectile_prefab("Projectiles/Turret_02", StatusEffectSource.MinotaurCharge, 0f);
+		JsonUtility.FromJsonOverwrite(string.Format("{{\"m_resource_ids\":[{{\"m_resource_id\":{{\"m_id\":{0}}},\"m_projectile_type\":{1}}}," +
+			"{{\"m_resource_id\":{{\"m_id\":{2}}},\"m_projectile_type\":{3}}},{{\"m_resource_id\":{{\"m_id\":{4}}},\"m_projectile_type\":{5}}}]}}",
+			PROJECTILE_STUN_RESOURCE_ID, (int)ProjectileType.Turret_00, PROJECTILE_SLOW_RESOURCE_ID, (int)ProjectileType.Turret_01,
+			PROJECTILE_KNOCKBACK_RESOURCE_ID, (int)ProjectileType.Turret_02), MonoBehaviourSingleton<ProjectileManager>.Instance);
+	}
+
+	static ProjectileBase projectile_prefab(string path, StatusEffectSource source, float value)
+	{
+		GameObject go = new GameObject("Projectile");
+		Resources.Register(path, go);
+		go.layer = LayerDefinitions.Projectile;
+		go.AddComponent<CircleCollider2D>().radius = 0.2f;
+		return add<ProjectileBase>(go, string.Format("{{\"m_effect_description\":{{\"m_effect_value\":{0},\"m_effect_source\":{1}}}}}",
+			value.ToString(System.Globalization.CultureInfo.InvariantCulture), (int)source));
+	}
+
+	// The loot that falls from a brick: a trigger on the loot's layer; LootManager's tables of what a brick of each variant drops.
+	static void loot_prefabs()
+	{
+		LootManager loot_manager = MonoBehaviourSingleton<LootManager>.Instance;
+		JsonUtility.FromJsonOverwrite(string.Format("{{\"m_resource_ids\":[{{\"m_resource_id\":{{\"m_id\":{0}}},\"m_player_resouce_type\":{1}}}," +
+			"{{\"m_resource_id\":{{\"m_id\":{2}}},\"m_player_resouce_type\":{3}}}]}}",
+			LOOT_LEVEL_SCORE_RESOURCE_ID, (int)PlayerResourceType.LevelScore, LOOT_GEMS_RESOURCE_ID, (int)PlayerResourceType.CurrencyPremium), loot_manager);
+		loot_table(loot_manager, LOOT_VARIANT_SCORE, PlayerResourceType.LevelScore, LOOT_SCORE);
+		loot_table(loot_manager, LOOT_VARIANT_GEMS, PlayerResourceType.CurrencyPremium, LOOT_GEMS);
+
+		LootLevelScore score = loot_prefab<LootLevelScore>("Loot/LevelScore");
+		JsonUtility.FromJsonOverwrite("{\"m_mappings\":[{\"m_visual\":" + reference(child(score.transform, "Visual")) + ",\"m_score_threshold\":0}]}", score);
+		loot_prefab<LootBase>("Loot/Gems");
+	}
+
+	static void loot_table(LootManager loot_manager, LootTableVariant variant, PlayerResourceType type, int amount)
+	{
+		add<LootTable>(child(loot_manager.transform, "LootTable" + variant).gameObject, string.Format(
+			"{{\"m_weight\":1,\"m_variant\":{0},\"m_entries\":[{{\"m_weight\":1,\"m_player_resources\":[{{\"m_type\":{1},\"m_change_amount\":{2}}}]}}]}}",
+			(int)variant, (int)type, amount));
+	}
+
+	static T loot_prefab<T>(string path) where T : LootBase
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		Resources.Register(path, go);
+		go.layer = LayerDefinitions.Loot;
+		CircleCollider2D collider = go.AddComponent<CircleCollider2D>();
+		collider.radius = 0.3f;
+		collider.isTrigger = true;
+		return add<T>(go, "{\"m_speed_min\":4,\"m_speed_max\":4,\"m_tweens\":[]}");
+	}
+
+	// The status effects projectiles put on the paddle: a basic hit stuns it, a charge knocks it back, slime slows it;
+	// a swipe shortens each. The paddle's collider moves with a kinematic body: projectiles and loot (bodiless) touch it.
+	static void paddle_status_effects(Paddle paddle)
+	{
+		BoxCollider2D collider = (BoxCollider2D)typeof(Paddle).GetField("m_paddle_collider", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(paddle);
+		collider.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+		object status_effects = typeof(Paddle).GetField("m_status_effects", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(paddle);
+		JsonUtility.FromJsonOverwrite(string.Format("{{\"m_shake_effect_cooldown\":0.2,\"m_slow_dissipate_begin_percent\":0.5,\"m_status_effect_descriptions\":[" +
+			"{{\"m_source\":{0},\"m_effect_type\":{1},\"m_allow_time_reduction\":true,\"m_visual_id\":{{\"m_id\":-1}}}}," +
+			"{{\"m_source\":{2},\"m_effect_type\":{3},\"m_allow_time_reduction\":true,\"m_visual_id\":{{\"m_id\":-1}}}}," +
+			"{{\"m_source\":{4},\"m_effect_type\":{5},\"m_allow_time_reduction\":true,\"m_visual_id\":{{\"m_id\":-1}}}}]}}",
+			(int)StatusEffectSource.Basic, (int)StatusEffectType.Stun, (int)StatusEffectSource.MinotaurCharge, (int)StatusEffectType.Knockback,
+			(int)StatusEffectSource.Slime, (int)StatusEffectType.Slow), status_effects);
+		JsonUtility.FromJsonOverwrite("{\"m_knockback_extent\":0.5,\"m_knockback_duration\":0.2}", paddle);
 	}
 
 	#endregion

@@ -11,7 +11,7 @@ public class LevelEndTests
 	static BallManager balls { get { return MonoBehaviourSingleton<BallManager>.Instance; } }
 
 	// The ball hits every brick of the level.
-	public static void destroy_all_bricks()
+	internal static void destroy_all_bricks()
 	{
 		foreach (WorldObjectBase brick in MonoBehaviourSingleton<WorldObjectManager>.Instance.get_world_objects(WorldObjectType.Brick))
 		{
@@ -20,7 +20,7 @@ public class LevelEndTests
 	}
 
 	// A ball launched down past the paddle's side, lost in the fail zone.
-	public static void lose_ball()
+	internal static void lose_ball()
 	{
 		balls.debug_launch_ball(new Vector2(1f, -0.5f));
 		PlayerLoop.RunUntil(() => balls.BallState != BallState.InPlay, 1000);
@@ -99,6 +99,7 @@ public class LevelEndTests
 		lose_ball();
 		lose_ball();
 		PlayerLoop.RunUntil(() => popups.is_active<PopupLevelFailed>() && !popups.get<PopupLevelFailed>().InputDisabled, 600);
+		PlayerLoop.Run(2);	// its show completes on the next frame
 		return popups.get<PopupLevelFailed>();
 	}
 

@@ -107,10 +107,7 @@ namespace UnityEngine
 		{
 			s_timed_destroys.Clear();
 			s_pending_destroys.Clear();
-			foreach (GameObject go in s_live.Values.OfType<GameObject>().Where(g => g.transform.parent == null).ToList())
-			{
-				if (go != null) go.destroy_now();
-			}
+			// A new run, as a new process: every object is gone, and no script hears of it.
 			foreach (Object obj in s_live.Values.ToList()) obj.mark_destroyed();
 			s_live.Clear();
 		}

@@ -75,7 +75,7 @@ namespace UnityEngine
 			}
 		}
 
-		// Destroys every object and starts time, input and the quit flag afresh (for tests).
+		// A new run for tests, as a new process: every object gone (no script hears of it), time, input and the quit flag afresh.
 		public static void Reset()
 		{
 			Coroutines.reset();

@@ -1,7 +1,8 @@
 // Stand-in for the Facebook Unity SDK (6.x): the static FB facade GCFacebookManager and WidgetDebug call.
 // There is no Facebook here. Init succeeds and calls back; nobody is signed in, and Login answers with an error.
 // Only a test's own call, FB.sign_in_for_test, signs a user in. While someone is signed in, the graph calls are
-// answered from what this stand-in keeps in memory: the user's own id, no friends, the app requests sent through
+// answered from what this stand-in keeps in memory: the user's own id, no friends (unless a test's own call,
+// FB.add_friend_for_test, made some known), the app requests sent through
 // AppRequest (addressed to their recipients until deleted) and a count of feed posts. While nobody is signed in,
 // API, Feed and AppRequest answer with an error. Every answer arrives on the next frame, as the SDK's did.
 using System;
@@ -33,6 +34,7 @@ public sealed class FB
 	private static int s_next_request_id = 1;
 	private static int s_num_feed_posts = 0;
 	private static List<AppRequestRecord> s_app_requests = new List<AppRequestRecord>();
+	private static List<Dictionary<string, object>> s_friends = new List<Dictionary<string, object>>();
 	private static JsonSerializerOptions s_json_options = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
 	#endregion
@@ -55,6 +57,21 @@ public sealed class FB
 	{
 		s_user_id = user_id ?? string.Empty;
 		s_access_token = access_token ?? string.Empty;
+	}
+
+	// Test-only: makes a friend who plays the game known to the signed-in user, as /me/friends would list them.
+	// Nothing in the game calls this; a null id forgets every friend made known.
+	public static void add_friend_for_test(string user_id, string name)
+	{
+		if (user_id == null) {
+			s_friends.Clear();
+			return;
+		}
+
+		Dictionary<string, object> friend = new Dictionary<string, object>();
+		friend["id"] = user_id;
+		friend["name"] = name ?? string.Empty;
+		s_friends.Add(friend);
 	}
 
 	#endregion
@@ -113,11 +130,11 @@ public sealed class FB
 			}
 
 			if (path == "me/friends") {
-				// No friends are known to this stand-in.
+				// No friends are known to this stand-in but those a test made known.
 				Dictionary<string, object> summary = new Dictionary<string, object>();
-				summary["total_count"] = 0;
+				summary["total_count"] = s_friends.Count;
 				Dictionary<string, object> friends = new Dictionary<string, object>();
-				friends["data"] = new List<object>();
+				friends["data"] = new List<object>(s_friends);
 				friends["summary"] = summary;
 				answer(callback, JsonSerializer.Serialize(friends, s_json_options), null);
 				return;

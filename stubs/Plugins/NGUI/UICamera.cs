@@ -24,12 +24,14 @@ public class UICamera : MonoBehaviour
 	/// <summary>The camera of the UI camera that handles events.</summary>
 	static public Camera mainCamera
 	{
-		get { return (list.Count > 0) ? list[0].GetComponent<Camera>() : null; }
+		get { list.RemoveAll(c => c == null); return (list.Count > 0) ? list[0].GetComponent<Camera>() : null; }
 	}
 
 	/// <summary>Whether a UI collider lies under the screen point.</summary>
 	static public bool Raycast(Vector2 inPos)
 	{
+		// Cameras destroyed with their scene (a new run) are gone from the list.
+		list.RemoveAll(c => c == null);
 		Object[] colliders = Object.FindObjectsOfType(typeof(Collider2D));
 
 		for (int i = 0; i < list.Count; ++i)

@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Job 18: out of balls once the lightning ball is unlocked, the level offers more balls (PopupOutOfBalls), or says it was so
+// close (PopupSoClose) when nine tenths of its objectives are done; declining shows the level lost.
+public class OutOfBallsTests
+{
+	static PopupManager popups { get { return MonoBehaviourSingleton<PopupManager>.Instance; } }
+
+	const int LIGHTNING_BALL_PROGRESSION_INDEX = 3;
+
+	// A player in the A/B test variant where the lightning ball unlocks at LIGHTNING_BALL_PROGRESSION_INDEX, who has reached it
+	// (the boot scene's 10 levels are fewer than the default's 15).
+	static void run_with_lightning_ball_unlocked(System.Action play)
+	{
+		ABTestManager.ABVariableData variant = new ABTestManager.ABVariableData { LeanplumName = ABVariables.POWER_UP_REQUIRED_PROGRESSION_INDEX_LIGHTNING_BALL.Name,
+			LocalName = ABVariables.POWER_UP_REQUIRED_PROGRESSION_INDEX_LIGHTNING_BALL.Name, LeanplumValue = LIGHTNING_BALL_PROGRESSION_INDEX };
+		ABTestManager.all_ab_variable_data.Add(variant);
+		try
+		{
+			Scene.reset();
+			Scene.boot();
+			MonoBehaviourSingleton<LevelManager>.Instance.debug_set_current_progression_index(LIGHTNING_BALL_PROGRESSION_INDEX);
+			Assert.True(MonoBehaviourSingleton<PowerUpManager>.Instance.get_power_up<PowerUpLightningBall>().IsUnlocked);
+			play();
+		}
+		finally
+		{
+			ABTestManager.all_ab_variable_data.Remove(variant);
+		}
+	}
+
+	static void lose_all_balls()
+	{
+		while (MonoBehaviourSingleton<PlayerResourceManager>.Instance.has_amount(PlayerResourceType.LevelBalls, 1))
+		{
+			LevelEndTests.lose_ball();
+		}
+		PlayerLoop.Run(5);
+	}
+
+	[Fact]
+	public void out_of_balls_far_from_done_offers_more_balls_and_declining_shows_the_level_lost()
+	{
+		run_with_lightning_ball_unlocked(() =>
+		{
+			Host.start_level(0);
+
+			lose_all_balls();
+
+			Assert.True(popups.is_active<PopupOutOfBalls>());
+			Assert.False(popups.is_active<PopupLevelLose>());
+			PopupOutOfBalls popup = popups.get<PopupOutOfBalls>();
+			PlayerLoop.RunUntil(() => !popup.InputDisabled, 100);
+			popup.on_decline_click();
+			PlayerLoop.Run(5);
+			Assert.True(popups.is_active<PopupLevelLose>());
+		});
+	}
+
+	[Fact]
+	public void out_of_balls_with_nine_tenths_of_the_bricks_down_says_so_close()
+	{
+		run_with_lightning_ball_unlocked(() =>
+		{
+			// A level of ten bricks, nine of them destroyed.
+			LevelBase prefab = Resources.Load<GameObject>(Host.level_path(0)).GetComponent<LevelBase>();
+			JsonUtility.FromJsonOverwrite("{\"m_world_object_data\":[" + string.Join(",", Enumerable.Range(2, 10).Select(column => string.Format(
+				"{{\"m_world_object_type\":{0},\"m_vitality\":1,\"m_visaul_variant\":0,\"m_resource_id\":{1},\"m_column\":{2},\"m_row\":10}}",
+				(int)WorldObjectType.Brick, Host.BRICK_1X1_RESOURCE_ID, column))) + "]}", prefab);
+			LevelBase level = Host.start_level(0);
+			List<WorldObjectBase> bricks = MonoBehaviourSingleton<WorldObjectManager>.Instance.get_world_objects(WorldObjectType.Brick);
+			Assert.Equal(10, bricks.Count);
+			foreach (WorldObjectBase brick in bricks.Take(9))
+			{
+				brick.apply_damage(new DamageEventData { Amount = 1, DamageType = DamageType.Impact });
+			}
+			PlayerLoop.Run(30);
+			Assert.True(level.ObjectivesProgress >= PopupSoClose.OBJECTIVE_PERCENT);
+
+			lose_all_balls();
+
+			Assert.True(popups.is_active<PopupSoClose>());
+			Assert.False(popups.is_active<PopupLevelLose>());
+		});
+	}
+}

@@ -1,0 +1,162 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Jobs 21 and 22: a power-up queued before play fires when the level starts (the explosive barrel, the meteor storm) or when
+// the ball is launched (multi-ball, magnet paddle, slow field, magic missile, lightning ball), and its effect shows in play.
+public class PreLevelPowerUpTests
+{
+	static PowerUpManager power_ups { get { return MonoBehaviourSingleton<PowerUpManager>.Instance; } }
+
+	static int count(WorldObjectType type)
+	{
+		return MonoBehaviourSingleton<WorldObjectManager>.Instance.get_world_objects(type).Count;
+	}
+
+	// The level's designer marks its bricks as ones the dynamic difficulty may swap: only such bricks take a barrel.
+	static void mark_bricks_swappable(int index)
+	{
+		LevelBase level = Resources.Load<GameObject>(Host.level_path(index)).GetComponent<LevelBase>();
+		foreach (WorldObjectSaveData data in level.WorldObjectData)
+		{
+			JsonUtility.FromJsonOverwrite("{\"m_dynamic_difficulty_data\":{\"m_variant\":0,\"m_is_valid\":true}}", data);
+		}
+	}
+
+	[Fact]
+	public void a_queued_explosive_barrel_turns_bricks_into_explosives_when_the_level_starts()
+	{
+		Scene.reset();
+		Scene.boot();
+		mark_bricks_swappable(0);
+		PreLaunchPowerUpTests.queue<PowerUpExplosiveBarrel>();
+
+		Host.start_level(0);
+		PlayerLoop.RunUntil(() => !power_ups.HasPendingPreLevelPowerUps, 600);
+
+		Assert.False(power_ups.HasPendingPreLevelPowerUps);
+		Assert.Equal(2, count(WorldObjectType.Explosive));
+		Assert.Equal(1, count(WorldObjectType.Brick));
+		Assert.Equal(0, MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount(PlayerResourceType.PowerUpExplosiveBarrel));
+	}
+
+	[Fact]
+	public void a_queued_meteor_storm_drops_its_meteors_on_the_bricks_when_the_level_starts()
+	{
+		Scene.reset();
+		Scene.boot();
+		PreLaunchPowerUpTests.queue<PowerUpMeteorStorm>();
+
+		Host.start_level(0);
+		PlayerLoop.RunUntil(() => !power_ups.HasPendingPreLevelPowerUps, 600);
+
+		Assert.False(power_ups.HasPendingPreLevelPowerUps);
+		Assert.Equal(0, PowerUpMeteor.NumActiveMeteors);
+		Assert.Equal(0, count(WorldObjectType.Brick));
+	}
+}
+
+public class PreLaunchPowerUpTests
+{
+	static PowerUpManager power_ups { get { return MonoBehaviourSingleton<PowerUpManager>.Instance; } }
+	static BallManager balls { get { return MonoBehaviourSingleton<BallManager>.Instance; } }
+
+	// The player owns one and taps its widget before play.
+	public static void queue<T>() where T : PowerUpBase
+	{
+		T power_up = power_ups.get_power_up<T>();
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(power_up.PlayerResourceType, 1, PlayerResourceSource.Shop);
+		WidgetPowerUp widget = Host.create<WidgetPowerUp>("WidgetPowerUp");
+		widget.populate(power_up);
+		widget.on_toggle_click();
+		Assert.True(power_ups.is_queued<T>());
+	}
+
+	static Ball[] balls_in_play()
+	{
+		return Object.FindObjectsOfType<Ball>().Where(b => b.gameObject.activeInHierarchy).ToArray();
+	}
+
+	static int bricks()
+	{
+		return MonoBehaviourSingleton<WorldObjectManager>.Instance.get_world_objects(WorldObjectType.Brick).Count;
+	}
+
+	static void start_with<T>() where T : PowerUpBase
+	{
+		Scene.reset();
+		Scene.boot();
+		queue<T>();
+		Host.start_level(0);
+	}
+
+	[Fact]
+	public void a_queued_multi_ball_puts_two_more_balls_in_play_on_launch()
+	{
+		start_with<PowerUpMultiBall>();
+		Assert.Single(balls_in_play());
+
+		balls.debug_launch_ball(Vector2.up);
+		PlayerLoop.Run(5);
+
+		Assert.Equal(3, balls_in_play().Length);
+		Assert.Equal(0, MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount(PlayerResourceType.PowerUpMultiBall));
+	}
+
+	[Fact]
+	public void a_queued_magnet_paddle_holds_the_ball_that_comes_back_to_it()
+	{
+		start_with<PowerUpMagnetPaddle>();
+		Paddle paddle = MonoBehaviourSingleton<Paddle>.Instance;
+
+		Ball ball = balls.LaunchBall;
+		balls.debug_launch_ball(Vector2.up);
+		PlayerLoop.Run(2);
+		Assert.True(paddle.IsMagnetic);
+		PlayerLoop.RunUntil(() => !ball.Collider.enabled, 1000);
+		PlayerLoop.Run(30);
+
+		Assert.False(ball.Collider.enabled);
+		Assert.Equal(BallState.InPlay, balls.BallState);
+		Assert.True(Mathf.Abs(ball.Position.y - paddle.LaunchTransformCenter.position.y) < 0.5f);
+	}
+
+	[Fact]
+	public void a_queued_slow_field_slows_the_ball_inside_it()
+	{
+		start_with<PowerUpSlowField>();
+		Ball ball = balls.LaunchBall;
+		balls.debug_launch_ball(Vector2.up);
+		PlayerLoop.Run(1);
+		float speed = ball.Velocity.magnitude;
+
+		PlayerLoop.Run(45);
+
+		Assert.True(PowerUpSlowField.Instance.IsActive);
+		Assert.True(PowerUpSlowField.Instance.contains(ball.Position));
+		Assert.True(ball.Velocity.magnitude < speed * 0.8f);
+	}
+
+	[Fact]
+	public void a_queued_magic_missile_shoots_missiles_that_destroy_a_brick()
+	{
+		start_with<PowerUpMagicMissile>();
+
+		balls.debug_launch_ball(new Vector2(-1f, 0.2f));
+		PlayerLoop.RunUntil(() => bricks() < 3, 300);
+
+		Assert.True(bricks() < 3);
+	}
+
+	[Fact]
+	public void a_queued_lightning_ball_strikes_a_brick_from_afar()
+	{
+		start_with<PowerUpLightningBall>();
+
+		balls.debug_launch_ball(new Vector2(-1f, 0.2f));
+		PlayerLoop.RunUntil(() => bricks() < 3, 300);
+
+		Assert.True(power_ups.get_power_up<PowerUpLightningBall>().IsActive);
+		Assert.True(bricks() < 3);
+	}
+}
