@@ -225,6 +225,7 @@ public static class Host
 		create_level_scene();
 		power_up_prefabs();
 		register_out_of_balls_popups();
+		create_gameplay_automation();
 
 		Main main = create<Main>("Main", null, null, false);
 		main.gameObject.SetActive(true);
@@ -689,6 +690,16 @@ public static class Host
 		}
 	}
 
+	// The debug build's gameplay automation (the debug menu starts it): it answers the popups and screens after a moment, and
+	// keeps the paddle under the ball. Its Morannon (the wall it may raise along the bottom) is off.
+	static void create_gameplay_automation()
+	{
+		GameplayAutomation automation = create<GameplayAutomation>("GameplayAutomation", "{\"m_delay_popup_dismiss\":0.5,\"m_delay_screen_dismiss\":0.5," +
+			"\"m_delay_tutorial_dismiss\":0.5,\"m_paddle_factor\":0.5,\"m_bounce_check\":10,\"m_panic_row\":3}", null, false);
+		automation.transform.Find("m_morannon").gameObject.SetActive(false);
+		automation.gameObject.SetActive(true);
+	}
+
 	static void effect_prefab(string path, float life_span)
 	{
 		prefab<VisualEffectBase>(path, "{\"m_life_span\":" + life_span.ToString(System.Globalization.CultureInfo.InvariantCulture) + "}");
@@ -900,7 +911,7 @@ public static class Host
 		go.layer = LayerDefinitions.Ball;
 		go.AddComponent<CircleCollider2D>().radius = 0.15f;
 		go.AddComponent<Rigidbody2D>();
-		return add<Ball>(go, "{\"m_acceleration_curve\":{\"m_keys\":[{\"time\":0,\"value\":0},{\"time\":1,\"value\":1}]},\"m_minimum_paddle_bounce_angle\":20," +
+		return add<Ball>(go, "{\"m_acceleration_curve\":{\"keys\":[{\"time\":0,\"value\":0},{\"time\":1,\"value\":1}]},\"m_minimum_paddle_bounce_angle\":20," +
 			"\"m_minimum_world_object_angle\":10,\"m_max_bounce_angle_adjustment\":0,\"m_bounce_angle_adjustment_delay\":1,\"m_max_assistance_angle\":0," +
 			"\"m_assistance_threshold\":0,\"m_assistance_threshold_angle\":0,\"m_damage_base\":1}");
 	}
@@ -997,6 +1008,7 @@ public static class Host
 		visual_definition(visuals, WorldObjectType.Enemy, Footprint._1x1, Vitality.Two);
 		visual_definition(visuals, WorldObjectType.Anisotropic, Footprint._1x1, Vitality.Two);
 		visual_definition(visuals, WorldObjectType.Lock, Footprint._1x1, Vitality.Invulnerable);
+		visual_definition(visuals, WorldObjectType.Turret, Footprint._1x1, Vitality.Invulnerable);
 
 		projectile_prefabs();
 		loot_prefabs();

@@ -32,9 +32,25 @@ public class OutOfBallsTests
 		}
 	}
 
+	// The level starts; the player closes the popups of the power-ups unlocked on the way, and the ball waits on the paddle.
+	static LevelBase start_level()
+	{
+		LevelBase level = Host.start_level(0);
+		for (int i = 0; i < 10 && popups.is_any_active(); i++)
+		{
+			UIBase top = UIManager.Instance.debug_get_top_ui();
+			PlayerLoop.RunUntil(() => !top.InputDisabled, 100);
+			top.dismiss();
+			PlayerLoop.Run(30);
+		}
+		PlayerLoop.RunUntil(() => MonoBehaviourSingleton<BallManager>.Instance.BallState == BallState.PendingLaunch && !Main.IsWorldPaused, 400);
+		Assert.Equal(BallState.PendingLaunch, MonoBehaviourSingleton<BallManager>.Instance.BallState);
+		return level;
+	}
+
 	static void lose_all_balls()
 	{
-		while (MonoBehaviourSingleton<PlayerResourceManager>.Instance.has_amount(PlayerResourceType.LevelBalls, 1))
+		for (int i = 0; i < 3; i++)
 		{
 			LevelEndTests.lose_ball();
 		}
@@ -46,7 +62,7 @@ public class OutOfBallsTests
 	{
 		run_with_lightning_ball_unlocked(() =>
 		{
-			Host.start_level(0);
+			start_level();
 
 			lose_all_balls();
 
@@ -65,15 +81,15 @@ public class OutOfBallsTests
 	{
 		run_with_lightning_ball_unlocked(() =>
 		{
-			// A level of ten bricks, nine of them destroyed.
+			// A level of ten bricks in a row, all but the leftmost destroyed (the balls are lost on the right).
 			LevelBase prefab = Resources.Load<GameObject>(Host.level_path(0)).GetComponent<LevelBase>();
 			JsonUtility.FromJsonOverwrite("{\"m_world_object_data\":[" + string.Join(",", Enumerable.Range(2, 10).Select(column => string.Format(
 				"{{\"m_world_object_type\":{0},\"m_vitality\":1,\"m_visaul_variant\":0,\"m_resource_id\":{1},\"m_column\":{2},\"m_row\":10}}",
 				(int)WorldObjectType.Brick, Host.BRICK_1X1_RESOURCE_ID, column))) + "]}", prefab);
-			LevelBase level = Host.start_level(0);
+			LevelBase level = start_level();
 			List<WorldObjectBase> bricks = MonoBehaviourSingleton<WorldObjectManager>.Instance.get_world_objects(WorldObjectType.Brick);
 			Assert.Equal(10, bricks.Count);
-			foreach (WorldObjectBase brick in bricks.Take(9))
+			foreach (WorldObjectBase brick in bricks.OrderBy(b => b.Position.x).Skip(1))
 			{
 				brick.apply_damage(new DamageEventData { Amount = 1, DamageType = DamageType.Impact });
 			}
