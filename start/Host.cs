@@ -183,6 +183,7 @@ public static class Host
 		level_scene_records(records);
 		power_up_records(records);
 		world_object_records(records);
+		enemy_records(records);
 		map_records(records);
 		register_resource_records(records);
 
@@ -224,6 +225,7 @@ public static class Host
 		register_facebook_popups();
 		create_level_scene();
 		power_up_prefabs();
+		enemy_prefabs();
 		register_out_of_balls_popups();
 		create_gameplay_automation();
 
@@ -1116,6 +1118,163 @@ public static class Host
 			(int)StatusEffectSource.Basic, (int)StatusEffectType.Stun, (int)StatusEffectSource.MinotaurCharge, (int)StatusEffectType.Knockback,
 			(int)StatusEffectSource.Slime, (int)StatusEffectType.Slow), status_effects);
 		JsonUtility.FromJsonOverwrite("{\"m_knockback_extent\":0.5,\"m_knockback_duration\":0.2}", paddle);
+	}
+
+	#endregion
+
+	#region Enemies, the boss and the air jet
+
+	/// <summary>The resource ids of the enemies' AI, the slime boss and its spit, the air jet and its wind's look.</summary>
+	public const int ENEMY_AI_RESOURCE_ID = 1160;
+	public const int BOSS_SLIME_4X3_RESOURCE_ID = 1161;
+	public const int BOSS_SLIME_AI_RESOURCE_ID = 1162;
+	public const int PROJECTILE_SLIME_SPIT_RESOURCE_ID = 1163;
+	public const int AIR_JET_1X1_RESOURCE_ID = 1164;
+	public const int AIR_JET_MESH_RESOURCE_ID = 1165;
+
+	/// <summary>How long an enemy idles between its attacks; the slime boss's hit points; the air jet's reach and strength.</summary>
+	public const float ENEMY_ATTACK_COOLDOWN = 1f;
+	public const Vitality BOSS_SLIME_VITALITY = Vitality.Six;
+	public const int AIR_JET_RANGE = 8;
+	public const float AIR_JET_WIND_STRENGTH = 30f;
+
+	static void enemy_records(List<KeyValuePair<int, string>> records)
+	{
+		records.Add(new KeyValuePair<int, string>(ENEMY_AI_RESOURCE_ID, "AI/Enemy_1x1"));
+		records.Add(new KeyValuePair<int, string>(BOSS_SLIME_4X3_RESOURCE_ID, "WorldObjects/BossSlime_4x3"));
+		records.Add(new KeyValuePair<int, string>(BOSS_SLIME_AI_RESOURCE_ID, "AI/BossSlime"));
+		records.Add(new KeyValuePair<int, string>(PROJECTILE_SLIME_SPIT_RESOURCE_ID, "Projectiles/SlimeSpit"));
+		records.Add(new KeyValuePair<int, string>(AIR_JET_1X1_RESOURCE_ID, "WorldObjects/AirJet_1x1"));
+		records.Add(new KeyValuePair<int, string>(AIR_JET_MESH_RESOURCE_ID, "Meshes/AirJet"));
+	}
+
+	// The enemies' AI in the default kingdom's behaviours (an enemy idles, then fires at the paddle while a ball is in play), the
+	// slime boss (it spits slime at the paddle, which slows it), and the air jet with its wind.
+	static void enemy_prefabs()
+	{
+		Transform behaviours = Resources.Load<GameObject>("Kingdoms/DefaultBehaviours").transform;
+		ai_state_machine("AI/Enemy_1x1", WorldObjectType.Enemy, ProjectileType.Turret_00);
+		ai_definition(behaviours, WorldObjectType.Enemy, Footprint._1x1, Vitality.One, ENEMY_AI_RESOURCE_ID);
+		ai_definition(behaviours, WorldObjectType.Enemy, Footprint._1x1, Vitality.Two, ENEMY_AI_RESOURCE_ID);
+
+		Transform visuals = Resources.Load<GameObject>("Kingdoms/DefaultVisuals").transform;
+		JsonUtility.FromJsonOverwrite(string.Format("{{\"m_boss_slime\":{{\"m_id\":{0}}},\"m_air_jet_1x1\":{{\"m_id\":{1}}}}}", BOSS_SLIME_4X3_RESOURCE_ID, AIR_JET_1X1_RESOURCE_ID),
+			MonoBehaviourSingleton<WorldObjectManager>.Instance);
+		world_object_prefab<WorldObjectBossSlime>("WorldObjects/BossSlime_4x3", Footprint._4x3, "{\"m_spawnable_data\":[],\"m_points_spawn_search\":[],\"m_minion_spawner\":{}," +
+			"\"m_absorb_radius\":{\"m_value_easy\":0,\"m_value_hard\":0},\"m_absorb_chance\":{\"m_value_easy\":0,\"m_value_hard\":0},\"m_absorb_cooldown\":{\"m_value_easy\":1,\"m_value_hard\":1}}");
+		visual_definition(visuals, WorldObjectType.BossSlime, Footprint._4x3, BOSS_SLIME_VITALITY);
+		ai_state_machine("AI/BossSlime", WorldObjectType.BossSlime, ProjectileType.SlimeSpit);
+		ai_definition(behaviours, WorldObjectType.BossSlime, Footprint._4x3, BOSS_SLIME_VITALITY, BOSS_SLIME_AI_RESOURCE_ID);
+		projectile_prefab("Projectiles/SlimeSpit", StatusEffectSource.Slime, SLOW_EFFECT_VALUE);
+		append_entry(MonoBehaviourSingleton<ProjectileManager>.Instance, "m_resource_ids",
+			string.Format("{{\"m_resource_id\":{{\"m_id\":{0}}},\"m_projectile_type\":{1}}}", PROJECTILE_SLIME_SPIT_RESOURCE_ID, (int)ProjectileType.SlimeSpit));
+
+		air_jet_prefab("WorldObjects/AirJet_1x1");
+		air_jet_visual_definition(visuals);
+		boss_health_widget();
+		boss_level_celebration();
+	}
+
+	// The celebration of a won boss level: its explosions, as for a destroy-all level.
+	static void boss_level_celebration()
+	{
+		LevelCelebration celebration = MonoBehaviourSingleton<LevelManager>.Instance.GetComponentInChildren<LevelCelebration>(true);
+		List<string> explosion_loot = new List<string>();
+		for (int i = 0; i < LEVEL_CELEBRATION_EXPLOSIONS; i++)
+		{
+			explosion_loot.Add(string.Format("{{\"m_loot_table_variant\":{0},\"m_radius\":1,\"m_path_duration\":0.5,\"m_spawn_delay\":0.1,\"m_count_min\":1,\"m_count_max\":3}}",
+				(int)LootTableVariant.Celebration_Explosion_A + i));
+		}
+		append_entry(celebration, "m_explosion_options", string.Format("{{\"m_level_type\":{0},\"m_delay\":0.3,\"m_loot_options\":[{1}]}}",
+			(int)LevelType.DestroyBoss, string.Join(",", explosion_loot)));
+	}
+
+	// The boss's health on HUDTop in a boss level: a row of pips, each a frame with its coloured fill.
+	static void boss_health_widget()
+	{
+		FieldInfo hud_top_field = ui_prefab_fields().First(f => normalized(f.Name) == "hudtop");
+		WidgetObjectiveBoss widget = Resources.Load<GameObject>(UI_PREFAB_PATH + hud_top_field.Name).GetComponentInChildren<WidgetObjectiveBoss>(true);
+		foreach (string pip in new[] { "m_pip_left", "m_pip_center", "m_pip_right" })
+		{
+			child(widget.transform.Find(pip), "Fill").AddComponent<UISprite>();
+		}
+		JsonUtility.FromJsonOverwrite("{\"m_percent_low\":0.25,\"m_percent_mid\":0.5,\"m_pip_width_center\":20,\"m_pip_width_end\":24}", widget);
+	}
+
+	// Which AI state machine an enemy of a type, footprint and vitality runs.
+	static void ai_definition(Transform behaviours, WorldObjectType type, Footprint footprint, Vitality vitality, int resource_id)
+	{
+		WorldObjectAIDefinition definition = child(behaviours, string.Format("{0}{1}_{2}", type, footprint, vitality)).AddComponent<WorldObjectAIDefinition>();
+		JsonUtility.FromJsonOverwrite(string.Format("{{\"m_world_object_type\":{0},\"m_footprint\":{1},\"m_vitality\":{2},\"m_variants\":[{{\"m_resource_id\":{{\"m_id\":{3}}},\"m_ai_variant\":-1}}]}}",
+			(int)type, (int)footprint, (int)vitality, resource_id), definition);
+	}
+
+	// An AI in its plainest form: it idles, then (when its cooldown is over and a ball is in play) launches a projectile at the
+	// paddle, then idles again. Its states have no animations: each lasts its own duration.
+	static AIStateMachine ai_state_machine(string path, WorldObjectType type, ProjectileType projectile_type)
+	{
+		GameObject go = new GameObject("AIStateMachine");
+		Resources.Register(path, go);
+		AIStateMachine machine = go.AddComponent<AIStateMachine>();
+		JsonUtility.FromJsonOverwrite(string.Format("{{\"m_ai_state_starting\":{0},\"m_world_object_type\":{1}}}", (int)AIStateType.Idle, (int)type), machine);
+		string cooldown = ENEMY_ATTACK_COOLDOWN.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		ai_state<AIStateBase>(go.transform, "Idle", string.Format("{{\"m_state_type\":{0},\"m_state_branches\":[{{\"m_weight\":{{\"m_value_easy\":1,\"m_value_hard\":1}},\"m_state_type\":{1}}}]," +
+			"\"m_duration\":{{\"m_value_easy\":0.5,\"m_value_hard\":0.5}},\"m_cooldown_time_min\":{{\"m_value_easy\":0,\"m_value_hard\":0}},\"m_cooldown_time_max\":{{\"m_value_easy\":0,\"m_value_hard\":0}}}}",
+			(int)AIStateType.Idle, (int)AIStateType.LaunchProjectile));
+		GameObject launch = child(go.transform, "LaunchProjectile");
+		JsonUtility.FromJsonOverwrite(string.Format("{{\"m_projectile_type\":{0},\"m_direction\":{1},\"m_projectile_target_type\":{2},\"m_homing_type\":-1,\"m_target_world_object_types\":[],\"m_target_cells\":[]," +
+			"\"m_launch_delay\":{{\"m_value_easy\":0,\"m_value_hard\":0}},\"m_projectile_speed\":{{\"m_value_easy\":8,\"m_value_hard\":8}},\"m_status_effect_duration\":{{\"m_value_easy\":2,\"m_value_hard\":2}}}}",
+			(int)projectile_type, (int)ProjectileDirection.Direct, (int)ProjectileTargetType.Player), launch.AddComponent<ProjectileLauncherData>());
+		ai_state<AIStateProjectile>(launch.transform, null, string.Format("{{\"m_state_type\":{0},\"m_ball_must_be_in_play\":true,\"m_state_branches\":[{{\"m_weight\":{{\"m_value_easy\":1,\"m_value_hard\":1}},\"m_state_type\":{1}}}]," +
+			"\"m_duration\":{{\"m_value_easy\":0.5,\"m_value_hard\":0.5}},\"m_cooldown_time_min\":{{\"m_value_easy\":{2},\"m_value_hard\":{2}}},\"m_cooldown_time_max\":{{\"m_value_easy\":{2},\"m_value_hard\":{2}}}}}",
+			(int)AIStateType.LaunchProjectile, (int)AIStateType.Idle, cooldown));
+		return machine;
+	}
+
+	// A state of an AI: its values only (its animation controllers stay empty: the state plays none).
+	static T ai_state<T>(Transform parent, string name, string json) where T : AIStateBase
+	{
+		GameObject go = name != null ? child(parent, name) : parent.gameObject;
+		T state = go.AddComponent<T>();
+		JsonUtility.FromJsonOverwrite("{\"m_sound_effect_controllers\":[]}", state);
+		JsonUtility.FromJsonOverwrite(json, state);
+		return state;
+	}
+
+	// The air jet: the jet's block, and its wind, a trigger laid over the cells in front of it, which pushes the balls in it.
+	static WorldObjectAirJet air_jet_prefab(string path)
+	{
+		GameObject go = new GameObject("WorldObjectAirJet");
+		Resources.Register(path, go);
+		go.layer = LayerDefinitions.WorldObject;
+		go.AddComponent<BoxCollider2D>().size = new Vector2(Cell.SIZE, Cell.SIZE);
+		child(go.transform, "Sprite").AddComponent<SpriteRenderer>();
+		GameObject wind = child(go.transform, "AirJet");
+		BoxCollider2D trigger = wind.AddComponent<BoxCollider2D>();
+		trigger.isTrigger = true;
+		AirJet air_jet = add<AirJet>(wind, "{\"m_collider\":" + reference(trigger) + "}");
+		WorldObjectAirJet world_object = go.AddComponent<WorldObjectAirJet>();
+		JsonUtility.FromJsonOverwrite(string.Format(System.Globalization.CultureInfo.InvariantCulture,
+			"{{\"m_footprint\":{0},\"m_range\":{1},\"m_wind_strength\":{{\"m_value_easy\":{2},\"m_value_hard\":{2}}},\"m_air_jet\":{3}}}",
+			(int)Footprint._1x1, AIR_JET_RANGE, AIR_JET_WIND_STRENGTH, reference(air_jet)), world_object);
+		bind_placeholders(world_object, 0);
+		return world_object;
+	}
+
+	// The air jet's looks: its sprite, and its mesh, which holds a wind visual for each length the jet may blow over.
+	static void air_jet_visual_definition(Transform visuals)
+	{
+		GameObject mesh = new GameObject("AirJetMesh");
+		Resources.Register("Meshes/AirJet", mesh);
+		for (int length = 1; length <= AIR_JET_RANGE; length++)
+		{
+			add<VisualEffectAirJet>(child(mesh.transform, "Wind" + length), "{\"m_air_jet_length\":" + length + "}");
+		}
+		Sprite sprite = Resources.Load<Sprite>("Sprites/AirJet_1x1_HP1");
+		WorldObjectVisualDefinition definition = child(visuals, "AirJet_1x1_Invulnerable").AddComponent<WorldObjectVisualDefinition>();
+		JsonUtility.FromJsonOverwrite(string.Format("{{\"m_world_object_type\":{0},\"m_footprint\":{1},\"m_vitality\":{2},\"m_variants\":[{{\"m_variant\":0,\"m_mappings\":[" +
+			"{{\"m_hp_threshold\":0,\"m_mesh_id\":{{\"m_id\":{3}}},\"m_sprite\":{4}}}]}}]}}",
+			(int)WorldObjectType.AirJet, (int)Footprint._1x1, (int)Vitality.Invulnerable, AIR_JET_MESH_RESOURCE_ID, reference(sprite)), definition);
 	}
 
 	#endregion

@@ -52,11 +52,6 @@ namespace UnityEngine
         public WrapMode wrapMode { get { return m_wrap_mode; } set { settle(); m_wrap_mode = value; } }
 
         // Whether the state is playing.
-        public bool enabled
-        {
-            get { settle(); return m_enabled; }
-            set { settle(); m_enabled = value; }
-        }
 
         public float speed
         {
@@ -68,12 +63,6 @@ namespace UnityEngine
         {
             get { settle(); return m_time; }
             set { settle(); m_time = value; }
-        }
-
-        public float normalizedTime
-        {
-            get { float l = length; return l > 0f ? time / l : 0f; }
-            set { time = value * length; }
         }
 
         WrapMode effective_wrap_mode
@@ -135,7 +124,6 @@ namespace UnityEngine
         // The default clip, played by Play().
         public AnimationClip clip { get { return m_clip; } set { m_clip = value; } }
 
-        public bool playAutomatically { get { return m_play_automatically; } set { m_play_automatically = value; } }
 
         // The wrap mode of the states (each state's own unless set here).
         public WrapMode wrapMode
@@ -260,7 +248,6 @@ namespace UnityEngine
         // Blends the named state in without touching the others (weights are not drawn: it simply plays).
         public void Blend(string animation) { Blend(animation, 1f, 0.3f); }
 
-        public void Blend(string animation, float targetWeight) { Blend(animation, targetWeight, 0.3f); }
 
         public void Blend(string animation, float targetWeight, float fadeLength)
         {

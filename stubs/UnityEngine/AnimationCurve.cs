@@ -11,12 +11,7 @@ namespace UnityEngine
         public float inTangent;
         public float outTangent;
 
-        public Keyframe(float time, float value) { this.time = time; this.value = value; this.inTangent = 0f; this.outTangent = 0f; }
 
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
-        }
     }
 
     [Serializable]
@@ -27,9 +22,7 @@ namespace UnityEngine
 
         public AnimationCurve() { }
 
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
-        public int length { get { return keys == null ? 0 : keys.Length; } }
 
         // Before the first key and after the last the curve holds the end values (Unity's default Clamp wrap).
         public float Evaluate(float time)

@@ -17,11 +17,6 @@ namespace UnityEngine
     {
         public Texture2D() { }
 
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
     }
 
     public sealed class Sprite : Object
@@ -69,11 +64,6 @@ namespace UnityEngine
             m_float_values[index] = value;
         }
 
-        public float GetFloat(string propertyName)
-        {
-            int index = Array.IndexOf(m_float_names, propertyName);
-            return index < 0 ? 0f : m_float_values[index];
-        }
     }
 
     public sealed class AudioClip : Object

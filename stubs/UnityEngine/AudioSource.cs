@@ -17,10 +17,8 @@ namespace UnityEngine
 
         public AudioClip clip { get { return m_clip; } set { m_clip = value; } }
         public float volume { get { return m_volume; } set { m_volume = Mathf.Clamp01(value); } }
-        public float pitch { get { return m_pitch; } set { m_pitch = value; } }
         public bool loop { get { return m_loop; } set { m_loop = value; } }
         public bool mute { get { return m_mute; } set { m_mute = value; } }
-        public bool playOnAwake { get { return m_play_on_awake; } set { m_play_on_awake = value; } }
 
         public bool isPlaying
         {

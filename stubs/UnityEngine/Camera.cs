@@ -18,7 +18,6 @@ namespace UnityEngine
         float m_orthographic_size = 5f;
         float m_field_of_view = 60f;
         float m_near_clip_plane = 0.3f;
-        float m_far_clip_plane = 1000f;
         float m_aspect = -1f;
         int m_culling_mask = -1;
 
@@ -40,9 +39,6 @@ namespace UnityEngine
 
         public bool orthographic { get { return m_orthographic; } set { m_orthographic = value; } }
         public float orthographicSize { get { return m_orthographic_size; } set { m_orthographic_size = value; } }
-        public float fieldOfView { get { return m_field_of_view; } set { m_field_of_view = value; } }
-        public float nearClipPlane { get { return m_near_clip_plane; } set { m_near_clip_plane = value; } }
-        public float farClipPlane { get { return m_far_clip_plane; } set { m_far_clip_plane = value; } }
 
         // The layers the camera sees (all of them by default).
         public int cullingMask { get { return m_culling_mask; } set { m_culling_mask = value; } }

@@ -22,26 +22,15 @@ namespace UnityEngine
 		public Rigidbody2D rigidbody2D { get { return m_game_object.rigidbody2D; } }
 
 		public T GetComponent<T>() { return m_game_object.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_game_object.GetComponent(type); }
 		public T[] GetComponents<T>() { return m_game_object.GetComponents<T>(); }
-		public Component[] GetComponents(Type type) { return m_game_object.GetComponents(type); }
 		public T GetComponentInChildren<T>() { return m_game_object.GetComponentInChildren<T>(); }
 		public T GetComponentInChildren<T>(bool include_inactive) { return m_game_object.GetComponentInChildren<T>(include_inactive); }
 		public T[] GetComponentsInChildren<T>() { return m_game_object.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool include_inactive) { return m_game_object.GetComponentsInChildren<T>(include_inactive); }
-		public Component[] GetComponentsInChildren(Type type, bool include_inactive) { return m_game_object.GetComponentsInChildren(type, include_inactive); }
 		public T GetComponentInParent<T>() { return m_game_object.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>() { return m_game_object.GetComponentsInParent<T>(); }
-		public T[] GetComponentsInParent<T>(bool include_inactive) { return m_game_object.GetComponentsInParent<T>(include_inactive); }
 
-		public void SendMessage(string method_name) { m_game_object.SendMessage(method_name); }
-		public void SendMessage(string method_name, object value) { m_game_object.SendMessage(method_name, value); }
 		public void SendMessage(string method_name, object value, SendMessageOptions options) { m_game_object.SendMessage(method_name, value, options); }
-		public void SendMessage(string method_name, SendMessageOptions options) { m_game_object.SendMessage(method_name, options); }
-		public void BroadcastMessage(string method_name) { m_game_object.BroadcastMessage(method_name); }
-		public void BroadcastMessage(string method_name, object parameter) { m_game_object.BroadcastMessage(method_name, parameter); }
 		public void BroadcastMessage(string method_name, SendMessageOptions options) { m_game_object.BroadcastMessage(method_name, options); }
-		public void BroadcastMessage(string method_name, object parameter, SendMessageOptions options) { m_game_object.BroadcastMessage(method_name, parameter, options); }
 
 		// Life-cycle hooks the GameObject calls; engine components have none, scripts override them.
 		internal virtual void on_object_activated() { }
@@ -84,7 +73,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool m_started;
 		[NonSerialized] internal bool m_start_pending;
 
-		public bool useGUILayout { get; set; }
 
 		internal override void on_object_activated()
 		{
@@ -127,18 +115,8 @@ namespace UnityEngine
 
 		#region Coroutines
 		public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.start(this, routine); }
-		public Coroutine StartCoroutine(string method_name) { return StartCoroutine(method_name, null); }
-		public Coroutine StartCoroutine(string method_name, object value)
-		{
-			IEnumerator routine = Messages.call(this, method_name, value) as IEnumerator;
-			return routine == null ? null : Coroutines.start(this, routine, method_name);
-		}
-		public void StopCoroutine(IEnumerator routine) { Coroutines.stop(this, routine); }
-		public void StopCoroutine(Coroutine routine) { Coroutines.stop(this, routine); }
-		public void StopCoroutine(string method_name) { Coroutines.stop(this, method_name); }
 		public void StopAllCoroutines() { Coroutines.stop_all(this); }
 		#endregion
 
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

@@ -20,25 +20,21 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; } = true;
-		public float progress { get { return isDone ? 1f : 0.9f; } }
 		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 	}
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour m_owner;
 		internal readonly IEnumerator m_routine;
-		internal readonly string m_method_name;
 		internal bool m_done;
 		internal object m_waiting_for;
 		internal float m_resume_time;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string method_name)
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			m_owner = owner;
 			m_routine = routine;
-			m_method_name = method_name;
 		}
 	}
 
@@ -48,7 +44,7 @@ namespace UnityEngine
 
 		static readonly List<Coroutine> s_running = new List<Coroutine>();
 
-		internal static Coroutine start(MonoBehaviour owner, IEnumerator routine, string method_name = null)
+		internal static Coroutine start(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) return null;
 			if (!owner.gameObject.activeInHierarchy)
@@ -56,7 +52,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			Coroutine coroutine = new Coroutine(owner, routine, method_name);
+			Coroutine coroutine = new Coroutine(owner, routine);
 			s_running.Add(coroutine);
 			advance(coroutine);
 			return coroutine;
@@ -119,21 +115,6 @@ namespace UnityEngine
 				if (coroutine.m_done || !ready(coroutine, phase)) continue;
 				advance(coroutine);
 			}
-		}
-
-		internal static void stop(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (Coroutine c in s_running.Where(c => ReferenceEquals(c.m_owner, owner) && c.m_routine == routine).ToList()) finish(c);
-		}
-
-		internal static void stop(MonoBehaviour owner, Coroutine coroutine)
-		{
-			if (coroutine != null && ReferenceEquals(coroutine.m_owner, owner)) finish(coroutine);
-		}
-
-		internal static void stop(MonoBehaviour owner, string method_name)
-		{
-			foreach (Coroutine c in s_running.Where(c => ReferenceEquals(c.m_owner, owner) && c.m_method_name == method_name).ToList()) finish(c);
 		}
 
 		internal static void stop_all(MonoBehaviour owner)

@@ -15,21 +15,14 @@ namespace UnityEngine
 		public static void LogWarning(object message) { write(LogType.Warning, message, null); }
 		public static void LogWarning(object message, Object context) { write(LogType.Warning, message, null); }
 		public static void LogError(object message) { write(LogType.Error, message, null); }
-		public static void LogError(object message, Object context) { write(LogType.Error, message, null); }
 		public static void LogFormat(string format, params object[] args) { write(LogType.Log, string.Format(format, args), null); }
-		public static void LogWarningFormat(string format, params object[] args) { write(LogType.Warning, string.Format(format, args), null); }
-		public static void LogErrorFormat(string format, params object[] args) { write(LogType.Error, string.Format(format, args), null); }
 		public static void LogException(Exception exception) { LogException(exception, null); }
 		public static void LogException(Exception exception, Object context)
 		{
 			write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
 		}
 
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 		public static void Break() { }
 

@@ -38,7 +38,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
-		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		// Unity 4's shortcuts to the object's components.
 		public Collider collider { get { return GetComponent<Collider>(); } }
@@ -120,20 +119,14 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(Type type) { return m_components.FirstOrDefault(c => !c.m_destroyed && type.IsInstanceOfType(c)); }
-		public Component GetComponent(string type) { return m_components.FirstOrDefault(c => !c.m_destroyed && c.GetType().Name == type); }
 		public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
 		public Component[] GetComponents(Type type) { return m_components.Where(c => !c.m_destroyed && type.IsInstanceOfType(c)).ToArray(); }
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool include_inactive) { return (T)(object)GetComponentInChildren(typeof(T), include_inactive); }
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 		public Component GetComponentInChildren(Type type, bool include_inactive) { return components_in_children(type, include_inactive).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool include_inactive) { return components_in_children(typeof(T), include_inactive).Cast<T>().ToArray(); }
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-		public Component[] GetComponentsInChildren(Type type, bool include_inactive) { return components_in_children(type, include_inactive).ToArray(); }
-		public void GetComponentsInChildren<T>(bool include_inactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(include_inactive)); }
 
 		internal IEnumerable<Component> components_in_children(Type type, bool include_inactive)
 		{
@@ -146,8 +139,6 @@ namespace UnityEngine
 
 		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
 		public Component GetComponentInParent(Type type) { return GetComponentsInParent(type, false).FirstOrDefault(); }
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-		public T[] GetComponentsInParent<T>(bool include_inactive) { return GetComponentsInParent(typeof(T), include_inactive).Cast<T>().ToArray(); }
 		public Component[] GetComponentsInParent(Type type, bool include_inactive)
 		{
 			List<Component> result = new List<Component>();
@@ -163,7 +154,6 @@ namespace UnityEngine
 		#region Messages
 		public void SendMessage(string method_name) { SendMessage(method_name, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string method_name, object value) { SendMessage(method_name, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string method_name, SendMessageOptions options) { SendMessage(method_name, null, options); }
 		public void SendMessage(string method_name, object value, SendMessageOptions options)
 		{
 			bool received = false;
@@ -177,8 +167,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void BroadcastMessage(string method_name) { BroadcastMessage(method_name, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string method_name, object parameter) { BroadcastMessage(method_name, parameter, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage(string method_name, SendMessageOptions options) { BroadcastMessage(method_name, null, options); }
 		public void BroadcastMessage(string method_name, object parameter, SendMessageOptions options)
 		{
@@ -202,16 +190,6 @@ namespace UnityEngine
 		public static GameObject Find(string name)
 		{
 			return s_live.Values.OfType<GameObject>().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return s_live.Values.OfType<GameObject>().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return s_live.Values.OfType<GameObject>().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 		}
 
 		internal override void destroy_now()

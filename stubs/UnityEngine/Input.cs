@@ -6,17 +6,13 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Stationary, Ended }
 
-	public enum KeyCode { None = 0, Return = 13, Escape = 27, Space = 32, P = 112, KeypadEnter = 271, RightControl = 305, F12 = 293, Menu = 319 }
+	public enum KeyCode { Return = 13, Escape = 27, P = 112, KeypadEnter = 271, RightControl = 305, F12 = 293, Menu = 319 }
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -64,7 +60,6 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) { return button == 0 && s_current.mouse_button; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && s_current.mouse_button && !s_previous.mouse_button; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && !s_current.mouse_button && s_previous.mouse_button; }
-		public static bool GetKey(KeyCode key) { return s_current.keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_current.keys.Contains(key) && !s_previous.keys.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return !s_current.keys.Contains(key) && s_previous.keys.Contains(key); }
 		public static bool anyKeyDown { get { return s_current.keys.Any(k => !s_previous.keys.Contains(k)) || GetMouseButtonDown(0); } }

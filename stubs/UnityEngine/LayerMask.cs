@@ -17,7 +17,6 @@ namespace UnityEngine
             "", "", "", "", "", "", "", ""
         };
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
 
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { LayerMask mask; mask.m_Mask = intVal; return mask; }
@@ -28,15 +27,5 @@ namespace UnityEngine
             return Array.IndexOf(s_layer_names, layerName);
         }
 
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer != -1) { mask |= 1 << layer; }
-            }
-            return mask;
-        }
     }
 }

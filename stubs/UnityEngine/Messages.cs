@@ -30,7 +30,6 @@ namespace UnityEngine
 			return method;
 		}
 
-		internal static bool has(Component target, string name) { return find(target.GetType(), name) != null; }
 
 		// Calls the message if the script has it; a message that returns IEnumerator runs as a coroutine, as Start can in Unity.
 		internal static bool send(Component target, string name, object arg)
@@ -42,12 +41,6 @@ namespace UnityEngine
 			MonoBehaviour behaviour = target as MonoBehaviour;
 			if (routine != null && behaviour != null && !behaviour.m_destroyed) Coroutines.start(behaviour, routine);
 			return true;
-		}
-
-		internal static object call(Component target, string name, object arg)
-		{
-			MethodInfo method = find(target.GetType(), name);
-			return method == null ? null : invoke(target, method, arg);
 		}
 
 		static object invoke(Component target, MethodInfo method, object arg)

@@ -52,10 +52,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static bool HasKey(string key) { return values.ContainsKey(key); }
-		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string default_value) { string value; return values.TryGetValue(key, out value) ? value : default_value; }
-		public static void SetString(string key, string value) { values[key] = value; Save(); }
 		public static void DeleteAll() { values.Clear(); Save(); }
 		public static void Save() { File.WriteAllText(file_path, JsonSerializer.Serialize(values)); }
 

@@ -6,9 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
 	public class Object
 	{
 		static int s_next_instance_id;
@@ -27,7 +24,6 @@ namespace UnityEngine
 		}
 
 		public virtual string name { get { return m_name; } set { m_name = value ?? ""; } }
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() { return m_instance_id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override int GetHashCode() { return m_instance_id; }
@@ -140,15 +136,7 @@ namespace UnityEngine
 
 		#region Instantiate
 		public static Object Instantiate(Object original) { return Serialization.instantiate(original, null, null, null, false); }
-		public static Object Instantiate(Object original, Transform parent) { return Serialization.instantiate(original, parent, null, null, false); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiate_in_world_space) { return Serialization.instantiate(original, parent, null, null, instantiate_in_world_space); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Serialization.instantiate(original, null, position, rotation, true); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Serialization.instantiate(original, parent, position, rotation, true); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-		public static T Instantiate<T>(T original, Transform parent, bool world_position_stays) where T : Object { return (T)Instantiate((Object)original, parent, world_position_stays); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 		#endregion
 	}
 }

@@ -17,10 +17,8 @@ namespace UnityEngine
 
         // Stand-in: the settings a prefab would hold are set by the host.
         public float duration { get { return m_duration; } set { m_duration = value; } }
-        public bool loop { get { return m_loop; } set { m_loop = value; } }
         public float startDelay { get { return m_start_delay; } set { m_start_delay = value; } }
         public float startLifetime { get { return m_start_lifetime; } set { m_start_lifetime = value; } }
-        public bool playOnAwake { get { return m_play_on_awake; } set { m_play_on_awake = value; } }
 
         public bool isPlaying
         {

@@ -17,17 +17,14 @@ namespace UnityEngine
 
         public Vector3 origin { get { return m_origin; } set { m_origin = value; } }
         public Vector3 direction { get { return m_direction; } set { m_direction = value.normalized; } }
-        public Vector3 GetPoint(float distance) { return m_origin + m_direction * distance; }
     }
 
     public class Collider : Component
     {
         bool m_enabled = true;
-        bool m_is_trigger;
         Bounds m_bounds;
 
         public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
-        public bool isTrigger { get { return m_is_trigger; } set { m_is_trigger = value; } }
 
         // The world-space box the collider fills (its shape is the host's to give).
         public Bounds bounds { get { return m_bounds; } set { m_bounds = value; } }
@@ -36,28 +33,17 @@ namespace UnityEngine
     public struct RaycastHit
     {
         Collider m_collider;
-        Vector3 m_point;
-        Vector3 m_normal;
-        float m_distance;
 
-        internal RaycastHit(Collider collider, Vector3 point, Vector3 normal, float distance)
+        internal RaycastHit(Collider collider)
         {
             m_collider = collider;
-            m_point = point;
-            m_normal = normal;
-            m_distance = distance;
         }
 
         public Collider collider { get { return m_collider; } }
-        public Vector3 point { get { return m_point; } }
-        public Vector3 normal { get { return m_normal; } }
-        public float distance { get { return m_distance; } }
-        public Transform transform { get { return m_collider != null ? m_collider.transform : null; } }
     }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
@@ -67,21 +53,19 @@ namespace UnityEngine
             {
                 if (!collider.enabled || ((1 << collider.gameObject.layer) & layerMask) == 0) { continue; }
                 float t;
-                Vector3 normal;
-                if (ray_box(ray, collider.bounds, out t, out normal) && t <= maxDistance && t < best)
+                if (ray_box(ray, collider.bounds, out t) && t <= maxDistance && t < best)
                 {
                     best = t;
-                    hitInfo = new RaycastHit(collider, ray.GetPoint(t), normal, t);
+                    hitInfo = new RaycastHit(collider);
                 }
             }
             return hitInfo.collider != null;
         }
 
-        // The slab test: where the ray enters the box, and the face it enters by.
-        static bool ray_box(Ray ray, Bounds box, out float t, out Vector3 normal)
+        // The slab test: where the ray enters the box.
+        static bool ray_box(Ray ray, Bounds box, out float t)
         {
             t = 0f;
-            normal = Vector3.zero;
             float t_enter = 0f, t_exit = float.MaxValue;
             Vector3 o = ray.origin, d = ray.direction, min = box.min, max = box.max;
             for (int axis = 0; axis < 3; axis++)
@@ -93,14 +77,8 @@ namespace UnityEngine
                 }
                 float t1 = (min[axis] - o[axis]) / d[axis];
                 float t2 = (max[axis] - o[axis]) / d[axis];
-                float sign = -1f;
-                if (t1 > t2) { float swap = t1; t1 = t2; t2 = swap; sign = 1f; }
-                if (t1 > t_enter)
-                {
-                    t_enter = t1;
-                    normal = Vector3.zero;
-                    normal[axis] = sign;
-                }
+                if (t1 > t2) { float swap = t1; t1 = t2; t2 = swap; }
+                t_enter = Math.Max(t_enter, t1);
                 t_exit = Math.Min(t_exit, t2);
                 if (t_enter > t_exit) { return false; }
             }

@@ -9,9 +9,6 @@ namespace UnityEngine
 {
     public static class Physics2D
     {
-        public const int IgnoreRaycastLayer = 1 << 2;
-        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-
         static bool s_raycasts_hit_triggers = true;
 
         // The contacts that lasted to the end of the previous step, by collider pair.
@@ -36,29 +33,10 @@ namespace UnityEngine
         }
 
         #region Queries
-        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction)
-        {
-            return cast(origin, radius, direction, float.PositiveInfinity, DefaultRaycastLayers);
-        }
-
-        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance)
-        {
-            return cast(origin, radius, direction, distance, DefaultRaycastLayers);
-        }
 
         public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance, int layerMask)
         {
             return cast(origin, radius, direction, distance, layerMask);
-        }
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
-        {
-            return cast(origin, 0f, direction, float.PositiveInfinity, DefaultRaycastLayers);
-        }
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance)
-        {
-            return cast(origin, 0f, direction, distance, DefaultRaycastLayers);
         }
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
@@ -81,17 +59,13 @@ namespace UnityEngine
                 if (collider.world_shape().cast(origin, dir, distance, radius, out t, out point, out normal) && t < best)
                 {
                     best = t;
-                    result = new RaycastHit2D(collider, origin + dir * t, point, normal, t, float.IsInfinity(distance) ? 0f : (distance > 0f ? t / distance : 0f));
+                    result = new RaycastHit2D(collider, origin + dir * t, point, normal, float.IsInfinity(distance) ? 0f : (distance > 0f ? t / distance : 0f));
                 }
             }
             return result;
         }
 
         // The colliders that touch the circle, as many as the array holds; returns how many were written.
-        public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results)
-        {
-            return OverlapCircleNonAlloc(point, radius, results, DefaultRaycastLayers);
-        }
 
         public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask)
         {
@@ -155,8 +129,8 @@ namespace UnityEngine
                     else
                     {
                         string message = is_new ? "OnCollisionEnter2D" : "OnCollisionStay2D";
-                        messages.Add(() => send(a, message, new Collision2D(b, new ContactPoint2D(point, normal, b, a))));
-                        messages.Add(() => send(b, message, new Collision2D(a, new ContactPoint2D(point, -normal, a, b))));
+                        messages.Add(() => send(a, message, new Collision2D(b, new ContactPoint2D(point, normal))));
+                        messages.Add(() => send(b, message, new Collision2D(a, new ContactPoint2D(point, -normal))));
                     }
                 }
             }
@@ -210,52 +184,39 @@ namespace UnityEngine
         Vector2 m_centroid;
         Vector2 m_point;
         Vector2 m_normal;
-        float m_distance;
         float m_fraction;
 
-        internal RaycastHit2D(Collider2D collider, Vector2 centroid, Vector2 point, Vector2 normal, float distance, float fraction)
+        internal RaycastHit2D(Collider2D collider, Vector2 centroid, Vector2 point, Vector2 normal, float fraction)
         {
             m_collider = collider;
             m_centroid = centroid;
             m_point = point;
             m_normal = normal;
-            m_distance = distance;
             m_fraction = fraction;
         }
 
         public Collider2D collider { get { return m_collider; } }
-        public Rigidbody2D rigidbody { get { return m_collider != null ? m_collider.attachedRigidbody : null; } }
-        public Transform transform { get { return m_collider != null ? m_collider.transform : null; } }
         // Where the swept circle's centre is when it meets the collider (the point itself for a ray).
         public Vector2 centroid { get { return m_centroid; } set { m_centroid = value; } }
         public Vector2 point { get { return m_point; } set { m_point = value; } }
         public Vector2 normal { get { return m_normal; } set { m_normal = value; } }
-        public float distance { get { return m_distance; } set { m_distance = value; } }
         public float fraction { get { return m_fraction; } set { m_fraction = value; } }
-
-        public static implicit operator bool(RaycastHit2D hit) { return hit.m_collider != null; }
     }
 
     public struct ContactPoint2D
     {
         Vector2 m_point;
         Vector2 m_normal;
-        Collider2D m_collider;
-        Collider2D m_other_collider;
 
-        internal ContactPoint2D(Vector2 point, Vector2 normal, Collider2D collider, Collider2D other_collider)
+        internal ContactPoint2D(Vector2 point, Vector2 normal)
         {
             m_point = point;
             m_normal = normal;
-            m_collider = collider;
-            m_other_collider = other_collider;
         }
 
         public Vector2 point { get { return m_point; } }
         // Points from the other collider toward the one the message was sent to.
         public Vector2 normal { get { return m_normal; } }
-        public Collider2D collider { get { return m_collider; } }
-        public Collider2D otherCollider { get { return m_other_collider; } }
     }
 
     // What a receiver of OnCollisionEnter2D/OnCollisionStay2D learns about the other side of the contact.
@@ -271,8 +232,6 @@ namespace UnityEngine
         }
 
         public Collider2D collider { get { return m_collider; } }
-        public Rigidbody2D rigidbody { get { return m_collider != null ? m_collider.attachedRigidbody : null; } }
-        public Transform transform { get { return m_collider != null ? m_collider.transform : null; } }
         public GameObject gameObject { get { return m_collider != null ? m_collider.gameObject : null; } }
         public ContactPoint2D[] contacts { get { return m_contacts; } }
     }

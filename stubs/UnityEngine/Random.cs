@@ -20,7 +20,6 @@ namespace UnityEngine
             s_w = s_z * 1812433253u + 1u;
         }
 
-        public static int seed { get { return s_seed; } set { InitState(value); } }
 
         static uint next()
         {

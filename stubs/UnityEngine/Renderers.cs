@@ -6,12 +6,9 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        bool m_enabled = true;
         Material m_shared_material;
         [NonSerialized] Material m_instance_material;
         int m_sorting_order;
-
-        public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
 
         // The draw order within the renderer's sorting layer.
         public int sortingOrder { get { return m_sorting_order; } set { m_sorting_order = value; } }

@@ -8,8 +8,6 @@ namespace UnityEngine
 		static float s_delta_time;
 		static float s_fixed_time;
 		static float s_realtime;
-		static float s_unscaled_time;
-		static float s_unscaled_delta_time;
 		internal static bool s_in_fixed_step;
 
 		public static float timeScale { get; set; } = 1f;
@@ -17,17 +15,11 @@ namespace UnityEngine
 		public static int frameCount { get; private set; }
 		public static float time { get { return s_in_fixed_step ? s_fixed_time : s_time; } }
 		public static float deltaTime { get { return s_in_fixed_step ? fixedDeltaTime : s_delta_time; } }
-		public static float fixedTime { get { return s_fixed_time; } }
-		public static float unscaledTime { get { return s_unscaled_time; } }
-		public static float unscaledDeltaTime { get { return s_unscaled_delta_time; } }
 		public static float realtimeSinceStartup { get { return s_realtime; } }
-		public static float timeSinceLevelLoad { get { return s_time; } }
 
 		internal static void begin_frame(float frame_time)
 		{
 			frameCount++;
-			s_unscaled_delta_time = frame_time;
-			s_unscaled_time += frame_time;
 			s_realtime += frame_time;
 			s_delta_time = frame_time * timeScale;
 			s_time += s_delta_time;
@@ -43,7 +35,7 @@ namespace UnityEngine
 
 		internal static void reset()
 		{
-			s_time = s_delta_time = s_fixed_time = s_realtime = s_unscaled_time = s_unscaled_delta_time = 0f;
+			s_time = s_delta_time = s_fixed_time = s_realtime = 0f;
 			s_in_fixed_step = false;
 			frameCount = 0;
 			timeScale = 1f;

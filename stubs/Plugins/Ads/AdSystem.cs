@@ -35,12 +35,6 @@ public delegate void RewardFailedDelegate(ref RewardFailedInfo info);
 
 public static class AdSystem
 {
-	#region Member Variables
-
-	private static string s_store = string.Empty;
-
-	#endregion
-
 	#region Events
 
 	public static event Action OnIncentivizedFailedEvent;
@@ -60,10 +54,9 @@ public static class AdSystem
 
 	#region Interface
 
-	// Picks the ad networks' profile for the store the build targets.
+	// Picks the ad networks' profile for the store the build targets; there are no ad networks here.
 	public static void request_profile(string store)
 	{
-		s_store = store ?? string.Empty;
 	}
 
 	// Whether an interstitial could be requested for the placement: none is ever available here.

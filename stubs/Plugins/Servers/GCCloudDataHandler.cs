@@ -113,7 +113,6 @@ public static class GCCloudDataHandler
 	private static readonly DateTime UNIX_EPOCH = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 	private static readonly TimeSpan RECENT_WINDOW = TimeSpan.FromHours(24);
 
-	private static string s_advertiser_id = string.Empty;
 	private static List<UserDataTypes> s_requested_user_data_types = new List<UserDataTypes>();
 	private static Dictionary<string, UserRecord> s_user_records = new Dictionary<string, UserRecord>();
 	private static Hashtable s_loaded_user_data = null;
@@ -135,9 +134,9 @@ public static class GCCloudDataHandler
 
 	#region Interface
 
+	// The SDK identified the device to its server by the advertiser id; there is no server here.
 	public static void initialize(string advertiser_id)
 	{
-		s_advertiser_id = advertiser_id ?? string.Empty;
 	}
 
 	public static void add_requested_user_data_types(UserDataTypes[] data_types)

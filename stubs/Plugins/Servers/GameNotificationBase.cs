@@ -2,12 +2,7 @@
 // resource it grants when opened (possibly none).
 public abstract class GameNotificationBase
 {
-	public NotificationType NotificationType { get; private set; }
-	public PlayerResourceChangeData PlayerResource { get; private set; }
+	public NotificationType NotificationType { get; }
+	public PlayerResourceChangeData PlayerResource { get; }
 
-	protected GameNotificationBase(NotificationType notification_type, PlayerResourceChangeData player_resource)
-	{
-		NotificationType = notification_type;
-		PlayerResource = player_resource;
-	}
 }

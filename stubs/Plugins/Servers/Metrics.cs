@@ -27,19 +27,14 @@ public static class Metrics
 
 	private static Dictionary<string, string> s_global_event_data = new Dictionary<string, string>();
 	private static List<TrackedEvent> s_tracked_events = new List<TrackedEvent>();
-	private static string s_advertiser_id = string.Empty;
-	private static bool s_is_first_session = false;
-	private static bool s_is_debug_build = false;
 
 	#endregion
 
 	#region Interface
 
+	// The SDK tagged its server session with these; there is no server here.
 	public static void initialize(string advertiser_id, bool is_first_session, bool is_debug_build)
 	{
-		s_advertiser_id = advertiser_id ?? string.Empty;
-		s_is_first_session = is_first_session;
-		s_is_debug_build = is_debug_build;
 	}
 
 	public static void add_global_event_data(string key, string value)

@@ -57,12 +57,15 @@ public class AirJet : MonoBehaviour
     return Vector2.zero;
   }
 
-  private bool contains(Vector3 position)
+  // Whether the ball still touches the strip, as it does from the moment the trigger reports it.
+  private bool contains(Ball ball)
   {
     Bounds bounds = m_collider.bounds;
+    Vector3 position = ball.Position;
+    float radius = ball.Collider.radius;
 
-    return position.x >= bounds.min.x && position.x <= bounds.max.x &&
-           position.y >= bounds.min.y && position.y <= bounds.max.y;
+    return position.x + radius >= bounds.min.x && position.x - radius <= bounds.max.x &&
+           position.y + radius >= bounds.min.y && position.y - radius <= bounds.max.y;
   }
 
   private void OnTriggerEnter2D(Collider2D other)
@@ -83,7 +86,7 @@ public class AirJet : MonoBehaviour
     {
       Ball ball = m_balls[i];
 
-      if (ball == null || !ball.gameObject.activeInHierarchy || !m_collider.enabled || !contains(ball.Position))
+      if (ball == null || !ball.gameObject.activeInHierarchy || !m_collider.enabled || !contains(ball))
       {
         m_balls.RemoveAt(i);
         continue;
