@@ -44,11 +44,12 @@ public static class Host
 	}
 
 	/// <summary>
-	/// A prefab registered under a Resources path, with its component and placeholders.
+	/// A prefab registered under a Resources path, on its layer, with its component and placeholders.
 	/// </summary>
-	public static T prefab<T>(string path, string json = null) where T : Component
+	public static T prefab<T>(string path, string json = null, int layer = 0) where T : Component
 	{
 		GameObject go = new GameObject(typeof(T).Name);
+		go.layer = layer;
 		Resources.Register(path, go);
 		return add<T>(go, json);
 	}
@@ -111,6 +112,7 @@ public static class Host
 	public static GameObject child(Transform parent, string name)
 	{
 		GameObject go = new GameObject(name);
+		go.layer = parent.gameObject.layer;
 		go.transform.SetParent(parent, false);
 		return go;
 	}
@@ -141,7 +143,7 @@ public static class Host
 	public static T ui_prefab<T>(string json = null) where T : Component
 	{
 		FieldInfo field = ui_prefab_fields().First(f => normalized(f.Name) == typeof(T).Name.ToLowerInvariant());
-		return prefab<T>(UI_PREFAB_PATH + field.Name, json);
+		return prefab<T>(UI_PREFAB_PATH + field.Name, json, LayerMask.NameToLayer("UI"));
 	}
 
 	// ResourceRecords (the asset that maps resource ids to Resources paths) and UIPrefabReferences' ids.
@@ -174,6 +176,12 @@ public static class Host
 	/// </summary>
 	public static Main build_boot_scene()
 	{
+		// The project's layer collision matrix: the UI does not touch the game's world.
+		for (int layer = 0; layer < 32; layer++)
+		{
+			Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("UI"), layer, layer != LayerMask.NameToLayer("UI"));
+		}
+
 		List<KeyValuePair<int, string>> records = new List<KeyValuePair<int, string>>();
 		string prefab_ids = ui_prefab_ids(records);
 		for (int i = 0; i < LEVEL_COUNT; i++)

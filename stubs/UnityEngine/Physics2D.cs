@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: Physics2D. Queries (CircleCast, Raycast, OverlapCircleNonAlloc) are worked out
 // geometrically over the colliders that take part (active and enabled), filtered by layer mask and raycastsHitTriggers.
-// Simulate, run by the player loop on each fixed step, moves the bodies and sends the contact messages: OnCollisionEnter2D
+// Simulate, run by the player loop on each fixed step, moves the bodies and sends the contact messages (but between layers
+// the layer collision matrix ignores): OnCollisionEnter2D
 // and OnCollisionStay2D (a fresh Collision2D each time) or OnTriggerEnter2D, to both sides. Bodies are not pushed apart.
 using System;
 using System.Collections.Generic;
@@ -14,7 +15,16 @@ namespace UnityEngine
         // The contacts that lasted to the end of the previous step, by collider pair.
         static readonly Dictionary<long, bool> s_contacts = new Dictionary<long, bool>();
 
+        // The layer collision matrix of the project's settings: pairs of layers whose colliders do not touch.
+        static readonly bool[,] s_ignored_layers = new bool[32, 32];
+
         public static bool raycastsHitTriggers { get { return s_raycasts_hit_triggers; } set { s_raycasts_hit_triggers = value; } }
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
+        {
+            s_ignored_layers[layer1, layer2] = ignore;
+            s_ignored_layers[layer2, layer1] = ignore;
+        }
 
         static List<Collider2D> live_colliders()
         {
@@ -109,6 +119,7 @@ namespace UnityEngine
                 {
                     if (bodies[i] == null && bodies[j] == null) { continue; }
                     if (bodies[i] != null && bodies[i] == bodies[j]) { continue; }
+                    if (s_ignored_layers[colliders[i].gameObject.layer, colliders[j].gameObject.layer]) { continue; }
                     Vector2 point, normal;
                     if (!touch(shapes[i], bodies[i], shapes[j], bodies[j], moves, out point, out normal)) { continue; }
 
