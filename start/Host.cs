@@ -423,7 +423,10 @@ public static class Host
 		return clip;
 	}
 
-	static string reference(UnityEngine.Object target)
+	/// <summary>
+	/// An inspector reference to an object, as JSON.
+	/// </summary>
+	public static string reference(UnityEngine.Object target)
 	{
 		return "{\"instanceID\":" + target.GetInstanceID() + "}";
 	}

@@ -35,26 +35,26 @@ public class FlyoffTests : IDisposable
 		Scene.create<SoundManager>("SoundManager");
 
 		GameObject root = new GameObject("UIRoot");
-		Transform world = Scene.child(root.transform, "PanelWorld").transform;
-		Transform screens = Scene.child(root.transform, "PanelScreens").transform;
-		popups = Scene.child(root.transform, "PanelPopups").transform;
+		Transform world = Host.child(root.transform, "PanelWorld").transform;
+		Transform screens = Host.child(root.transform, "PanelScreens").transform;
+		popups = Host.child(root.transform, "PanelPopups").transform;
 
 		GameObject manager_object = new GameObject("FlyoffManager");
 		manager_object.SetActive(false);
 		FlyoffManager manager = Scene.add<FlyoffManager>(manager_object,
-			"{\"m_panel_transform_popups\":" + Scene.reference(popups) + ",\"m_panel_transform_screens\":" + Scene.reference(screens) +
-			",\"m_panel_transform_world\":" + Scene.reference(world) + ",\"m_spawn_delay\":" + SPAWN_DELAY.ToString(CultureInfo.InvariantCulture) +
+			"{\"m_panel_transform_popups\":" + Host.reference(popups) + ",\"m_panel_transform_screens\":" + Host.reference(screens) +
+			",\"m_panel_transform_world\":" + Host.reference(world) + ",\"m_spawn_delay\":" + SPAWN_DELAY.ToString(CultureInfo.InvariantCulture) +
 			",\"m_count_exponent\":0.5,\"m_count_max\":20,\"m_count_linear_cap\":5,\"m_total_resource_max\":30}");
 		manager_object.SetActive(true);
 		m_manager = manager;
 
 		// The flyoff prefab: the flyoff, its path, and the icon the path carries.
 		GameObject prefab = Scene.prefab("UI/FlyoffPopupPowerUp");
-		GameObject path = Scene.child(prefab.transform, "Path");
-		GameObject icon = Scene.child(path.transform, "Icon");
+		GameObject path = Host.child(prefab.transform, "Path");
+		GameObject icon = Host.child(path.transform, "Icon");
 		Scene.add<BezierPath>(path, "{\"m_num_points\":3,\"m_points\":[{\"x\":0,\"y\":0,\"z\":0},{\"x\":50,\"y\":120,\"z\":0},{\"x\":100,\"y\":0,\"z\":0}]," +
-			"\"m_duration\":" + PATH_DURATION.ToString(CultureInfo.InvariantCulture) + ",\"m_target\":" + Scene.reference(icon.transform) + "}");
-		Scene.add<FlyoffPopupPowerUp>(prefab, "{\"m_depth\":" + (int)FlyoffDepth.Popups + ",\"m_bezier\":" + Scene.reference(path.GetComponent<BezierPath>()) + "}");
+			"\"m_duration\":" + PATH_DURATION.ToString(CultureInfo.InvariantCulture) + ",\"m_target\":" + Host.reference(icon.transform) + "}");
+		Scene.add<FlyoffPopupPowerUp>(prefab, "{\"m_depth\":" + (int)FlyoffDepth.Popups + ",\"m_bezier\":" + Host.reference(path.GetComponent<BezierPath>()) + "}");
 
 		return manager;
 	}

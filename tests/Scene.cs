@@ -23,8 +23,7 @@ public static class Scene
 		string path = Path.Combine(Path.GetTempPath(), "boa-tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(path);
 		Environment.SetEnvironmentVariable(Application.PERSISTENT_DATA_PATH_SETTING, path);
-		PlayerLoop.Reset();
-		reset_statics(typeof(Main).Assembly);
+		restart();
 		return path;
 	}
 
@@ -106,11 +105,6 @@ public static class Scene
 		return go;
 	}
 
-	public static GameObject child(Transform parent, string name)
-	{
-		return Host.child(parent, name);
-	}
-
 	/// <summary>
 	/// Main, with its recycling bin, for scenes that do not boot: Main.Awake holds the world paused until the boot (Main.Start)
 	/// ends, so Main is disabled (no Start) and the world unpaused.
@@ -120,18 +114,10 @@ public static class Scene
 		recycling_bin = new GameObject("RecyclingBin").transform;
 		GameObject main_object = new GameObject("Main");
 		main_object.SetActive(false);
-		Main main = add<Main>(main_object, "{\"m_recycling_bin\":" + reference(recycling_bin) + "}");
+		Main main = add<Main>(main_object, "{\"m_recycling_bin\":" + Host.reference(recycling_bin) + "}");
 		main.enabled = false;
 		main_object.SetActive(true);
 		Main.unpause_world(main);
 		return main;
-	}
-
-	/// <summary>
-	/// An inspector reference to an object, as JSON.
-	/// </summary>
-	public static string reference(UnityEngine.Object target)
-	{
-		return "{\"instanceID\":" + target.GetInstanceID() + "}";
 	}
 }

@@ -138,8 +138,8 @@ public class ShopTests : IDisposable
 		List<string> attach = new List<string>(), labels = new List<string>();
 		for (int i = 0; i < 3; i++)
 		{
-			attach.Add(Scene.reference(Host.child(widget_object, "Attach" + i).transform));
-			labels.Add(Scene.reference(Host.create<UILabel>("Label" + i, null, widget_object)));
+			attach.Add(Host.reference(Host.child(widget_object, "Attach" + i).transform));
+			labels.Add(Host.reference(Host.create<UILabel>("Label" + i, null, widget_object)));
 		}
 		Host.add<WidgetProductStarterPack>(widget_object.gameObject, "{\"m_widgets_attach\":[" + string.Join(",", attach) + "],\"m_labels_amount\":[" + string.Join(",", labels) + "]}");
 		typeof(PopupStarterPack).GetField("m_widget_starter_pack", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(prefab, widget_object.GetComponent<WidgetProductStarterPack>());

@@ -41,7 +41,7 @@ public class SoundTests : IDisposable
 		music_off = Scene.create<UISprite>("MusicOff", null, hud_object.transform);
 		sfx_off = Scene.create<UISprite>("SFXOff", null, hud_object.transform);
 		HUDBottom hud = Scene.add<HUDBottom>(hud_object,
-			"{\"m_music_off\":[" + Scene.reference(music_off) + "],\"m_sfx_off\":[" + Scene.reference(sfx_off) + "]}");
+			"{\"m_music_off\":[" + Host.reference(music_off) + "],\"m_sfx_off\":[" + Host.reference(sfx_off) + "]}");
 		hud_object.SetActive(true);
 		m_huds.Add(hud);
 		return hud;
