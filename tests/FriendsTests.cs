@@ -7,25 +7,13 @@ using Xunit;
 // Jobs 33 and 34: asking Facebook friends for help and answering their requests (PopupFacebookRequest, PopupFacebookInbox,
 // SocialManager's daily limits), and friends' scores on the level leaderboards (LevelManager posting to GCLeaderboards,
 // PopupLevelLeaderboards). Facebook here knows only the users and friends a test signs in and makes known.
-public class FriendsTests : IDisposable
+public class FriendsTests : LoggedTest
 {
-	readonly List<string> m_errors = new List<string>();
-
-	public FriendsTests()
+	public override void Dispose()
 	{
-		Application.logMessageReceived += on_log;
-	}
-
-	public void Dispose()
-	{
-		Application.logMessageReceived -= on_log;
+		base.Dispose();
 		FB.sign_in_for_test(null, null);
 		FB.add_friend_for_test(null, null);
-	}
-
-	void on_log(string condition, string stack_trace, LogType type)
-	{
-		if (type == LogType.Exception || type == LogType.Error) m_errors.Add(condition + "\n" + stack_trace);
 	}
 
 	static PopupManager Popups { get { return MonoBehaviourSingleton<PopupManager>.Instance; } }

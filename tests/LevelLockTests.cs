@@ -4,11 +4,9 @@ using UnityEngine;
 using Xunit;
 
 // Job 29: a roadblock level (LevelLock) opens when its wait ends or when it is paid for with gems.
-public class LevelLockTests : IDisposable
+public class LevelLockTests : LoggedTest
 {
 	const int PRICE = 50;
-
-	readonly List<string> m_errors = new List<string>();
 
 	// The boot scene with its first level made a roadblock, its prefab a LevelLock, as the level list and prefab would hold.
 	public LevelLockTests()
@@ -23,17 +21,6 @@ public class LevelLockTests : IDisposable
 		Levels.LevelLock.debug_reset(Levels.LevelDefinitions[0]);
 		Host.ui_prefab<PopupUnlockLevel>();
 		Host.ui_prefab<PopupCurrencyPremium>();
-		Application.logMessageReceived += on_log;
-	}
-
-	public void Dispose()
-	{
-		Application.logMessageReceived -= on_log;
-	}
-
-	void on_log(string condition, string stack_trace, LogType type)
-	{
-		if (type == LogType.Exception || type == LogType.Error) m_errors.Add(condition + "\n" + stack_trace);
 	}
 
 	static LevelManager Levels { get { return MonoBehaviourSingleton<LevelManager>.Instance; } }

@@ -4,25 +4,12 @@ using UnityEngine;
 using Xunit;
 
 // Job 26: lives regenerate on a timer up to the maximum; with none left a level pin offers PopupLives, which refills them for gems.
-public class LivesTests : IDisposable
+public class LivesTests : LoggedTest
 {
-	readonly List<string> m_errors = new List<string>();
-
 	public LivesTests()
 	{
 		Scene.reset();
 		Scene.boot();
-		Application.logMessageReceived += on_log;
-	}
-
-	public void Dispose()
-	{
-		Application.logMessageReceived -= on_log;
-	}
-
-	void on_log(string condition, string stack_trace, LogType type)
-	{
-		if (type == LogType.Exception || type == LogType.Error) m_errors.Add(condition + "\n" + stack_trace);
 	}
 
 	static PlayerResourceManager Resources { get { return MonoBehaviourSingleton<PlayerResourceManager>.Instance; } }

@@ -62,7 +62,7 @@ public class PreLaunchPowerUpTests
 	static BallManager balls { get { return MonoBehaviourSingleton<BallManager>.Instance; } }
 
 	// The player owns one and taps its widget before play.
-	public static void queue<T>() where T : PowerUpBase
+	internal static void queue<T>() where T : PowerUpBase
 	{
 		T power_up = power_ups.get_power_up<T>();
 		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(power_up.PlayerResourceType, 1, PlayerResourceSource.Shop);

@@ -4,26 +4,13 @@ using UnityEngine;
 using Xunit;
 
 // Jobs 25, 30, 31: rewards behind a video or the offer wall. No ad or offer is ever available here: the failure paths.
-public class RewardTests : IDisposable
+public class RewardTests : LoggedTest
 {
-	readonly List<string> m_errors = new List<string>();
-
 	public RewardTests()
 	{
 		Scene.reset();
 		Scene.boot();
 		Host.ui_prefab<PopupVideoNotReady>("{\"m_dismiss_delay\":3}");
-		Application.logMessageReceived += on_log;
-	}
-
-	public void Dispose()
-	{
-		Application.logMessageReceived -= on_log;
-	}
-
-	void on_log(string condition, string stack_trace, LogType type)
-	{
-		if (type == LogType.Exception || type == LogType.Error) m_errors.Add(condition + "\n" + stack_trace);
 	}
 
 	static PlayerResourceManager Resources { get { return MonoBehaviourSingleton<PlayerResourceManager>.Instance; } }

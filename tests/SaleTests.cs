@@ -5,10 +5,8 @@ using Xunit;
 
 // Jobs 27 and 28: restoring purchases from the login screen (nothing to restore: every offer is consumable), and the gem
 // sale (SaleCurrencyPremium01): PopupSaleCurrencyPremium as a pending popup and ProductManager's sale tracking.
-public class SaleTests : IDisposable
+public class SaleTests : LoggedTest
 {
-	readonly List<string> m_errors = new List<string>();
-
 	// The A/B server's switch that turns the gem sale on.
 	static readonly ABTestManager.ABVariableData s_gem_sale_on = new ABTestManager.ABVariableData
 	{
@@ -18,18 +16,12 @@ public class SaleTests : IDisposable
 	public SaleTests()
 	{
 		Scene.reset();
-		Application.logMessageReceived += on_log;
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
-		Application.logMessageReceived -= on_log;
+		base.Dispose();
 		ABTestManager.all_ab_variable_data.Remove(s_gem_sale_on);
-	}
-
-	void on_log(string condition, string stack_trace, LogType type)
-	{
-		if (type == LogType.Exception || type == LogType.Error) m_errors.Add(condition + "\n" + stack_trace);
 	}
 
 	static PlayerResourceManager Resources { get { return MonoBehaviourSingleton<PlayerResourceManager>.Instance; } }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -119,5 +120,28 @@ public static class Scene
 		main_object.SetActive(true);
 		Main.unpause_world(main);
 		return main;
+	}
+}
+
+/// <summary>
+/// A test that fails on any error or exception its run logs (Debug.LogError, an exception in a message): m_errors holds them.
+/// </summary>
+public abstract class LoggedTest : IDisposable
+{
+	protected readonly List<string> m_errors = new List<string>();
+
+	protected LoggedTest()
+	{
+		Application.logMessageReceived += on_log;
+	}
+
+	public virtual void Dispose()
+	{
+		Application.logMessageReceived -= on_log;
+	}
+
+	void on_log(string condition, string stack_trace, LogType type)
+	{
+		if (type == LogType.Exception || type == LogType.Error) m_errors.Add(condition + "\n" + stack_trace);
 	}
 }

@@ -4,25 +4,12 @@ using UnityEngine;
 using Xunit;
 
 // Jobs 23, 27, 28: power-ups bought with gems, gems and Max Lives bought with money, the starter pack.
-public class ShopTests : IDisposable
+public class ShopTests : LoggedTest
 {
-	readonly List<string> m_errors = new List<string>();
-
 	public ShopTests()
 	{
 		Scene.reset();
 		Scene.boot();
-		Application.logMessageReceived += on_log;
-	}
-
-	public void Dispose()
-	{
-		Application.logMessageReceived -= on_log;
-	}
-
-	void on_log(string condition, string stack_trace, LogType type)
-	{
-		if (type == LogType.Exception || type == LogType.Error) m_errors.Add(condition + "\n" + stack_trace);
 	}
 
 	static PlayerResourceManager Resources { get { return MonoBehaviourSingleton<PlayerResourceManager>.Instance; } }

@@ -5,10 +5,8 @@ using Xunit;
 
 // Job 32: connecting Facebook (PopupFacebookConnecting -> GCFacebookManager.login). Sign-in is not available here unless a
 // test signs a user in.
-public class SocialTests : IDisposable
+public class SocialTests : LoggedTest
 {
-	readonly List<string> m_errors = new List<string>();
-
 	public SocialTests()
 	{
 		Scene.reset();
@@ -17,18 +15,12 @@ public class SocialTests : IDisposable
 		Host.ui_prefab<PopupFacebookConnecting>("{\"m_time_out\":10}");
 		Host.ui_prefab<PopupFacebookConnected>();
 		Host.ui_prefab<PopupGenericMessage>();
-		Application.logMessageReceived += on_log;
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
-		Application.logMessageReceived -= on_log;
+		base.Dispose();
 		FB.sign_in_for_test(null, null);
-	}
-
-	void on_log(string condition, string stack_trace, LogType type)
-	{
-		if (type == LogType.Exception || type == LogType.Error) m_errors.Add(condition + "\n" + stack_trace);
 	}
 
 	static PopupManager Popups { get { return MonoBehaviourSingleton<PopupManager>.Instance; } }

@@ -75,7 +75,8 @@ namespace UnityEngine
 			}
 		}
 
-		// A new run for tests, as a new process: every object gone (no script hears of it), time, input and the quit flag afresh.
+		// A new run for tests, as a new process: every object gone (no script hears of it), time, input, the random sequence and the
+		// quit flag afresh.
 		public static void Reset()
 		{
 			Coroutines.reset();
@@ -84,6 +85,7 @@ namespace UnityEngine
 			Resources.reset();
 			Time.reset();
 			Input.reset();
+			Random.InitState(0);
 			PlayerPrefs.reset();
 			QuitRequested = false;
 			s_quit_sent = false;

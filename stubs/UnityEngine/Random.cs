@@ -6,14 +6,12 @@ namespace UnityEngine
     public static class Random
     {
         static uint s_x, s_y, s_z, s_w;
-        static int s_seed;
 
         // Unity seeds from the clock at start; the stand-in starts from a fixed seed so runs repeat.
         static Random() { InitState(0); }
 
         public static void InitState(int seed)
         {
-            s_seed = seed;
             s_x = (uint)seed;
             s_y = s_x * 1812433253u + 1u;
             s_z = s_y * 1812433253u + 1u;

@@ -55,6 +55,7 @@ public class UIPrefabReferences : MonoBehaviourSingleton<UIPrefabReferences>
 	[SerializeField] private ResourceID m_popup_quit_game;
 	[SerializeField] private ResourceID m_popup_quit_level;
 	[SerializeField] private ResourceID m_popup_rate_us;
+	[SerializeField] private ResourceID m_popup_sale_currency_premium;
 	[SerializeField] private ResourceID m_popup_settings;
 	[SerializeField] private ResourceID m_popup_so_close;
 	[SerializeField] private ResourceID m_popup_starter_pack;
@@ -209,6 +210,7 @@ public class UIPrefabReferences : MonoBehaviourSingleton<UIPrefabReferences>
 		s_prefab_mappings.Add(typeof(PopupQuitGame), m_popup_quit_game);
 		s_prefab_mappings.Add(typeof(PopupQuitLevel), m_popup_quit_level);
 		s_prefab_mappings.Add(typeof(PopupRateUs), m_popup_rate_us);
+		s_prefab_mappings.Add(typeof(PopupSaleCurrencyPremium), m_popup_sale_currency_premium);
 		s_prefab_mappings.Add(typeof(PopupSettings), m_popup_settings);
 		s_prefab_mappings.Add(typeof(PopupSoClose), m_popup_so_close);
 		s_prefab_mappings.Add(typeof(PopupStarterPack), m_popup_starter_pack);

@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// Jobs 24 and 29: the power-up unlocked popup shown on the map once progression reaches a power-up's unlock level, and a
+// roadblock level (LevelLock) opened by the friends who accept the request to help unlock it.
+public class UnlockTests : IDisposable
+{
+	readonly List<string> m_errors = new List<string>();
+
+	public UnlockTests()
+	{
+		Application.logMessageReceived += on_log;
+	}
+
+	public void Dispose()
+	{
+		Application.logMessageReceived -= on_log;
+		FB.sign_in_for_test(null, null);
+		FB.add_friend_for_test(null, null);
+	}
+
+	void on_log(string condition, string stack_trace, LogType type)
+	{
+		if (type == LogType.Exception || type == LogType.Error) m_errors.Add(condition + "\n" + stack_trace);
+	}
+
+	static LevelManager Levels { get { return MonoBehaviourSingleton<LevelManager>.Instance; } }
+	static PopupManager Popups { get { return MonoBehaviourSingleton<PopupManager>.Instance; } }
+	static SocialManager Social { get { return MonoBehaviourSingleton<SocialManager>.Instance; } }
+	static PlayerResourceManager Resources { get { return MonoBehaviourSingleton<PlayerResourceManager>.Instance; } }
+
+	// The world map, opened from the login screen.
+	static ScreenMap open_map()
+	{
+		ScreenManager screens = MonoBehaviourSingleton<ScreenManager>.Instance;
+		screens.get<ScreenLogin>().on_play_click();
+		PlayerLoop.RunUntil(() => screens.is_instantiated<ScreenMap>() && screens.get<ScreenMap>().IsShowing && !ScreenMap.IsLoading, 600);
+		PlayerLoop.Run(5);
+		return screens.get<ScreenMap>();
+	}
+
+	// The story the map opens with on a first visit, paged through to its end.
+	static void read_the_story()
+	{
+		PopupStoryProgression story = Popups.get<PopupStoryProgression>();
+		for (int i = 0; i < 10 && story.IsShowing; i++)
+		{
+			PlayerLoop.RunUntil(() => !story.InputDisabled, 100);
+			story.on_next_click();
+			PlayerLoop.Run(30);
+		}
+		Assert.False(story.IsShowing);
+	}
+
+	[Fact]
+	public void reaching_a_pre_level_power_ups_unlock_level_shows_it_unlocked_on_the_map_once()
+	{
+		Scene.reset();
+		Scene.boot();
+		open_map();
+		read_the_story();
+		PowerUpBase barrel = MonoBehaviourSingleton<PowerUpManager>.Instance.get_power_up<PowerUpExplosiveBarrel>();
+
+		Levels.debug_set_current_progression_index(barrel.RequiredProgressionIndex);
+		PopupPowerUpUnlocked popup = Popups.get<PopupPowerUpUnlocked>();
+		PlayerLoop.RunUntil(() => popup.IsShowing, 600);
+		Assert.True(popup.IsShowing);
+		Assert.Equal(StringDefinitions.DISPLAY_NAMES_PLAYER_RESOURCE[PlayerResourceType.PowerUpExplosiveBarrel],
+			popup.transform.Find("m_label_description").GetComponent<UILabel>().text);
+
+		popup.dismiss();
+		PlayerLoop.Run(10);
+		Assert.True(PopupPowerUpUnlocked.is_suppressed(PlayerResourceType.PowerUpExplosiveBarrel));
+		PopupPowerUpUnlocked.check_status();
+		Assert.Null(PopupPowerUpUnlocked.Pending);
+		Assert.Empty(m_errors);
+	}
+
+	// A new device signed in to Facebook with these friends, booted until the friends are loaded; with `roadblock` its first
+	// level is a roadblock (its prefab a LevelLock) whose wait starts now.
+	static void boot_as(string user_id, bool roadblock, params string[] friend_ids)
+	{
+		FB.sign_in_for_test(user_id, "token");
+		FB.add_friend_for_test(null, null);
+		foreach (string id in friend_ids) FB.add_friend_for_test(id, "Friend " + id);
+		Scene.reset();
+		Host.build_boot_scene();
+		if (roadblock)
+		{
+			JsonUtility.FromJsonOverwrite("{\"m_level_type\":" + (int)LevelType.UnlockLevel + "}", Levels.LevelDefinitions[0]);
+			Host.prefab<LevelLock>(Host.level_path(0), "{\"m_price\":50}");
+			Host.ui_prefab<PopupUnlockLevel>();
+		}
+		PlayerLoop.Run(3);
+		if (roadblock) Levels.LevelLock.debug_reset(Levels.LevelDefinitions[0]);
+		PlayerLoop.RunUntil(() => GCFacebookManager.Instance.FriendsLoaded, 100);
+	}
+
+	// The user's inbox, opened once the requests are polled, with every request picked and accepted.
+	static void accept_all_requests()
+	{
+		PlayerLoop.RunUntil(() => GCFacebookManager.Instance.Requests.Count > 0, 200);
+		PopupFacebookInbox inbox = Popups.get<PopupFacebookInbox>();
+		inbox.show();
+		PlayerLoop.Run(5);
+		inbox.transform.Find("m_toggle_select_all").GetComponent<UIToggle>().value = true;
+		inbox.on_select_all_click();
+		inbox.on_accept_click();
+		PlayerLoop.Run(10);
+	}
+
+	[Fact]
+	public void three_friends_who_accept_the_unlock_request_open_the_roadblock()
+	{
+		string[] friends = { "5002", "5003", "5004" };
+		boot_as("5001", true, friends);
+		WidgetMapPip pip = Host.create<WidgetMapPip>("Pip");
+		pip.populate(Levels.LevelDefinitions[0]);
+		pip.on_click();
+		PlayerLoop.Run(2);
+		Popups.get<PopupUnlockLevel>().on_facebook_click();
+		PlayerLoop.Run(5);
+		PopupFacebookRequest request = Popups.get<PopupFacebookRequest>();
+		Assert.True(request.IsShowing);
+		request.transform.Find("m_toggle_select_all").GetComponent<UIToggle>().value = true;
+		request.on_select_all_click();
+		request.on_request_click();
+		PlayerLoop.Run(10);
+
+		// Each friend, on their own device, accepts: an agreement goes back.
+		foreach (string friend in friends)
+		{
+			boot_as(friend, false, "5001");
+			accept_all_requests();
+		}
+
+		// The asker, back at the roadblock, accepts the three agreements: the roadblock opens without gems or waiting.
+		boot_as("5001", true, friends);
+		Assert.Equal(0, Levels.CurrentProgressionIndex);
+		accept_all_requests();
+		PlayerLoop.Run(120);
+
+		Assert.Equal(1, Levels.CurrentProgressionIndex);
+		Assert.True(Levels.LevelLock == null);
+		Assert.True(PopupUnlockLevelComplete.Pending);
+		Assert.Equal(0, Resources.get_amount(PlayerResourceType.UnlockLevel));
+		Assert.Null(Social.get_unlock_friend(0));
+		Assert.Empty(m_errors);
+	}
+}
