@@ -23,7 +23,7 @@ public class FriendsTests : LoggedTest
 	// A new device where the user is signed in to Facebook with these friends, booted until the friends are loaded.
 	static void boot_as(string user_id, params string[] friend_ids)
 	{
-		FB.sign_in_for_test(user_id, "token");
+		FB.sign_in_for_test(user_id, "token", "Player " + user_id);
 		FB.add_friend_for_test(null, null);
 		foreach (string id in friend_ids) FB.add_friend_for_test(id, "Friend " + id);
 		Scene.reset();
@@ -154,6 +154,7 @@ public class FriendsTests : LoggedTest
 		WidgetFacebookFriend[] widgets = Popups.get<PopupLevelComplete>().GetComponentsInChildren<WidgetFacebookFriend>(true).OrderBy(x => x.name).ToArray();
 		Assert.Equal("Friend 3002", label(widgets[0], "m_label_name"));
 		Assert.Equal(1000000.ToString("N0"), label(widgets[0], "m_label_score"));
+		Assert.Equal("Player 3001", label(widgets[1], "m_label_name"));
 		Assert.Equal(score.ToString("N0"), label(widgets[1], "m_label_score"));
 		Assert.False(widgets[2].gameObject.activeSelf);
 		Assert.Empty(m_errors);

@@ -113,7 +113,14 @@ namespace UnityEngine
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object FindObjectOfType(Type type) { return find_objects(type).FirstOrDefault(); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return find_objects(typeof(T)).Cast<T>().ToArray(); }
-		public static Object[] FindObjectsOfType(Type type) { return find_objects(type).ToArray(); }
+		// An array of the type asked for, as Unity's: `FindObjectsOfType(typeof(GameObject)) as GameObject[]` works.
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			List<Object> found = find_objects(type).ToList();
+			Object[] typed = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(typed);
+			return typed;
+		}
 
 		// Live objects of a type, in creation order: components on active objects of the scene, and
 		// objects that are not components (assets, scriptable objects).

@@ -1,8 +1,8 @@
 // Stand-in for the Facebook Unity SDK (6.x): the static FB facade GCFacebookManager and WidgetDebug call.
 // There is no Facebook here. Init succeeds and calls back; nobody is signed in, and Login answers with an error.
 // Only a test's own call, FB.sign_in_for_test, signs a user in. While someone is signed in, the graph calls are
-// answered from what this stand-in keeps in memory: the user's own id, no friends (unless a test's own call,
-// FB.add_friend_for_test, made some known), the app requests sent through
+// answered from what this stand-in keeps in memory: the user's own id, name and default picture, no friends (unless a
+// test's own call, FB.add_friend_for_test, made some known), the app requests sent through
 // AppRequest (addressed to their recipients until deleted) and a count of feed posts. While nobody is signed in,
 // API, Feed and AppRequest answer with an error. Every answer arrives on the next frame, as the SDK's did.
 using System;
@@ -30,6 +30,7 @@ public sealed class FB
 	}
 
 	private static string s_user_id = string.Empty;
+	private static string s_user_name = string.Empty;
 	private static string s_access_token = string.Empty;
 	private static int s_next_request_id = 1;
 	private static int s_num_feed_posts = 0;
@@ -52,10 +53,11 @@ public sealed class FB
 
 	#region Test Entry
 
-	// Test-only: signs a user in, as a completed Facebook login would. Nothing in the game calls this.
-	public static void sign_in_for_test(string user_id, string access_token)
+	// Test-only: signs a user in under this name, as a completed Facebook login would. Nothing in the game calls this.
+	public static void sign_in_for_test(string user_id, string access_token, string name = null)
 	{
 		s_user_id = user_id ?? string.Empty;
+		s_user_name = name ?? string.Empty;
 		s_access_token = access_token ?? string.Empty;
 	}
 
@@ -125,6 +127,9 @@ public sealed class FB
 			if (path == "me") {
 				Dictionary<string, object> me = new Dictionary<string, object>();
 				me["id"] = s_user_id;
+				me["name"] = s_user_name;
+				// No picture is kept here: the user has Facebook's default one.
+				me["picture"] = new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "is_silhouette", true } } } };
 				answer(callback, JsonSerializer.Serialize(me, s_json_options), null);
 				return;
 			}
