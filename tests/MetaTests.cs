@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -125,25 +124,57 @@ public class MetaTests
 		Assert.False(Main.VibrationOn);
 	}
 
-	// A save state loaded again (as a cloud save is) replaces the managers' values, unless a newer version of the app wrote it.
-	[Theory]
-	[InlineData(0.0f, true)]
-	[InlineData(99.0f, false)]
-	public void a_reloaded_save_is_applied_unless_a_newer_version_wrote_it(float version_offset, bool applied)
+	// A level won, then the map again: Main saves and posts the state to the cloud.
+	static void win_level(int index)
 	{
+		Host.start_level(index);
+		MonoBehaviourSingleton<BallManager>.Instance.debug_launch_ball(Vector2.up);
+		LevelEndTests.destroy_all_bricks();
+		PlayerLoop.RunUntil(() => Popups.is_active<PopupLevelComplete>() && !Popups.get<PopupLevelComplete>().InputDisabled, 3000);
+		Popups.get<PopupLevelComplete>().on_continue_click();
+		PlayerLoop.Run(30);
+	}
+
+	// A state posted after level 1, restored from the debug menu after level 2, brings its progression back; Main reloads the
+	// managers from it unless a newer version of the app wrote it.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void a_cloud_save_restored_from_the_debug_menu_is_applied_unless_a_newer_version_wrote_it(bool newer)
+	{
+		FB.sign_in_for_test("1301", "token");
 		Scene.reset();
 		Scene.boot();
-		PlayerResourceManager.Instance.add_amount(PlayerResourceType.CurrencyPremium, 25, PlayerResourceSource.DebugMenu);
-		pause_app();
-		int saved = PlayerResourceManager.Instance.get_amount(PlayerResourceType.CurrencyPremium);
-		SaveSystem.set_float("Main::Version", AppInfo.Instance.Version + version_offset);
-		SaveSystem.save_game_state("BoASave");
-		PlayerResourceManager.Instance.add_amount(PlayerResourceType.CurrencyPremium, 10, PlayerResourceSource.DebugMenu);
+		try
+		{
+			win_level(0);
+			if (newer)
+			{
+				SaveSystem.set_float("Main::Version", AppInfo.Instance.Version + 1.0f);
+				Host.ui_prefab<PopupFacebookInfo>();
+				Popups.get<PopupFacebookInfo>().show();
+				PlayerLoop.Run(2);
+				Popups.get<PopupFacebookInfo>().dismiss();
+			}
+			int posted = GCCloudSaveManager.header["BoASave"].Last();
+			win_level(1);
+			Assert.Equal(2, LevelManager.Instance.CurrentProgressionIndex);
+			Assert.Equal(2, AdManager.Instance.LevelsCompleted);
 
-		typeof(SaveSystem).GetField("s_is_loaded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-		SaveSystem.has_key("Main::Version");
+			MonoBehaviourSingleton<UIManager>.Instance.debug_toggle_widget_debug();
+			WidgetDebug widget = UIManager.WidgetDebug;
+			widget.on_debug_click();
+			DebugToolTests.pick(widget, "Cloud Save...");
+			DebugToolTests.pick(widget, "Save Type: BoASave");
+			DebugToolTests.pick(widget, DebugToolTests.menu_items(widget).Single(item => item.StartsWith("ID: " + posted + " ")));
 
-		Assert.Equal(applied ? saved : saved + 10, PlayerResourceManager.Instance.get_amount(PlayerResourceType.CurrencyPremium));
+			Assert.Equal(1, LevelManager.Instance.CurrentProgressionIndex);
+			Assert.Equal(newer ? 2 : 1, AdManager.Instance.LevelsCompleted);
+		}
+		finally
+		{
+			FB.sign_in_for_test(null, null);
+		}
 	}
 
 	[Fact]

@@ -1,5 +1,5 @@
-// Stand-in for BoA's cloud-save wrapper over GCCloudSaveManager. post() keeps the game's current save file
-// ("BoASave", as SaveStateExporter wrote it) in the in-memory cloud under the signed-in Facebook user. When a
+// Stand-in for BoA's cloud-save wrapper over GCCloudSaveManager. post() keeps the game's save state ("BoASave"),
+// serialized and encrypted, in the in-memory cloud under the signed-in Facebook user and reloads their header. When a
 // user signs in, their cloud header is loaded on the next frame and on_load_complete_event is raised; the cloud
 // here only ever holds states posted during this run, which are never newer than the local save, so the
 // local save stays in use (has_index_changed is false).
@@ -10,6 +10,7 @@ public static class BoACloudSaveManager
 	#region Member Variables
 
 	private const string SAVE_FILE_NAME = "BoASave";
+	private const string ENCRYPTION_KEY = "BoACloudSave";
 
 	#endregion
 
@@ -39,13 +40,18 @@ public static class BoACloudSaveManager
 			return;
 		}
 
-		byte[] data = SaveStateExporter.load_bytes_from_file(SAVE_FILE_NAME);
+		// Encrypted for the cloud only: the save file stays as the game writes it.
+		SaveStateExporter.EncryptionKey = ENCRYPTION_KEY;
+		SaveStateExporter.EncryptionEnabled = true;
+		byte[] data = SaveSystem.build_serialized_bytes();
+		SaveStateExporter.EncryptionEnabled = false;
 		if (data == null) {
 			return;
 		}
 
 		string user_id = GCFacebookManager.Instance.CurrentUser.Id;
 		GCCloudSaveManager.post_save_state(user_id, SAVE_FILE_NAME, data);
+		GCCloudSaveManager.load_header(user_id);
 		LastPostedFacebookId = user_id;
 	}
 

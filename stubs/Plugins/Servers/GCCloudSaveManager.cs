@@ -1,9 +1,10 @@
 // Stand-in for the studio's cloud-save client. There is no cloud here: the save states posted during this run are
 // kept in memory per Facebook user, and `header` lists, per save type, the ids (unix seconds of the post) of the
-// signed-in user's states once their header has been loaded. Restoring a state into the game is not available in
-// this build: load_save_state answers OnSaveStateLoadFailedEvent, saying whether the state exists.
+// signed-in user's states once their header has been loaded. load_save_state hands a copy of the state's bytes to
+// SaveSystem, which loads them; a missing state answers OnSaveStateLoadFailedEvent.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 public static class GCCloudSaveManager
 {
@@ -36,11 +37,13 @@ public static class GCCloudSaveManager
 	{
 		Dictionary<string, SortedDictionary<int, byte[]>> user_states;
 		SortedDictionary<int, byte[]> states;
-		bool exists = (fb_user_id != null && s_save_states.TryGetValue(fb_user_id, out user_states) && user_states.TryGetValue(save_type, out states) && states.ContainsKey(id));
-
-		string message = exists ? "Restoring a cloud save state is not available in this build." : string.Format("No {0} save state {1} for this user.", save_type, id);
-		if (OnSaveStateLoadFailedEvent != null) {
-			OnSaveStateLoadFailedEvent(message);
+		byte[] data;
+		if (fb_user_id != null && s_save_states.TryGetValue(fb_user_id, out user_states) && user_states.TryGetValue(save_type, out states) && states.TryGetValue(id, out data)) {
+			// The load decrypts in place: the held state stays as posted.
+			SaveSystem.load_game_state_from_data((byte[])data.Clone());
+		}
+		else if (OnSaveStateLoadFailedEvent != null) {
+			OnSaveStateLoadFailedEvent(string.Format("No {0} save state {1} for this user.", save_type, id));
 		}
 	}
 
@@ -63,7 +66,8 @@ public static class GCCloudSaveManager
 			user_states[save_type] = states;
 		}
 
-		int id = (int)(DateTime.UtcNow - UNIX_EPOCH).TotalSeconds;
+		// A post within the same second as the last one keeps its own id.
+		int id = Math.Max((int)(DateTime.UtcNow - UNIX_EPOCH).TotalSeconds, states.Count > 0 ? states.Keys.Last() + 1 : 0);
 		states[id] = data;
 		return id;
 	}

@@ -200,6 +200,25 @@ public static class SaveSystem
         SaveStateExporter.save_game_state_to_file(save_file_name, s_int_dictionary, s_float_dictionary, s_string_dictionary);
     }
 
+    /// <summary>
+    /// The values as build_serialized_bytes packs them.
+    /// </summary>
+    public static byte[] build_serialized_bytes()
+    {
+        load_if_needed();
+
+        return SaveStateExporter.build_serialized_bytes(s_int_dictionary, s_float_dictionary, s_string_dictionary);
+    }
+
+    /// <summary>
+    /// Replaces the values with those of a state's encrypted serialized bytes, as a load from file does.
+    /// </summary>
+    public static void load_game_state_from_data(byte[] data)
+    {
+        s_is_loaded = true;
+        load_game_state(null, data);
+    }
+
     #region Util
 
     /// <summary>
@@ -217,9 +236,9 @@ public static class SaveSystem
     }
 
     /// <summary>
-    /// Replaces the values with those of the state's save file.
+    /// Replaces the values with those of the state's save file, or of the data when given.
     /// </summary>
-    private static void load_game_state(string save_file_name)
+    private static void load_game_state(string save_file_name, byte[] data = null)
     {
         if (on_load_game_state_started_event != null)
         {
@@ -231,7 +250,9 @@ public static class SaveSystem
         Dictionary<string, string> string_dictionary = new Dictionary<string, string>();
 
         // A state that does not load (no file yet, another file version, corrupt data) holds nothing.
-        bool success = SaveStateExporter.load_game_state_from_file(save_file_name, ref int_dictionary, ref float_dictionary, ref string_dictionary);
+        bool success = (data != null)
+            ? SaveStateExporter.load_game_state_from_data(data, ref int_dictionary, ref float_dictionary, ref string_dictionary)
+            : SaveStateExporter.load_game_state_from_file(save_file_name, ref int_dictionary, ref float_dictionary, ref string_dictionary);
         if (!success)
         {
             int_dictionary = new Dictionary<string, int>();
