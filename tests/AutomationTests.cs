@@ -2,14 +2,15 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Job 41: the debug build's gameplay automation answers the popups of a level played to its end and, once stopped, writes
-// its statistics (time, gems, lives and where they came from) to Automation.csv.
-public class AutomationTests
+// Job 41: the debug build's gameplay automation plays by itself from the login screen: it answers the screens and popups,
+// moves the paddle, launches the balls and picks the next level on the map; stopped from the debug menu, it writes its
+// statistics (time, gems, lives and where they came from) to Automation.csv.
+public class AutomationTests : LoggedTest
 {
 	static PopupManager popups { get { return MonoBehaviourSingleton<PopupManager>.Instance; } }
 
 	[Fact]
-	public void automation_answers_the_popups_of_a_won_level_and_writes_its_statistics_when_stopped()
+	public void automation_started_on_the_login_screen_plays_the_first_level_to_its_end_and_picks_the_next()
 	{
 		Scene.reset();
 		Scene.boot();
@@ -17,19 +18,26 @@ public class AutomationTests
 		File.Delete(csv);
 		GameplayAutomation automation = MonoBehaviourSingleton<GameplayAutomation>.Instance;
 		LevelManager levels = MonoBehaviourSingleton<LevelManager>.Instance;
-		Host.start_level(0);
+		Transform paddle = MonoBehaviourSingleton<Paddle>.Instance.transform;
 		int lives = MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount(PlayerResourceType.Lives);
+		Assert.True(MonoBehaviourSingleton<ScreenManager>.Instance.is_active<ScreenLogin>());
 
 		automation.start();
-		Assert.True(automation.Active);
-		MonoBehaviourSingleton<BallManager>.Instance.debug_launch_ball(Vector2.up);
-		LevelEndTests.destroy_all_bricks();
-		// PopupLevelWon dismissed, Continue tapped on PopupLevelComplete: back on the map.
-		PlayerLoop.RunUntil(() => levels.CurrentLevel == null, 6000);
-		Assert.Null(levels.CurrentLevel);
+		float paddle_start = paddle.position.x, paddle_travel = 0f;
+		PlayerLoop.RunUntil(() =>
+		{
+			paddle_travel = Mathf.Max(paddle_travel, Mathf.Abs(paddle.position.x - paddle_start));
+			return levels.CurrentLevel != null && levels.CurrentLevelDefinition.Index == 1;
+		}, 30000);
 
-		automation.stop();
+		Assert.Equal(1, levels.CurrentProgressionIndex);
+		Assert.Equal(1, levels.CurrentLevelDefinition.Index);
+		Assert.True(paddle_travel > 1f);
+		Assert.True(Statistics.get_times_completed(levels.LevelDefinitions[0]) > 0);
 
+		// The active "Automate" of the debug menu stops it.
+		WidgetDebug widget = DebugToolTests.open_menu();
+		DebugToolTests.pick(widget, "Automation...", "[92CD00]Automate");
 		Assert.False(automation.Active);
 		Assert.False(automation.gameObject.activeSelf);
 		string[] rows = File.ReadAllLines(csv);
@@ -50,5 +58,6 @@ public class AutomationTests
 		quit.show();
 		PlayerLoop.Run(120);
 		Assert.True(quit.IsShowing);
+		Assert.Empty(m_errors);
 	}
 }

@@ -75,7 +75,10 @@ public class LevelLockTests : LoggedTest
 		click_roadblock_pin();
 		Assert.True(Levels.LevelLock.TimeRemainingSeconds > 0f);
 
-		Levels.LevelLock.debug_end_early(1f);
+		// The debug menu's roadblock timer brings the end of the wait nearer.
+		WidgetDebug widget = DebugToolTests.open_menu();
+		DebugToolTests.pick(widget, "Level Manager...", "Unlock Level...");
+		DebugToolTests.pick_timers(widget, "End in 5:00", "End in 1:00", "End now");
 		PlayerLoop.Run(180);
 
 		Assert.Equal(1, Levels.CurrentProgressionIndex);

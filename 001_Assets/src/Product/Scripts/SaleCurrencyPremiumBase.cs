@@ -26,6 +26,10 @@ public abstract class SaleCurrencyPremiumBase : IAPSale
 	[System.Diagnostics.Conditional("UNITY_EDITOR")]
 	public static void debug_apply_conditions()
 	{
+		foreach(SaleCurrencyPremiumBase sale in FindObjectsOfType<SaleCurrencyPremiumBase>())
+		{
+			if(sale.should_activate()) sale.activate_internal();
+		}
 	}
 	
 	[System.Diagnostics.Conditional("DEBUG")]

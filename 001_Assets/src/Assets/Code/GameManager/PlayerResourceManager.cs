@@ -76,6 +76,7 @@ public class PlayerResourceManager : MonoBehaviourSingletonVersioned<PlayerResou
         DateLifeReady = DateTime.UtcNow.AddSeconds(m_seconds_per_life);
         m_resources.ForEach(x =>
         {
+            x.debug_reset();
         });
     }
 

@@ -194,6 +194,7 @@ public class GameplayAutomation : MonoBehaviourSingleton<GameplayAutomation>
 			else if (ui is ScreenMap)
 			{
 				int index = RepeatLevel && m_level_index > -1 ? m_level_index : LevelManager.Instance.CurrentProgressionIndex;
+				(ui as ScreenMap).debug_click_pip(index);
 			}
 			else
 			{ ui.dismiss(); }
@@ -219,6 +220,7 @@ public class GameplayAutomation : MonoBehaviourSingleton<GameplayAutomation>
 			direction = world_object.transform.position - Paddle.Instance.LaunchTransformCenter.position;
 		
 		activate_power_ups(PowerUpActivationType.PreLaunch);
+		BallManager.Instance.debug_launch_ball(direction);
 	}
 	
 	bool is_valid_target(WorldObjectBase world_object)
@@ -324,6 +326,8 @@ public class GameplayAutomation : MonoBehaviourSingleton<GameplayAutomation>
 	{
 		if (MathHelper.approximately(position, InputHandler.Instance.WorldPoint))
 			return;
+
+		InputHandler.Instance.debug_set_input(InputState.Drag, position);
 
 		if (m_sprite_touch_input != null)
 		{

@@ -14,9 +14,9 @@ public class GCPopupList : UIPopupList
 		return mBackground != null ? mBackground.width : 0.0f;
 	}
 
-	// World position of the item's label in the open drop-down list.
+	// World position of the item's label in the open drop-down list (the nearest item's when the index is past either end).
 	public Vector3 get_label_position(int index)
 	{
-		return mLabelList[index].transform.position;
+		return mLabelList[Mathf.Clamp(index, 0, mLabelList.Count - 1)].transform.position;
 	}
 }

@@ -171,6 +171,7 @@ public class WidgetDebug : MonoBehaviour
 		menu.insert_into_menu("Daily Gift...",      on_daily_gift_menu);
 		menu.insert_into_menu("Dynamic-D...",       on_dynamic_difficulty_menu);
 		menu.insert_into_menu("Facebook...",        on_facebook_menu);
+		menu.insert_into_menu("Gem Sale...",        on_sale_currency_premium_menu);
 		menu.insert_into_menu("Leanplum...",        on_leanplum_menu);
 		menu.insert_into_menu("Resources...",       on_resource_menu);
 		menu.insert_into_menu("Starter Pack...",    on_starter_pack_menu);
@@ -188,9 +189,9 @@ public class WidgetDebug : MonoBehaviour
 		
 		menu.insert_into_menu("Current: " + LevelManager.Instance.CurrentProgressionIndex);
 		
-		menu.insert_into_menu("Index++",        () => {});
-		menu.insert_into_menu("Index--",        () => {});
-		menu.insert_into_menu("Unlock All",     () => {});
+		menu.insert_into_menu("Index++",        () => {LevelManager.Instance.debug_set_current_progression_index(LevelManager.Instance.CurrentProgressionIndex + 1);});
+		menu.insert_into_menu("Index--",        () => {LevelManager.Instance.debug_set_current_progression_index(LevelManager.Instance.CurrentProgressionIndex - 1);});
+		menu.insert_into_menu("Unlock All",     () => {LevelManager.Instance.debug_set_current_progression_index(KingdomManager.Instance.FinalLevelIndex);});
 		menu.insert_into_menu("Load Level...",  on_level_specific_menu);
 		menu.insert_into_menu("Set Index...",   on_level_progression_index_menu);
 		
@@ -304,9 +305,9 @@ public class WidgetDebug : MonoBehaviour
 		if (LevelManager.Instance.LevelLock != null)
 		{
 			menu.insert_into_menu("Remaining: " + StringDefinitions.build_timer(LevelManager.Instance.LevelLock.TimeRemainingSeconds));
-			menu.insert_into_menu("End in 5:00",        () => {});
-			menu.insert_into_menu("End in 1:00",        () => {});
-			menu.insert_into_menu("End now",            () => {});
+			menu.insert_into_menu("End in 5:00",        () => {LevelManager.Instance.LevelLock.debug_end_early(300.0f);});
+			menu.insert_into_menu("End in 1:00",        () => {LevelManager.Instance.LevelLock.debug_end_early(60.0f);});
+			menu.insert_into_menu("End now",            () => {LevelManager.Instance.LevelLock.debug_end_early(0.0f);});
 		}
 		
 		open_sub_menu(menu);
@@ -360,11 +361,11 @@ public class WidgetDebug : MonoBehaviour
 		
 		menu.insert_into_menu("Player Rating: " + DynamicDifficultyManager.Instance.PlayerRating.ToString("0.000"));
 		
-		menu.insert_into_menu("+ 1.0", () => {});
-		menu.insert_into_menu("- 1.0", () => {});
+		menu.insert_into_menu("+ 1.0", () => {DynamicDifficultyManager.Instance.debug_change_player_rating(1.0f);});
+		menu.insert_into_menu("- 1.0", () => {DynamicDifficultyManager.Instance.debug_change_player_rating(-1.0f);});
 		
-		menu.insert_into_menu("+ 0.1", () => {});
-		menu.insert_into_menu("- 0.1", () => {});
+		menu.insert_into_menu("+ 0.1", () => {DynamicDifficultyManager.Instance.debug_change_player_rating(0.1f);});
+		menu.insert_into_menu("- 0.1", () => {DynamicDifficultyManager.Instance.debug_change_player_rating(-0.1f);});
 
 		open_sub_menu(menu);
 	}
@@ -376,14 +377,14 @@ public class WidgetDebug : MonoBehaviour
 		
 		menu.insert_into_menu("Current AP: " + DynamicDifficultyManager.Instance.CurrentLevelAssistPoints.ToString("N0"), on_assist_points_menu);
 		
-		menu.insert_into_menu("Max", () => {});
-		menu.insert_into_menu("Min", () => {});
+		menu.insert_into_menu("Max", () => {DynamicDifficultyManager.Instance.debug_change_assist_points(DynamicDifficultyManager.Instance.MaxAssistPoints);});
+		menu.insert_into_menu("Min", () => {DynamicDifficultyManager.Instance.debug_change_assist_points(-DynamicDifficultyManager.Instance.MaxAssistPoints);});
 		
-		menu.insert_into_menu("+ 1000.0", () => {});
-		menu.insert_into_menu("- 1000.0", () => {});
+		menu.insert_into_menu("+ 1000.0", () => {DynamicDifficultyManager.Instance.debug_change_assist_points(1000.0f);});
+		menu.insert_into_menu("- 1000.0", () => {DynamicDifficultyManager.Instance.debug_change_assist_points(-1000.0f);});
 		
-		menu.insert_into_menu("+ 100.0", () => {});
-		menu.insert_into_menu("- 100.0", () => {});
+		menu.insert_into_menu("+ 100.0", () => {DynamicDifficultyManager.Instance.debug_change_assist_points(100.0f);});
+		menu.insert_into_menu("- 100.0", () => {DynamicDifficultyManager.Instance.debug_change_assist_points(-100.0f);});
 
 		open_sub_menu(menu);
 	}
@@ -403,7 +404,7 @@ public class WidgetDebug : MonoBehaviour
 			menu.insert_into_menu("Num Activated Total: " + Statistics.NumIncentPowerUpActivated.ToString("N0"));
 			menu.insert_into_menu("Num Activated Today: " + PowerUpManager.Instance.NumIncentActivated.ToString("N0"));
 			menu.insert_into_menu("Num Remaining Today: " + PowerUpManager.Instance.NumRemainingIncent.ToString("N0"));
-			menu.insert_into_menu("Ready Early", () => {});
+			menu.insert_into_menu("Ready Early", () => {PowerUpManager.Instance.debug_ready_incent();});
 		}
 		
 		open_sub_menu(menu);
@@ -442,7 +443,7 @@ public class WidgetDebug : MonoBehaviour
 		menu.insert_into_menu(StringDefinitions.DISPLAY_NAMES_PLAYER_RESOURCE_PLURAL[PlayerResourceType.Lives] + "...",                () => {on_resource_sub_menu(PlayerResourceType.Lives);});
 		menu.insert_into_menu("Power Ups...", on_resource_power_up_menu);
 		
-		menu.insert_into_menu("Reset All", () => {});
+		menu.insert_into_menu("Reset All", () => {MonoBehaviourSingleton<PlayerResourceManager>.Instance.debug_reset_all();});
 
 		open_sub_menu(menu);
 	}
@@ -524,13 +525,13 @@ public class WidgetDebug : MonoBehaviour
 		else if (MonoBehaviourSingleton<ProductManager>.Instance.HasPurchasedMaxLivesIAP)
 		{
 			menu.insert_into_menu("Unavailable::Already Purchased");
-			menu.insert_into_menu("Reset Purchase History",  () => {});
+			menu.insert_into_menu("Reset Purchase History",  () => {MonoBehaviourSingleton<ProductManager>.Instance.debug_reset_purchase_history();});
 		}
 		else
 		{
 			menu.insert_into_menu(string.Format("RPI: {0}", ABVariables.LIVES_MAX_IAP_RPI.Value));
 			menu.insert_into_menu(string.Format("Remaining Attempts (Popup): {0}", PopupLivesMaxIAP.LevelAttempts - Statistics.TotalAttempts));
-			menu.insert_into_menu("Ready now", () => {});
+			menu.insert_into_menu("Ready now", () => {PopupLivesMaxIAP.debug_auto_show_early();});
 		}
 		
 		open_sub_menu(menu);
@@ -551,9 +552,9 @@ public class WidgetDebug : MonoBehaviour
 			
 			menu.insert_into_menu(string.Format("Ready: {0} {1}", date_ready.ToShortDateString(), date_ready.ToLongTimeString()));
 			menu.insert_into_menu("Remaining: " + StringDefinitions.build_timer(MonoBehaviourSingleton<PlayerResourceManager>.Instance.SecondsUntilLifeReady));
-			menu.insert_into_menu("Ready in 5:00",  () => {});
-			menu.insert_into_menu("Ready in 1:00",  () => {});
-			menu.insert_into_menu("Ready now",      () => {});
+			menu.insert_into_menu("Ready in 5:00",  () => {MonoBehaviourSingleton<PlayerResourceManager>.Instance.debug_ready_life_early(300.0f);});
+			menu.insert_into_menu("Ready in 1:00",  () => {MonoBehaviourSingleton<PlayerResourceManager>.Instance.debug_ready_life_early(60.0f);});
+			menu.insert_into_menu("Ready now",      () => {MonoBehaviourSingleton<PlayerResourceManager>.Instance.debug_ready_life_early(0.0f);});
 		}
 		
 		open_sub_menu(menu);
@@ -614,8 +615,8 @@ public class WidgetDebug : MonoBehaviour
 		}
 		
 		menu.insert_into_menu("Rate Us",                    () => {show_popup<PopupRateUs>();});
-		menu.insert_into_menu("Complete All Tutorials",     () => {});
-		menu.insert_into_menu("Reset All Tutorials",        () => {});
+		menu.insert_into_menu("Complete All Tutorials",     () => {MonoBehaviourSingleton<TutorialManager>.Instance.debug_toggle_all_tutorials(true, false);});
+		menu.insert_into_menu("Reset All Tutorials",        () => {MonoBehaviourSingleton<TutorialManager>.Instance.debug_toggle_all_tutorials(false, false);});
 		
 		menu.insert_into_menu("Change Debug Anchor",        change_anchor);
 		menu.insert_into_menu("Hide Widget",                toggle_visibility);
@@ -642,7 +643,7 @@ public class WidgetDebug : MonoBehaviour
 		
 		if (GameplayAutomation.Instance.Active)
 		{
-			menu.insert_into_menu("[92CD00]Automate", () => {});
+			menu.insert_into_menu("[92CD00]Automate", () => {GameplayAutomation.Instance.stop();});
 		}
 		else
 		{
@@ -785,7 +786,7 @@ public class WidgetDebug : MonoBehaviour
 			menu.insert_into_menu("Save Type: " + key, () => {on_cloud_save_ids_menu(key, ids);});
 		}
 
-		menu.insert_into_menu("Post (Save)", () => {});
+		menu.insert_into_menu("Post (Save)", () => {BoACloudSaveManager.post();});
 
 		string last_facebook_id = BoACloudSaveManager.LastPostedFacebookId;
 
@@ -859,9 +860,9 @@ public class WidgetDebug : MonoBehaviour
 		menu.insert_into_menu("Daily Gifts Acquired: " + Statistics.NumDailyGiftCollected.ToString("N0"));
 		menu.insert_into_menu(string.Format("Ready: {0} {1}", date_ready.ToShortDateString(), date_ready.ToLongTimeString()));
 		menu.insert_into_menu("Remaining: " + StringDefinitions.build_timer(PopupDailyGift.SecondsUntilGiftReady));
-		menu.insert_into_menu("Ready in 5:00",  () => {});
-		menu.insert_into_menu("Ready in 1:00",  () => {});
-		menu.insert_into_menu("Ready now",      () => {});
+		menu.insert_into_menu("Ready in 5:00",  () => {PopupDailyGift.debug_ready_gift_early(300.0f);});
+		menu.insert_into_menu("Ready in 1:00",  () => {PopupDailyGift.debug_ready_gift_early(60.0f);});
+		menu.insert_into_menu("Ready now",      () => {PopupDailyGift.debug_ready_gift_early(0.0f);});
 		
 		open_sub_menu(menu);
 	}
@@ -899,7 +900,7 @@ public class WidgetDebug : MonoBehaviour
 			menu.insert_into_menu("Login", () => {GCFacebookManager.Instance.login();});
 		}
 		
-		menu.insert_into_menu("Delete Saved Data", () => {});
+		menu.insert_into_menu("Delete Saved Data", () => {MonoBehaviourSingleton<SocialManager>.Instance.debug_delete_save_data();});
 		
 		open_sub_menu(menu);
 	}
@@ -990,7 +991,7 @@ public class WidgetDebug : MonoBehaviour
 		
 		menu.insert_into_menu(string.Format("{0}Allow Flushing: {1}", Main.IsFlushingAllowed ? COLOR_ACTIVE : string.Empty, Main.IsFlushingAllowed), () => {Main.IsFlushingAllowed = !Main.IsFlushingAllowed;});
 		menu.insert_into_menu("Flush Now!",         MonoBehaviourSingleton<ResourceManager>.Instance.flush);
-		menu.insert_into_menu("Save",               () => {});
+		menu.insert_into_menu("Save",               () => {MonoBehaviourSingleton<Main>.Instance.debug_save();});
 		
 		menu.insert_into_menu("Delete Data & Quit", () => {(new GameObject()).AddComponent<DebugDataWipe>();});
 		
@@ -1025,7 +1026,7 @@ public class WidgetDebug : MonoBehaviour
 		
 		menu.insert_into_menu("Add...", () => {on_session_add_menu();});
 		menu.insert_into_menu("Subtract...", () => {on_session_subtract_menu();});
-		menu.insert_into_menu("[BB0000]Clear", () => {});
+		menu.insert_into_menu("[BB0000]Clear", () => {Main.debug_change_session(-Main.Session);});
 		
 		open_sub_menu(menu);
 	}
@@ -1036,10 +1037,10 @@ public class WidgetDebug : MonoBehaviour
 		FunctionMenu menu = new FunctionMenu(on_session_add_menu);
 		
 		menu.insert_into_menu("Session: " + Main.Session);
-		menu.insert_into_menu("+1", () => {});
-		menu.insert_into_menu("+10", () => {});
-		menu.insert_into_menu("+100", () => {});
-		menu.insert_into_menu("+1,000", () => {});
+		menu.insert_into_menu("+1", () => {Main.debug_change_session(1);});
+		menu.insert_into_menu("+10", () => {Main.debug_change_session(10);});
+		menu.insert_into_menu("+100", () => {Main.debug_change_session(100);});
+		menu.insert_into_menu("+1,000", () => {Main.debug_change_session(1000);});
 
 		open_sub_menu(menu);
 	}
@@ -1050,10 +1051,10 @@ public class WidgetDebug : MonoBehaviour
 		FunctionMenu menu = new FunctionMenu(on_session_subtract_menu);
 		
 		menu.insert_into_menu("Session: " + Main.Session);
-		menu.insert_into_menu("-1", () => {});
-		menu.insert_into_menu("-10", () => {});
-		menu.insert_into_menu("-100", () => {});
-		menu.insert_into_menu("-1,000", () => {});
+		menu.insert_into_menu("-1", () => {Main.debug_change_session(-1);});
+		menu.insert_into_menu("-10", () => {Main.debug_change_session(-10);});
+		menu.insert_into_menu("-100", () => {Main.debug_change_session(-100);});
+		menu.insert_into_menu("-1,000", () => {Main.debug_change_session(-1000);});
 
 		open_sub_menu(menu);
 	}
@@ -1079,14 +1080,14 @@ public class WidgetDebug : MonoBehaviour
 		if (IAPHelper.IsSaleActive)
 		{
 			menu.insert_into_menu("Remaining: " + StringDefinitions.build_timer(SaleCurrencyPremiumBase.TimeRemainingSeconds));
-			menu.insert_into_menu("End in 5:00",        () => {});
-			menu.insert_into_menu("End in 1:00",        () => {});
-			menu.insert_into_menu("End now",            () => {});
+			menu.insert_into_menu("End in 5:00",        () => {SaleCurrencyPremiumBase.debug_end_early(300.0f);});
+			menu.insert_into_menu("End in 1:00",        () => {SaleCurrencyPremiumBase.debug_end_early(60.0f);});
+			menu.insert_into_menu("End now",            () => {SaleCurrencyPremiumBase.debug_end_early(0.0f);});
 		}
 		else
 		{
 			menu.insert_into_menu(string.Format("Gems Count: {0}/{1}", MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount(PlayerResourceType.CurrencyPremium), ABVariables.SALE_ACTIVATION_CURRENCY_PREMIUM.Value));
-			menu.insert_into_menu("Apply Conditions", () => {});
+			menu.insert_into_menu("Apply Conditions", () => {SaleCurrencyPremiumBase.debug_apply_conditions();});
 		}
 		
 		menu.insert_into_menu("Process Sales", IAPHelper.process_sales);
@@ -1107,9 +1108,9 @@ public class WidgetDebug : MonoBehaviour
 			
 			menu.insert_into_menu(string.Format("Auto Show: {0} {1}", date_ready.ToShortDateString(), date_ready.ToLongTimeString()));
 			menu.insert_into_menu("Remaining: " + StringDefinitions.build_timer(PopupStarterPack.SecondsUntilAutoShow));
-			menu.insert_into_menu("Ready in 5:00",  () => {});
-			menu.insert_into_menu("Ready in 1:00",  () => {});
-			menu.insert_into_menu("Ready now",      () => {});
+			menu.insert_into_menu("Ready in 5:00",  () => {PopupStarterPack.debug_auto_show_early(300.0f);});
+			menu.insert_into_menu("Ready in 1:00",  () => {PopupStarterPack.debug_auto_show_early(60.0f);});
+			menu.insert_into_menu("Ready now",      () => {PopupStarterPack.debug_auto_show_early(0.0f);});
 		}
 		else if (MonoBehaviourSingleton<ProductManager>.Instance.HasPurchasedProductIAP)
 		{
@@ -1122,7 +1123,7 @@ public class WidgetDebug : MonoBehaviour
 			menu.insert_into_menu("Shop RPI: "          + ABVariables.STARTER_POPUP_CURRENCY_PREMIUM_RPI.Value);
 		}
 		
-		menu.insert_into_menu("Reset Purchase History", () => {});
+		menu.insert_into_menu("Reset Purchase History", () => {StarterPack.Product.debug_reset_purchase_history();});
 		
 		open_sub_menu(menu);
 	}
@@ -1200,6 +1201,7 @@ public class WidgetDebug : MonoBehaviour
 	//////////
 	private void set_level_progression_index(LevelDefinition level_definition)
 	{
+		LevelManager.Instance.debug_set_current_progression_index(level_definition.Index);
 	}
 
 	//////////
