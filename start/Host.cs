@@ -137,13 +137,29 @@ public static class Host
 		return (name.StartsWith("m_") ? name.Substring(2) : name).Replace("_", "").ToLowerInvariant();
 	}
 
+	static readonly Dictionary<string, string> s_ui_prefab_paths = ui_prefab_fields().ToDictionary(f => normalized(f.Name), f => UI_PREFAB_PATH + f.Name);
+
+	// The Resources path of a UI type's prefab, or null: its id's field is the type's name in snake case (but PopupPurchaseFailed's
+	// is m_popup_purchased_failed).
+	static string ui_prefab_path(Type type)
+	{
+		string path;
+		s_ui_prefab_paths.TryGetValue(type == typeof(PopupPurchaseFailed) ? "popuppurchasedfailed" : type.Name.ToLowerInvariant(), out path);
+		return path;
+	}
+
 	/// <summary>
 	/// The prefab UIPrefabReferences loads for a UI type, registered with its component and placeholders.
 	/// </summary>
 	public static T ui_prefab<T>(string json = null) where T : Component
 	{
-		FieldInfo field = ui_prefab_fields().First(f => normalized(f.Name) == typeof(T).Name.ToLowerInvariant());
-		return prefab<T>(UI_PREFAB_PATH + field.Name, json, LayerMask.NameToLayer("UI"));
+		return prefab<T>(ui_prefab_path(typeof(T)), json, LayerMask.NameToLayer("UI"));
+	}
+
+	// The component of a UI prefab already registered.
+	static T loaded_ui_prefab<T>() where T : Component
+	{
+		return Resources.Load<GameObject>(ui_prefab_path(typeof(T))).GetComponentInChildren<T>(true);
 	}
 
 	// ResourceRecords (the asset that maps resource ids to Resources paths) and UIPrefabReferences' ids.
@@ -202,7 +218,7 @@ public static class Host
 		prefab<GCFacebookManager>("GCFacebook");
 		register_map_prefabs();
 		ui_prefab<PopupQuitGame>();
-		ui_prefab<PopupSettings>();
+		ui_prefab<PopupSettings>("{\"m_privacy_url\":\"" + PRIVACY_URL + "\"}");
 		register_popup_story_progression();
 		register_widget_debug();
 
@@ -236,11 +252,16 @@ public static class Host
 		enemy_prefabs();
 		register_out_of_balls_popups();
 		create_gameplay_automation();
+		register_ui_widgets();
+		register_ui_prefabs();
 
 		Main main = create<Main>("Main", null, null, false);
 		main.gameObject.SetActive(true);
 		return main;
 	}
+
+	/// <summary>The privacy policy the settings link to.</summary>
+	public const string PRIVACY_URL = "https://example.com/privacy";
 
 	// The HUD and the toaster stay up during play: they do not pause the world as screens and popups do.
 	const string NOT_PAUSING_WORLD = "{\"m_pauses_world\":false}";
@@ -446,17 +467,14 @@ public static class Host
 		product_standard(manager, PlayerResourceType.LevelBalls, 1, 5);
 		PlayerResourceType[] power_ups = { PlayerResourceType.PowerUpExplosiveBarrel, PlayerResourceType.PowerUpFireball, PlayerResourceType.PowerUpLightningBall,
 			PlayerResourceType.PowerUpMagnetPaddle, PlayerResourceType.PowerUpMeteorStorm, PlayerResourceType.PowerUpLevelBalls };
-		int[] power_up_amounts = { 1, 3, 7 };
 		foreach (PlayerResourceType type in power_ups)
 		{
-			for (int variant = 1; variant <= power_up_amounts.Length; variant++)
+			for (int variant = 1; variant <= POWER_UP_PRODUCT_AMOUNTS.Length; variant++)
 			{
-				product_standard(manager, type, variant, power_up_amounts[variant - 1]);
+				product_standard(manager, type, variant, POWER_UP_PRODUCT_AMOUNTS[variant - 1]);
 			}
 		}
-		foreach (ProductIAPCurrencyPremium.Variant variant in new[] { ProductIAPCurrencyPremium.Variant.One, ProductIAPCurrencyPremium.Variant.Two,
-			ProductIAPCurrencyPremium.Variant.Three, ProductIAPCurrencyPremium.Variant.Four, ProductIAPCurrencyPremium.Variant.Five,
-			ProductIAPCurrencyPremium.Variant.Six, ProductIAPCurrencyPremium.Variant.Seven, ProductIAPCurrencyPremium.Variant.PackOne })
+		foreach (ProductIAPCurrencyPremium.Variant variant in GEM_PRODUCT_VARIANTS.Concat(new[] { ProductIAPCurrencyPremium.Variant.PackOne }))
 		{
 			ProductIAPCurrencyPremium product = create<ProductIAPCurrencyPremium>("CurrencyPremium" + variant, string.Format("{{\"m_variant\":{0},\"m_sort_weight\":{0}}}", (int)variant), manager.transform);
 			if (variant == ProductIAPCurrencyPremium.Variant.PackOne)
@@ -468,6 +486,12 @@ public static class Host
 		}
 		create<ProductIAPLivesMax>("MaxLivesOne", string.Format("{{\"m_variant\":{0}}}", (int)ProductIAPLivesMax.Variant.One), manager.transform);
 	}
+
+	/// <summary>The amounts of a power-up's products, and the gem packs (the starter pack aside).</summary>
+	static readonly int[] POWER_UP_PRODUCT_AMOUNTS = { 1, 3, 7 };
+	static readonly ProductIAPCurrencyPremium.Variant[] GEM_PRODUCT_VARIANTS = { ProductIAPCurrencyPremium.Variant.One, ProductIAPCurrencyPremium.Variant.Two,
+		ProductIAPCurrencyPremium.Variant.Three, ProductIAPCurrencyPremium.Variant.Four, ProductIAPCurrencyPremium.Variant.Five,
+		ProductIAPCurrencyPremium.Variant.Six, ProductIAPCurrencyPremium.Variant.Seven };
 
 	static ProductStandardPlayerResource product_standard(ProductManager manager, PlayerResourceType type, int variant, int amount)
 	{
@@ -544,6 +568,8 @@ public static class Host
 		facebook_list_popup<PopupFacebookRequest>();
 		facebook_list_popup<PopupFacebookInbox>();
 		ui_prefab<PopupFacebookLimitReached>();
+		// Signing in gives up after its time-out.
+		ui_prefab<PopupFacebookConnecting>("{\"m_time_out\":10}");
 		// The lives a friend's agreement gives fly off the inbox.
 		ui_prefab<FlyoffPopupLives>();
 	}
@@ -699,7 +725,7 @@ public static class Host
 	{
 		foreach (PopupOutOfBalls popup in new PopupOutOfBalls[] { ui_prefab<PopupOutOfBalls>(), ui_prefab<PopupSoClose>() })
 		{
-			create<WidgetProductPlayerResource>("WidgetProduct", null, popup.transform.Find("m_widget_product_parent"));
+			product_widgets<WidgetProductPlayerResource>(popup, 1);
 		}
 	}
 
@@ -741,6 +767,78 @@ public static class Host
 		else
 		{
 			entries.Add(entry);
+		}
+	}
+
+	#endregion
+
+	#region The UI's widgets and the other UI prefabs
+
+	// The widgets the UI finds under its prefabs, which the placeholders do not bind: on PopupLevelReady a power-up widget per
+	// pre-level power-up, on the Toaster's toast one per pre-launch power-up; the product widgets of the shop's popups, one per
+	// product each lists; the generic message's label; on HUDTop the objective's progress and its icon, shown in a level only.
+	static void register_ui_widgets()
+	{
+		List<PowerUpBase> power_ups = MonoBehaviourSingleton<PowerUpManager>.Instance.PowerUps;
+		foreach (PowerUpActivationType type in new[] { PowerUpActivationType.PreLevel, PowerUpActivationType.PreLaunch })
+		{
+			Transform parent = (type == PowerUpActivationType.PreLevel ? (Component)loaded_ui_prefab<PopupLevelReady>() : loaded_ui_prefab<Toaster>().ToastPowerUpPreLaunch)
+				.transform.Find("m_widget_power_up_parent");
+			for (int i = 0; i < power_ups.Count(p => p.PowerUpActivationType == type); i++)
+			{
+				add<WidgetPowerUp>(child(parent, "WidgetPowerUp" + i));
+			}
+		}
+
+		product_widgets<WidgetProductPlayerResource>(loaded_ui_prefab<PopupLives>(), 1);
+		product_widgets<WidgetProductPlayerResource>(ui_prefab<PopupPowerUpPreLevel>(), POWER_UP_PRODUCT_AMOUNTS.Length);
+		product_widgets<WidgetProductPlayerResource>(ui_prefab<PopupPowerUpPreLaunch>(), POWER_UP_PRODUCT_AMOUNTS.Length);
+		product_widgets<WidgetProductIAP>(ui_prefab<PopupCurrencyPremium>(), GEM_PRODUCT_VARIANTS.Length);
+		product_widgets<WidgetProductIAP>(ui_prefab<PopupSaleCurrencyPremium>(), GEM_PRODUCT_VARIANTS.Length);
+		product_widgets<WidgetProductIAP>(ui_prefab<PopupLivesMaxIAP>(), 1);
+
+		// The starter pack shows its gems and its two power-ups: an attach point and an amount label for each.
+		WidgetProductStarterPack starter_pack = ui_prefab<PopupStarterPack>().GetComponentInChildren<WidgetProductStarterPack>(true);
+		List<string> attach = new List<string>(), labels = new List<string>();
+		for (int i = 0; i < 3; i++)
+		{
+			attach.Add(reference(child(starter_pack.transform, "Attach" + i).transform));
+			labels.Add(reference(child(starter_pack.transform, "Label" + i).AddComponent<UILabel>()));
+		}
+		JsonUtility.FromJsonOverwrite("{\"m_widgets_attach\":[" + string.Join(",", attach) + "],\"m_labels_amount\":[" + string.Join(",", labels) + "]}", starter_pack);
+
+		PopupGenericMessage message = loaded_ui_prefab<PopupGenericMessage>();
+		JsonUtility.FromJsonOverwrite("{\"m_message_label\":[" + reference(child(message.transform, "Message").AddComponent<UILabel>()) + "]}", message);
+
+		Transform in_level = loaded_ui_prefab<HUDTop>().transform.Find("m_display_in_level");
+		in_level.gameObject.SetActive(false);
+		GameObject progress = child(in_level, "WidgetObjectiveProgress");
+		add<WidgetObjectiveProgress>(progress);
+		add<WidgetObjectiveIcon>(child(progress.transform, "WidgetObjectiveIcon"));
+	}
+
+	static void product_widgets<T>(PopupProducts popup, int count) where T : WidgetProductBase
+	{
+		for (int i = 0; i < count; i++)
+		{
+			add<T>(child(popup.transform.Find("m_widget_product_parent"), "WidgetProduct" + i));
+		}
+	}
+
+	// Every other UI prefab UIPrefabReferences maps, in its plainest form. The gesture tutorial stays up while the player
+	// launches the ball: it does not pause the world.
+	static void register_ui_prefabs()
+	{
+		// The message that no video is ready goes by itself.
+		ui_prefab<PopupVideoNotReady>("{\"m_dismiss_delay\":3}");
+		MethodInfo ui_prefab_method = typeof(Host).GetMethod("ui_prefab");
+		foreach (Type type in typeof(UIPrefabReferences).Assembly.GetTypes().Where(t => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract))
+		{
+			string path = ui_prefab_path(type);
+			if (path != null && Resources.Load<GameObject>(path) == null)
+			{
+				ui_prefab_method.MakeGenericMethod(type).Invoke(null, new object[] { type == typeof(TutorialInputGesture) ? NOT_PAUSING_WORLD : null });
+			}
 		}
 	}
 
@@ -836,8 +934,7 @@ public static class Host
 			MonoBehaviourSingleton<DynamicDifficultyManager>.Instance);
 
 		// The toast of the level's balls: its background's width for each number of starting balls.
-		FieldInfo toaster_field = ui_prefab_fields().First(f => normalized(f.Name) == "toaster");
-		ToastLevelBalls toast_level_balls = Resources.Load<GameObject>(UI_PREFAB_PATH + toaster_field.Name).GetComponentInChildren<ToastLevelBalls>(true);
+		ToastLevelBalls toast_level_balls = loaded_ui_prefab<Toaster>().GetComponentInChildren<ToastLevelBalls>(true);
 		JsonUtility.FromJsonOverwrite("{\"m_flyoff_delay\":0.1,\"m_background_widths\":[100,150,200,250,300,350,400,450,500,550]}", toast_level_balls);
 
 		// The message a pin shows for a level not yet unlocked.
@@ -853,6 +950,9 @@ public static class Host
 		ui_prefab<FlyoffTextDown>();
 		ui_prefab<FlyoffTextDownPaddle>();
 		ui_prefab<FlyoffTextUp>();
+		// The power-ups flying to their widgets.
+		ui_prefab<FlyoffPopupPowerUp>();
+		ui_prefab<FlyoffScreenPowerUp>();
 
 		for (int i = 0; i < LEVEL_COUNT; i++)
 		{
@@ -1028,7 +1128,7 @@ public static class Host
 		// The gems flying from caught loot to the gems toast.
 		ui_prefab<FlyoffScreenCurrencyPremium>();
 		create_ui_camera();
-		flyoff_text_paths();
+		flyoff_paths();
 
 		JsonUtility.FromJsonOverwrite(string.Format("{{\"m_villager_resource_ids\":[{{\"m_resource_id\":{{\"m_id\":{0}}},\"m_variant\":0}}]}}", VILLAGER_RESOURCE_ID),
 			MonoBehaviourSingleton<VillagerManager>.Instance);
@@ -1049,14 +1149,18 @@ public static class Host
 		go.SetActive(true);
 	}
 
-	// The text flyoffs' paths (rising from where the loot was caught), which they shift by when they drop instead.
-	static void flyoff_text_paths()
+	/// <summary>How long a flyoff takes along its path (seconds).</summary>
+	public const float FLYOFF_PATH_DURATION = 0.5f;
+
+	// The flyoffs' paths: the texts rise from where the loot was caught (they shift by it when they drop instead), the
+	// power-ups fly the same way.
+	static void flyoff_paths()
 	{
-		foreach (Type type in new[] { typeof(FlyoffTextDown), typeof(FlyoffTextDownPaddle), typeof(FlyoffTextUp) })
+		foreach (Type type in new[] { typeof(FlyoffTextDown), typeof(FlyoffTextDownPaddle), typeof(FlyoffTextUp), typeof(FlyoffPopupPowerUp), typeof(FlyoffScreenPowerUp) })
 		{
-			FieldInfo field = ui_prefab_fields().First(f => normalized(f.Name) == type.Name.ToLowerInvariant());
-			Choreography flyoff = (Choreography)Resources.Load<GameObject>(UI_PREFAB_PATH + field.Name).GetComponentInChildren(type, true);
-			JsonUtility.FromJsonOverwrite("{\"m_points\":[{\"x\":0,\"y\":0,\"z\":0},{\"x\":0,\"y\":40,\"z\":0},{\"x\":0,\"y\":80,\"z\":0}],\"m_duration\":0.5}", flyoff.BezierPath);
+			Choreography flyoff = (Choreography)Resources.Load<GameObject>(ui_prefab_path(type)).GetComponentInChildren(type, true);
+			JsonUtility.FromJsonOverwrite("{\"m_points\":[{\"x\":0,\"y\":0,\"z\":0},{\"x\":0,\"y\":40,\"z\":0},{\"x\":0,\"y\":80,\"z\":0}],\"m_duration\":" +
+				FLYOFF_PATH_DURATION.ToString(System.Globalization.CultureInfo.InvariantCulture) + "}", flyoff.BezierPath);
 		}
 	}
 
@@ -1203,8 +1307,7 @@ public static class Host
 	// The boss's health on HUDTop in a boss level: a row of pips, each a frame with its coloured fill.
 	static void boss_health_widget()
 	{
-		FieldInfo hud_top_field = ui_prefab_fields().First(f => normalized(f.Name) == "hudtop");
-		WidgetObjectiveBoss widget = Resources.Load<GameObject>(UI_PREFAB_PATH + hud_top_field.Name).GetComponentInChildren<WidgetObjectiveBoss>(true);
+		WidgetObjectiveBoss widget = loaded_ui_prefab<HUDTop>().GetComponentInChildren<WidgetObjectiveBoss>(true);
 		foreach (string pip in new[] { "m_pip_left", "m_pip_center", "m_pip_right" })
 		{
 			child(widget.transform.Find(pip), "Fill").AddComponent<UISprite>();

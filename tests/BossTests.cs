@@ -11,7 +11,7 @@ public class BossTests
 	static WorldObjectBase start_boss_level()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		LevelDefinition definition = MonoBehaviourSingleton<LevelManager>.Instance.LevelDefinitions[0];
 		JsonUtility.FromJsonOverwrite("{\"m_level_type\":" + (int)LevelType.DestroyBoss + "}", definition);
 		definition.setup(definition.Index, definition.DisplayIndex);

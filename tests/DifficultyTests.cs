@@ -26,7 +26,7 @@ public class DifficultyTests
 	public void a_level_won_after_losing_two_balls_is_graded_down_and_the_rating_follows()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		Host.start_level(0);
 		LevelEndTests.lose_ball();
 		LevelEndTests.lose_ball();
@@ -43,7 +43,7 @@ public class DifficultyTests
 	public void a_replayed_level_keeps_its_first_grade()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		Host.start_level(0);
 		win(true);
 		Assert.Equal(1f, grade(0));
@@ -61,7 +61,7 @@ public class DifficultyTests
 	public void each_attempt_at_the_current_level_adds_assist_points()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		Host.start_level(0);
 		int first = difficulty.CurrentLevelAssistPoints;
 		Assert.Equal(ABVariables.ASSIST_POINTS_MIN_GAIN.Value, first);

@@ -27,7 +27,7 @@ public class FriendsTests : LoggedTest
 		FB.add_friend_for_test(null, null);
 		foreach (string id in friend_ids) FB.add_friend_for_test(id, "Friend " + id);
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		PlayerLoop.RunUntil(() => GCFacebookManager.Instance.FriendsLoaded, 100);
 	}
 

@@ -31,7 +31,7 @@ public class GameplayTests
 	public void a_drag_up_from_the_paddle_then_release_launches_the_ball_along_the_aim_and_spends_a_level_ball()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		Host.start_level(0);
 		int level_balls = resources.get_amount(PlayerResourceType.LevelBalls);
 
@@ -49,7 +49,7 @@ public class GameplayTests
 	public void a_touch_that_never_drags_above_the_paddle_does_not_launch()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		Host.start_level(0);
 		Vector2 center = paddle.LaunchTransformCenter.position;
 
@@ -67,7 +67,7 @@ public class GameplayTests
 	public void the_paddle_follows_a_held_touch_within_its_range()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		Host.start_level(0);
 		launch_ball(new Vector2(-0.3f, 1f));
 
@@ -90,7 +90,7 @@ public class GameplayTests
 	public void the_ball_bounces_off_the_top_edge_destroys_the_brick_it_hits_and_scores()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		Host.start_level(0);
 		Ball ball = launch_ball(new Vector2(0.5f, 4f));
 
@@ -107,7 +107,7 @@ public class GameplayTests
 	public void a_ball_that_reaches_the_paddle_bounces_back_up()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		Host.start_level(0);
 		Ball ball = launch_ball(new Vector2(0.5f, 4f));
 		PlayerLoop.RunUntil(() => world_objects.get_spawned_object_count(Vitality.One) < Host.LEVEL_BRICK_CELLS.Length, 600);
@@ -129,7 +129,7 @@ public class GameplayTests
 	public void a_ball_lost_in_the_fail_zone_is_counted_and_the_next_ball_waits_on_the_paddle()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		Host.start_level(0);
 		launch_ball(new Vector2(0.5f, 4f));
 
@@ -145,10 +145,13 @@ public class GameplayTests
 	public void destroying_every_brick_completes_the_level_objectives()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		LevelBase level = Host.start_level(0);
 		ObjectiveBase completed = null;
 		LevelBase.on_all_objectives_complete_event += objective => completed = objective;
+		// HUDTop shows the objective's progress in the level.
+		UILabel progress = UIManager.HUDTop.GetComponentInChildren<WidgetObjectiveProgress>().transform.Find("m_label_progress").GetComponent<UILabel>();
+		Assert.Equal("0/" + Host.LEVEL_BRICK_CELLS.Length, progress.text);
 		launch_ball(Vector2.up);
 
 		foreach (WorldObjectBase brick in world_objects.get_world_objects(WorldObjectType.Brick))
@@ -160,5 +163,6 @@ public class GameplayTests
 
 		Assert.NotNull(completed);
 		Assert.Equal(1f, level.ObjectivesProgress);
+		Assert.Equal(Host.LEVEL_BRICK_CELLS.Length + "/" + Host.LEVEL_BRICK_CELLS.Length, progress.text);
 	}
 }

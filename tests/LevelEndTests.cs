@@ -35,7 +35,7 @@ public class LevelEndTests
 	public void winning_a_level_gives_a_life_advances_the_progression_and_celebrates()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		Host.start_level(0);
 		int lives = resources.get_amount(PlayerResourceType.Lives);
 		balls.debug_launch_ball(Vector2.up);
@@ -54,7 +54,7 @@ public class LevelEndTests
 	public void a_won_level_keeps_its_score_and_stars_and_continue_returns_to_the_map()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		Host.start_level(0);
 		balls.debug_launch_ball(Vector2.up);
 		destroy_all_bricks();
@@ -78,7 +78,7 @@ public class LevelEndTests
 	public void running_out_of_balls_before_the_lightning_ball_unlocks_shows_level_lost_then_level_failed()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		Host.start_level(0);
 
 		lose_ball();
@@ -107,7 +107,7 @@ public class LevelEndTests
 	public void retry_after_failing_quits_the_level_and_offers_it_again()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		PopupLevelFailed failed = fail_level();
 		LevelDefinition level = levels.CurrentLevelDefinition;
 		resources.set_amount(PlayerResourceType.Lives, 1, PlayerResourceSource.LifeRegen);
@@ -124,7 +124,7 @@ public class LevelEndTests
 	public void retry_without_a_life_offers_lives_and_stays_in_the_failed_level()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		PopupLevelFailed failed = fail_level();
 		resources.set_amount(PlayerResourceType.Lives, 0, PlayerResourceSource.DebugMenu);
 
@@ -140,7 +140,7 @@ public class LevelEndTests
 	public void abandoning_a_level_quits_it_keeps_the_spent_life_and_counts_a_fail()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		Host.start_level(0);
 		int lives = resources.get_amount(PlayerResourceType.Lives);
 		PopupQuitLevel quit = popups.get<PopupQuitLevel>();

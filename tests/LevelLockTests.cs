@@ -20,7 +20,6 @@ public class LevelLockTests : LoggedTest
 		// was still the default date then): the wait starts afresh now, as for a player who reaches the roadblock in play.
 		Levels.LevelLock.debug_reset(Levels.LevelDefinitions[0]);
 		Host.ui_prefab<PopupUnlockLevel>();
-		Host.ui_prefab<PopupCurrencyPremium>();
 	}
 
 	static LevelManager Levels { get { return MonoBehaviourSingleton<LevelManager>.Instance; } }

@@ -62,7 +62,7 @@ public class LevelStartTests
 	public void play_on_level_ready_builds_the_level_sets_its_objective_and_spends_a_life()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		int lives = resources.get_amount(PlayerResourceType.Lives);
 		pin(0).on_click();
 		PlayerLoop.Run(2);

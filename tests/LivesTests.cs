@@ -49,9 +49,6 @@ public class LivesTests : LoggedTest
 	[Fact]
 	public void with_no_lives_a_level_pin_offers_a_refill_for_gems()
 	{
-		PopupLives prefab = Host.ui_prefab<PopupLives>();
-		Host.create<WidgetProductPlayerResource>("Widget0", null, prefab.transform.Find("m_widget_product_parent"));
-		Host.ui_prefab<PopupLivesMaxIAP>();
 		Resources.set_amount(PlayerResourceType.Lives, 0, PlayerResourceSource.DebugMenu);
 		Resources.add_amount(PlayerResourceType.CurrencyPremium, 100, PlayerResourceSource.DebugMenu);
 		WidgetMapPip pip = Host.create<WidgetMapPip>("Pip");

@@ -24,12 +24,10 @@ public class MetaTests
 	}
 
 	[Fact]
-	public void the_first_level_tutorials_show_once_after_the_objective_and_their_completion_is_saved()
+	public void the_first_level_tutorials_show_once_after_the_objective_a_launch_ends_them_and_their_completion_is_saved()
 	{
 		Scene.reset();
 		Scene.boot();
-		Host.ui_prefab<TutorialLevelTypeDestroyAll>();
-		Host.ui_prefab<TutorialInputGesture>();
 
 		Host.start_level(0);
 		Assert.True(PlayerLoop.RunUntil(() => Tutorials.is_active<TutorialLevelTypeDestroyAll>(), 600));
@@ -39,8 +37,11 @@ public class MetaTests
 		// Once the objective's tutorial is read, the gesture tutorial follows.
 		Assert.True(PlayerLoop.RunUntil(() => Tutorials.is_active<TutorialInputGesture>(), 60));
 		Assert.True(Tutorials.has_completed_tutorial<TutorialLevelTypeDestroyAll>());
-		Object.FindObjectOfType<TutorialInputGesture>().dismiss();
-		PlayerLoop.Run(2);
+		// The gesture tutorial leaves the world running: the player launches the ball, and the tutorial goes.
+		Assert.True(PlayerLoop.RunUntil(() => MonoBehaviourSingleton<BallManager>.Instance.BallState == BallState.PendingLaunch, 60));
+		GameplayTests.launch_ball(Vector2.up);
+		Assert.Equal(BallState.InPlay, MonoBehaviourSingleton<BallManager>.Instance.BallState);
+		Assert.False(Tutorials.is_active<TutorialInputGesture>());
 
 		Tutorials.show_tutorial<TutorialLevelTypeDestroyAll>();
 		PlayerLoop.Run(2);

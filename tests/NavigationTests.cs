@@ -86,7 +86,6 @@ public class NavigationTests
 	{
 		Scene.reset();
 		Scene.boot();
-		Host.ui_prefab<PopupSettings>("{\"m_privacy_url\":\"https://example.com/privacy\"}");
 
 		Screens.get<ScreenLogin>().on_settings_click();
 		PlayerLoop.Run(2);
@@ -102,7 +101,7 @@ public class NavigationTests
 		Assert.True(Main.VibrationOn);
 
 		settings.on_privacy_click();
-		Assert.Equal("https://example.com/privacy", Application.lastOpenedURL);
+		Assert.Equal(Host.PRIVACY_URL, Application.lastOpenedURL);
 
 		settings.on_quit_click();
 		PlayerLoop.Run(3);
@@ -114,7 +113,7 @@ public class NavigationTests
 	public void the_settings_in_a_level_pause_the_world_mute_the_music_and_sound_until_closed()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		Host.start_level(0);
 		Assert.False(Main.IsWorldPaused);
 		HUDBottom hud = UIManager.HUDBottom;

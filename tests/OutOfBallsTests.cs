@@ -21,7 +21,7 @@ public class OutOfBallsTests
 		try
 		{
 			Scene.reset();
-			Scene.boot();
+			Scene.boot_tutorials_read();
 			MonoBehaviourSingleton<LevelManager>.Instance.debug_set_current_progression_index(LIGHTNING_BALL_PROGRESSION_INDEX);
 			Assert.True(MonoBehaviourSingleton<PowerUpManager>.Instance.get_power_up<PowerUpLightningBall>().IsUnlocked);
 			play();

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -7,11 +8,28 @@ public class PowerUpTests
 	static PowerUpManager power_ups { get { return MonoBehaviourSingleton<PowerUpManager>.Instance; } }
 	static PlayerResourceManager resources { get { return MonoBehaviourSingleton<PlayerResourceManager>.Instance; } }
 
-	static WidgetPowerUp widget<T>() where T : PowerUpBase
+	// PopupLevelReady for the first level, as a tap on its pin shows it, and its widget for a pre-level power-up.
+	internal static WidgetPowerUp level_ready_widget<T>() where T : PowerUpBase
 	{
-		WidgetPowerUp widget = Host.create<WidgetPowerUp>("WidgetPowerUp");
-		widget.populate(power_ups.get_power_up<T>());
-		return widget;
+		LevelManager levels = MonoBehaviourSingleton<LevelManager>.Instance;
+		levels.prep_level(levels.LevelDefinitions[0]);
+		PopupLevelReady ready = MonoBehaviourSingleton<PopupManager>.Instance.get<PopupLevelReady>();
+		ready.show();
+		PlayerLoop.RunUntil(() => !ready.InputDisabled, 100);
+		return ready.GetComponentsInChildren<WidgetPowerUp>().First(w => w.PowerUp is T);
+	}
+
+	// The player owns one of a pre-level power-up, taps its widget on PopupLevelReady, then Play: returns when the level is set
+	// up and its first ball waits on the paddle.
+	internal static LevelBase play_with<T>() where T : PowerUpBase
+	{
+		resources.add_amount(power_ups.get_power_up<T>().PlayerResourceType, 1, PlayerResourceSource.Shop);
+		level_ready_widget<T>().on_toggle_click();
+		Assert.True(power_ups.is_queued<T>());
+		MonoBehaviourSingleton<PopupManager>.Instance.get<PopupLevelReady>().on_play_click();
+		LevelManager levels = MonoBehaviourSingleton<LevelManager>.Instance;
+		PlayerLoop.RunUntil(() => levels.CurrentLevel != null && MonoBehaviourSingleton<BallManager>.Instance.BallState == BallState.PendingLaunch && !Main.IsWorldPaused, 400);
+		return levels.CurrentLevel;
 	}
 
 	[Fact]
@@ -19,29 +37,30 @@ public class PowerUpTests
 	{
 		Scene.reset();
 		Scene.boot();
-		resources.add_amount(PlayerResourceType.PowerUpFireball, 1, PlayerResourceSource.Shop);
-		WidgetPowerUp fireball = widget<PowerUpFireball>();
+		resources.add_amount(PlayerResourceType.PowerUpLevelBalls, 1, PlayerResourceSource.Shop);
+		WidgetPowerUp level_balls = level_ready_widget<PowerUpLevelBalls>();
 
-		fireball.on_toggle_click();
-		Assert.True(power_ups.is_queued<PowerUpFireball>());
-		Assert.True(fireball.IsNewSuppressed);
+		level_balls.on_toggle_click();
+		Assert.True(power_ups.is_queued<PowerUpLevelBalls>());
+		Assert.True(level_balls.IsNewSuppressed);
 
-		fireball.on_toggle_click();
-		Assert.False(power_ups.is_queued<PowerUpFireball>());
+		level_balls.on_toggle_click();
+		Assert.False(power_ups.is_queued<PowerUpLevelBalls>());
 	}
 
 	[Fact]
 	public void a_locked_power_up_with_none_owned_is_not_queued_and_says_at_which_level_it_unlocks()
 	{
 		Scene.reset();
-		Host.ui_prefab<PopupGenericMessage>();
 		Scene.boot();
-		WidgetPowerUp fireball = widget<PowerUpFireball>();
+		PopupManager popups = MonoBehaviourSingleton<PopupManager>.Instance;
 
-		fireball.on_toggle_click();
+		level_ready_widget<PowerUpExplosiveBarrel>().on_toggle_click();
 
-		Assert.False(power_ups.is_queued<PowerUpFireball>());
-		Assert.True(MonoBehaviourSingleton<PopupManager>.Instance.is_active<PopupGenericMessage>());
+		Assert.False(power_ups.is_queued<PowerUpExplosiveBarrel>());
+		Assert.True(popups.is_active<PopupGenericMessage>());
+		Assert.Equal("Unlocks at Level " + (ABVariables.POWER_UP_REQUIRED_PROGRESSION_INDEX_EXPLOSIVE_BARREL.Value + 1),
+			popups.get<PopupGenericMessage>().transform.Find("Message").GetComponent<UILabel>().text);
 	}
 
 	[Fact]
@@ -63,31 +82,25 @@ public class PowerUpTests
 	{
 		Scene.reset();
 		Scene.boot();
-		resources.add_amount(PlayerResourceType.PowerUpFireball, 1, PlayerResourceSource.Shop);
+		resources.add_amount(PlayerResourceType.PowerUpMeteorStorm, 1, PlayerResourceSource.Shop);
 		resources.add_amount(PlayerResourceType.PowerUpLevelBalls, 1, PlayerResourceSource.Shop);
-		widget<PowerUpFireball>().on_toggle_click();
-		widget<PowerUpLevelBalls>().on_toggle_click();
-		MonoBehaviourSingleton<LevelManager>.Instance.prep_level(MonoBehaviourSingleton<LevelManager>.Instance.LevelDefinitions[0]);
-		PopupLevelReady ready = MonoBehaviourSingleton<PopupManager>.Instance.get<PopupLevelReady>();
-		ready.show();
-		PlayerLoop.RunUntil(() => !ready.InputDisabled, 100);
+		level_ready_widget<PowerUpMeteorStorm>().on_toggle_click();
+		level_ready_widget<PowerUpLevelBalls>().on_toggle_click();
 
-		ready.on_cancel_click();
+		MonoBehaviourSingleton<PopupManager>.Instance.get<PopupLevelReady>().on_cancel_click();
 
-		Assert.False(power_ups.is_queued<PowerUpFireball>());
+		Assert.False(power_ups.is_queued<PowerUpMeteorStorm>());
 		Assert.False(power_ups.is_queued<PowerUpLevelBalls>());
-		Assert.Equal(1, resources.get_amount(PlayerResourceType.PowerUpFireball));
+		Assert.Equal(1, resources.get_amount(PlayerResourceType.PowerUpMeteorStorm));
 	}
 
 	[Fact]
 	public void a_queued_level_balls_power_up_fires_when_the_level_starts_and_adds_its_balls()
 	{
 		Scene.reset();
-		Scene.boot();
-		resources.add_amount(PlayerResourceType.PowerUpLevelBalls, 1, PlayerResourceSource.Shop);
-		widget<PowerUpLevelBalls>().on_toggle_click();
+		Scene.boot_tutorials_read();
 
-		LevelBase level = Host.start_level(0);
+		LevelBase level = play_with<PowerUpLevelBalls>();
 		PlayerLoop.RunUntil(() => !power_ups.HasPendingPreLevelPowerUps, 600);
 
 		Assert.Equal(0, resources.get_amount(PlayerResourceType.PowerUpLevelBalls));
@@ -97,11 +110,7 @@ public class PowerUpTests
 	[Fact]
 	public void a_queued_fireball_fires_on_launch_and_burns_on_the_ball()
 	{
-		Scene.reset();
-		Scene.boot();
-		resources.add_amount(PlayerResourceType.PowerUpFireball, 1, PlayerResourceSource.Shop);
-		widget<PowerUpFireball>().on_toggle_click();
-		Host.start_level(0);
+		PreLaunchPowerUpTests.start_with<PowerUpFireball>();
 		Assert.Equal(1, resources.get_amount(PlayerResourceType.PowerUpFireball));
 
 		MonoBehaviourSingleton<BallManager>.Instance.debug_launch_ball(Vector2.up);

@@ -27,11 +27,10 @@ public class PreLevelPowerUpTests
 	public void a_queued_explosive_barrel_turns_bricks_into_explosives_when_the_level_starts()
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		mark_bricks_swappable(0);
-		PreLaunchPowerUpTests.queue<PowerUpExplosiveBarrel>();
 
-		Host.start_level(0);
+		PowerUpTests.play_with<PowerUpExplosiveBarrel>();
 		PlayerLoop.RunUntil(() => !power_ups.HasPendingPreLevelPowerUps, 600);
 
 		Assert.False(power_ups.HasPendingPreLevelPowerUps);
@@ -44,10 +43,9 @@ public class PreLevelPowerUpTests
 	public void a_queued_meteor_storm_drops_its_meteors_on_the_bricks_when_the_level_starts()
 	{
 		Scene.reset();
-		Scene.boot();
-		PreLaunchPowerUpTests.queue<PowerUpMeteorStorm>();
+		Scene.boot_tutorials_read();
 
-		Host.start_level(0);
+		PowerUpTests.play_with<PowerUpMeteorStorm>();
 		PlayerLoop.RunUntil(() => !power_ups.HasPendingPreLevelPowerUps, 600);
 
 		Assert.False(power_ups.HasPendingPreLevelPowerUps);
@@ -61,14 +59,21 @@ public class PreLaunchPowerUpTests
 	static PowerUpManager power_ups { get { return MonoBehaviourSingleton<PowerUpManager>.Instance; } }
 	static BallManager balls { get { return MonoBehaviourSingleton<BallManager>.Instance; } }
 
-	// The player owns one and taps its widget before play.
-	internal static void queue<T>() where T : PowerUpBase
+	// A player who has reached the level that unlocks the first pre-launch power-up (from then on the toast offers them while
+	// the ball waits on the paddle) and owns one of T: the level starts, the player closes the popup of that unlock, then taps
+	// T's widget on the toast.
+	internal static void start_with<T>() where T : PowerUpBase
 	{
-		T power_up = power_ups.get_power_up<T>();
-		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(power_up.PlayerResourceType, 1, PlayerResourceSource.Shop);
-		WidgetPowerUp widget = Host.create<WidgetPowerUp>("WidgetPowerUp");
-		widget.populate(power_up);
-		widget.on_toggle_click();
+		Scene.reset();
+		Scene.boot_tutorials_read();
+		MonoBehaviourSingleton<LevelManager>.Instance.debug_set_current_progression_index(
+			power_ups.PowerUps.Where(p => p.PowerUpActivationType == PowerUpActivationType.PreLaunch).Min(p => p.RequiredProgressionIndex));
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(power_ups.get_power_up<T>().PlayerResourceType, 1, PlayerResourceSource.Shop);
+		Host.start_level(0);
+		MonoBehaviourSingleton<PopupManager>.Instance.get<PopupPowerUpUnlocked>().dismiss();
+		PlayerLoop.RunUntil(() => balls.BallState == BallState.PendingLaunch && !Main.IsWorldPaused, 400);
+
+		UIManager.Toaster.ToastPowerUpPreLaunch.GetComponentsInChildren<WidgetPowerUp>().First(w => w.PowerUp is T).on_toggle_click();
 		Assert.True(power_ups.is_queued<T>());
 	}
 
@@ -80,14 +85,6 @@ public class PreLaunchPowerUpTests
 	static int bricks()
 	{
 		return MonoBehaviourSingleton<WorldObjectManager>.Instance.get_world_objects(WorldObjectType.Brick).Count;
-	}
-
-	static void start_with<T>() where T : PowerUpBase
-	{
-		Scene.reset();
-		Scene.boot();
-		queue<T>();
-		Host.start_level(0);
 	}
 
 	[Fact]

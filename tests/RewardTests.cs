@@ -10,7 +10,6 @@ public class RewardTests : LoggedTest
 	{
 		Scene.reset();
 		Scene.boot();
-		Host.ui_prefab<PopupVideoNotReady>("{\"m_dismiss_delay\":3}");
 	}
 
 	static PlayerResourceManager Resources { get { return MonoBehaviourSingleton<PlayerResourceManager>.Instance; } }
@@ -20,8 +19,6 @@ public class RewardTests : LoggedTest
 	[Fact]
 	public void the_daily_gift_with_no_video_shows_video_not_ready_and_stays_available()
 	{
-		Host.ui_prefab<PopupDailyGift>();
-		Host.ui_prefab<PopupDailyGiftReward>();
 		PopupDailyGift.debug_ready_gift_early(-1f);
 		PopupDailyGift popup = Popups.get<PopupDailyGift>();
 		popup.show();
@@ -39,7 +36,6 @@ public class RewardTests : LoggedTest
 	[Fact]
 	public void a_free_power_up_with_no_video_is_not_granted()
 	{
-		Host.ui_prefab<PopupPowerUpIncent>();
 		PowerUpBase fireball = MonoBehaviourSingleton<PowerUpManager>.Instance.get_power_up(PlayerResourceType.PowerUpFireball);
 		PopupPowerUpIncent popup = Popups.get<PopupPowerUpIncent>();
 		popup.show(fireball);
@@ -58,9 +54,6 @@ public class RewardTests : LoggedTest
 	[Fact]
 	public void the_offer_wall_with_no_offers_grants_no_gems_and_shows_tapjoy_pending()
 	{
-		Host.ui_prefab<PopupTapjoyPending>();
-		Host.ui_prefab<PopupTapjoySuccess>();
-		Host.ui_prefab<PopupCurrencyPremium>();
 		PopupCurrencyPremium popup = Popups.get<PopupCurrencyPremium>();
 
 		Popups.web_redirect(popup, WebRedirectDestination.Tapjoy, WebRedirectSource.FreeCurrencyPremium);

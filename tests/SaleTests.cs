@@ -29,16 +29,6 @@ public class SaleTests : LoggedTest
 	static ProductManager Products { get { return MonoBehaviourSingleton<ProductManager>.Instance; } }
 	static ScreenManager Screens { get { return MonoBehaviourSingleton<ScreenManager>.Instance; } }
 
-	// The sale popup's prefab with its product widgets under the widget parent, as the prefab holds them.
-	static void sale_popup(int widgets)
-	{
-		PopupSaleCurrencyPremium popup = Host.ui_prefab<PopupSaleCurrencyPremium>();
-		for (int i = 0; i < widgets; i++)
-		{
-			Host.create<WidgetProductIAP>("Widget" + i, null, popup.transform.Find("m_widget_product_parent"));
-		}
-	}
-
 	// Boots, then leaves the login screen with the play button: the pending popups show when it is dismissed.
 	static void boot_and_play()
 	{
@@ -70,8 +60,6 @@ public class SaleTests : LoggedTest
 	public void a_gem_sale_shows_its_popup_and_a_paid_sale_purchase_is_counted_as_a_sale()
 	{
 		ABTestManager.all_ab_variable_data.Add(s_gem_sale_on);
-		sale_popup(1);
-		Host.ui_prefab<PopupPurchaseSuccessful>();
 
 		boot_and_play();
 		PopupSaleCurrencyPremium popup = Popups.get<PopupSaleCurrencyPremium>();
@@ -99,7 +87,6 @@ public class SaleTests : LoggedTest
 	public void a_gem_sale_that_ends_without_a_purchase_is_counted_as_ignored()
 	{
 		ABTestManager.all_ab_variable_data.Add(s_gem_sale_on);
-		sale_popup(1);
 		boot_and_play();
 		Assert.True(IAPHelper.IsSaleActive);
 		ABTestManager.all_ab_variable_data.Remove(s_gem_sale_on);

@@ -79,6 +79,17 @@ public static class Scene
 	}
 
 	/// <summary>
+	/// The boot, for a player who has read every tutorial (the debug build's TutorialManager marks them so): for tests of play
+	/// that is not about the tutorials, which a new player's first levels show.
+	/// </summary>
+	public static Main boot_tutorials_read()
+	{
+		Main main = boot();
+		MonoBehaviourSingleton<TutorialManager>.Instance.debug_toggle_all_tutorials(true, false);
+		return main;
+	}
+
+	/// <summary>
 	/// A new object in the scene with a plain component (no placeholders) whose serialized fields are then set from JSON.
 	/// </summary>
 	public static T create<T>(string name, string json = null, Transform parent = null) where T : Component

@@ -16,16 +16,6 @@ public class ShopTests : LoggedTest
 
 	static PopupManager Popups { get { return MonoBehaviourSingleton<PopupManager>.Instance; } }
 
-	// A products popup's prefab with product widgets under its widget parent, as the prefab holds them.
-	static void products_popup<TPopup, TWidget>(int widgets) where TPopup : PopupProducts where TWidget : WidgetProductBase
-	{
-		TPopup popup = Host.ui_prefab<TPopup>();
-		for (int i = 0; i < widgets; i++)
-		{
-			Host.create<TWidget>("Widget" + i, null, popup.transform.Find("m_widget_product_parent"));
-		}
-	}
-
 	static T first_widget<T>(PopupBase popup) where T : WidgetProductBase
 	{
 		return popup.GetComponentInChildren<T>();
@@ -34,14 +24,10 @@ public class ShopTests : LoggedTest
 	[Fact]
 	public void buying_a_power_up_with_gems_spends_the_price_and_queues_it()
 	{
-		products_popup<PopupPowerUpPreLevel, WidgetProductPlayerResource>(1);
-		Host.ui_prefab<PopupLevelReady>();
 		Resources.add_amount(PlayerResourceType.CurrencyPremium, 100, PlayerResourceSource.DebugMenu);
 		PowerUpBase barrel = MonoBehaviourSingleton<PowerUpManager>.Instance.get_power_up(PlayerResourceType.PowerUpExplosiveBarrel);
-		WidgetPowerUp widget = Host.create<WidgetPowerUp>("WidgetPowerUp");
-		widget.populate(barrel);
 
-		widget.on_add_click();
+		PowerUpTests.level_ready_widget<PowerUpExplosiveBarrel>().on_add_click();
 		PlayerLoop.Run(2);
 		PopupPowerUpPreLevel popup = Popups.get<PopupPowerUpPreLevel>();
 		Assert.True(popup.IsShowing);
@@ -58,8 +44,6 @@ public class ShopTests : LoggedTest
 	[Fact]
 	public void a_power_up_without_enough_gems_grants_nothing_and_offers_gems()
 	{
-		products_popup<PopupPowerUpPreLevel, WidgetProductPlayerResource>(1);
-		products_popup<PopupCurrencyPremium, WidgetProductIAP>(1);
 		Resources.add_amount(PlayerResourceType.CurrencyPremium, 10, PlayerResourceSource.DebugMenu);
 		PowerUpBase barrel = MonoBehaviourSingleton<PowerUpManager>.Instance.get_power_up(PlayerResourceType.PowerUpExplosiveBarrel);
 
@@ -77,7 +61,6 @@ public class ShopTests : LoggedTest
 	[Fact]
 	public void buying_gems_with_money_fails_unpaid_and_grants_nothing()
 	{
-		products_popup<PopupCurrencyPremium, WidgetProductIAP>(1);
 		PopupCurrencyPremium popup = Popups.get<PopupCurrencyPremium>();
 		popup.show();
 		PlayerLoop.Run(2);
@@ -95,8 +78,6 @@ public class ShopTests : LoggedTest
 	[Fact]
 	public void a_paid_gem_purchase_grants_the_gems_and_ends_the_starter_pack()
 	{
-		products_popup<PopupCurrencyPremium, WidgetProductIAP>(1);
-		Host.ui_prefab<PopupPurchaseSuccessful>();
 		PopupCurrencyPremium popup = Popups.get<PopupCurrencyPremium>();
 		popup.show();
 		PlayerLoop.Run(2);
@@ -118,19 +99,6 @@ public class ShopTests : LoggedTest
 	[Fact]
 	public void the_starter_pack_grants_its_gems_and_gifts_when_paid()
 	{
-		PopupStarterPack prefab = Host.ui_prefab<PopupStarterPack>();
-		Host.ui_prefab<PopupPurchaseSuccessful>();
-		Transform widget_object = prefab.transform.Find("m_widget_starter_pack");
-		UnityEngine.Object.DestroyImmediate(widget_object.GetComponent<WidgetProductStarterPack>());
-		List<string> attach = new List<string>(), labels = new List<string>();
-		for (int i = 0; i < 3; i++)
-		{
-			attach.Add(Host.reference(Host.child(widget_object, "Attach" + i).transform));
-			labels.Add(Host.reference(Host.create<UILabel>("Label" + i, null, widget_object)));
-		}
-		Host.add<WidgetProductStarterPack>(widget_object.gameObject, "{\"m_widgets_attach\":[" + string.Join(",", attach) + "],\"m_labels_amount\":[" + string.Join(",", labels) + "]}");
-		typeof(PopupStarterPack).GetField("m_widget_starter_pack", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(prefab, widget_object.GetComponent<WidgetProductStarterPack>());
-
 		PopupStarterPack popup = Popups.get<PopupStarterPack>();
 		popup.show();
 		PlayerLoop.Run(2);

@@ -12,9 +12,6 @@ public class SocialTests : LoggedTest
 		Scene.reset();
 		Scene.boot();
 		PlayerLoop.Run(2);
-		Host.ui_prefab<PopupFacebookConnecting>("{\"m_time_out\":10}");
-		Host.ui_prefab<PopupFacebookConnected>();
-		Host.ui_prefab<PopupGenericMessage>();
 	}
 
 	public override void Dispose()

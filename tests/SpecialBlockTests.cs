@@ -21,7 +21,7 @@ public class SpecialBlockTests
 	public static LevelBase start_level_with(params string[] objects)
 	{
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		LevelBase prefab = Resources.Load<GameObject>(Host.level_path(0)).GetComponent<LevelBase>();
 		string corner_brick = world_object(WorldObjectType.Brick, Host.BRICK_1X1_RESOURCE_ID, 0, 16);
 		JsonUtility.FromJsonOverwrite("{\"m_world_object_data\":[" + string.Join(",", objects.Append(corner_brick)) + "]}", prefab);
