@@ -145,14 +145,13 @@ public class MetaTests
 	{
 		FB.sign_in_for_test("1301", "token");
 		Scene.reset();
-		Scene.boot();
+		Scene.boot_tutorials_read();
 		try
 		{
 			win_level(0);
 			if (newer)
 			{
 				SaveSystem.set_float("Main::Version", AppInfo.Instance.Version + 1.0f);
-				Host.ui_prefab<PopupFacebookInfo>();
 				Popups.get<PopupFacebookInfo>().show();
 				PlayerLoop.Run(2);
 				Popups.get<PopupFacebookInfo>().dismiss();
