@@ -817,13 +817,14 @@ public static class Host
 		level_manager.FailZone.size = new Vector2(20f, 1f);
 		level_manager.FailZone.isTrigger = true;
 
+		// LootManager hears a brick's murder before WorldObjectManager returns the brick to its pool: the loot starts at the brick.
+		create<LootManager>("LootManager", "{\"m_loot_path_min_row\":2,\"m_loot_path_radius\":1,\"m_loot_path_duration\":1,\"m_loot_homing_factor\":0.5}");
 		create<WorldObjectManager>("WorldObjectManager", string.Format("{{\"m_doomed_queue_rate_min\":0.05,\"m_doomed_queue_rate_max\":0.1,\"m_brick_1x1\":{{\"m_id\":{0}}}}}", BRICK_1X1_RESOURCE_ID));
 		BallManager ball_manager = create<BallManager>("BallManager", string.Format("{{\"m_min_launch_touch_y\":0.5,\"m_ball_resource_id\":{{\"m_id\":{0}}},\"m_ball_boost_decay_modifier\":{{\"m_value_easy\":1,\"m_value_hard\":1}}}}", BALL_RESOURCE_ID));
 		BallTrajectory trajectory = (BallTrajectory)typeof(BallManager).GetField("m_ball_trajectory", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ball_manager);
 		JsonUtility.FromJsonOverwrite("{\"m_circle_cast_radius\":0.15,\"m_duration\":1,\"m_max_distance\":10,\"m_fade_distance\":2," +
 			"\"m_power_up_visuals\":[{\"m_power_up_effect_type\":0},{\"m_power_up_effect_type\":1},{\"m_power_up_effect_type\":2},{\"m_power_up_effect_type\":3}]}", trajectory);
 		create<ScoreManager>("ScoreManager", string.Format("{{\"m_default_points\":10,\"m_points_incremental_units\":10,\"m_bonus_per_ball\":500,\"m_bonus_perfect\":1000,\"m_tier_two_percent\":0.5,\"m_tier_three_percent\":0.8,\"m_points_per_vitality\":[{{\"m_points\":{0},\"m_world_object_type\":0,\"m_vitality\":1}}]}}", BRICK_POINTS));
-		create<LootManager>("LootManager", "{\"m_loot_path_min_row\":2,\"m_loot_path_radius\":1,\"m_loot_path_duration\":1,\"m_loot_homing_factor\":0.5}");
 		create<ProjectileManager>("ProjectileManager", "{\"m_random_target_x_min\":-4,\"m_random_target_x_max\":4}");
 		create<VillagerManager>("VillagerManager");
 		create<CameraShaker>("CameraShaker");
@@ -930,8 +931,8 @@ public static class Host
 	}
 
 	/// <summary>
-	/// Starts a level from the map as the player does (a tap on its pin, then Play on PopupLevelReady) and runs frames until
-	/// it is set up with its first ball waiting on the paddle. Call after the boot (e.g. Scene.boot()).
+	/// Starts a level through LevelManager (prep_level, then load_pending_level, without the map's pin or PopupLevelReady) and
+	/// runs frames until it is set up with its first ball waiting on the paddle. Call after the boot (e.g. Scene.boot()).
 	/// </summary>
 	public static LevelBase start_level(int index)
 	{

@@ -21,12 +21,15 @@ public class LootTests
 	}
 
 	[Fact]
-	public void score_loot_from_a_destroyed_brick_homes_to_the_waiting_paddle_and_adds_its_points()
+	public void score_loot_from_a_destroyed_brick_starts_at_the_brick_homes_to_the_waiting_paddle_and_adds_its_points()
 	{
 		SpecialBlockTests.start_level_with(brick_with_loot(Host.LOOT_VARIANT_SCORE));
+		Vector2 spawned_at = Vector2.zero;
+		LootManager.on_loot_spawned_event += l => spawned_at = l.Position;
 
 		destroy_brick();
 		Assert.Equal(1, loot.NumSpawned);
+		Assert.Equal((Vector2)LevelCells.get_cell(7, 5).Position, spawned_at);
 		Assert.Equal(Host.BRICK_POINTS, resources.get_amount(PlayerResourceType.LevelScore));
 
 		PlayerLoop.RunUntil(() => loot.NumSpawned == 0, 600);
