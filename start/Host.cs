@@ -787,14 +787,14 @@ public static class Host
 		prefab<KingdomDefinitionBehaviours>("Kingdoms/DefaultBehaviours");
 	}
 
-	// A world object's looks for one vitality: a sprite per hit point left.
-	public static WorldObjectVisualDefinition visual_definition(Transform visuals, WorldObjectType type, Footprint footprint, Vitality vitality)
+	// A world object's looks for one vitality: a sprite per hit point left, with its mesh when it has one.
+	public static WorldObjectVisualDefinition visual_definition(Transform visuals, WorldObjectType type, Footprint footprint, Vitality vitality, int mesh_id = -1)
 	{
 		List<string> mappings = new List<string>();
 		for (int hp = 1; hp <= (int)vitality; hp++)
 		{
 			Sprite sprite = Resources.Load<Sprite>(string.Format("Sprites/{0}{1}_HP{2}", type, footprint, hp));
-			mappings.Add(string.Format("{{\"m_hp_threshold\":{0},\"m_mesh_id\":{{\"m_id\":-1}},\"m_sprite\":{1}}}", hp, "{\"instanceID\":" + sprite.GetInstanceID() + "}"));
+			mappings.Add(string.Format("{{\"m_hp_threshold\":{0},\"m_mesh_id\":{{\"m_id\":{1}}},\"m_sprite\":{2}}}", hp, mesh_id, "{\"instanceID\":" + sprite.GetInstanceID() + "}"));
 		}
 		WorldObjectVisualDefinition definition = child(visuals, string.Format("{0}{1}_{2}", type, footprint, vitality)).AddComponent<WorldObjectVisualDefinition>();
 		JsonUtility.FromJsonOverwrite(string.Format("{{\"m_world_object_type\":{0},\"m_footprint\":{1},\"m_vitality\":{2},\"m_variants\":[{{\"m_variant\":0,\"m_mappings\":[{3}]}}]}}",
@@ -892,11 +892,13 @@ public static class Host
 		paddle.gameObject.SetActive(true);
 	}
 
-	// A level in its plainest form: a destroy-all level (no objectives given) of a few one-hit bricks.
+	// A level in its plainest form: a destroy-all level (no objectives given) of a few one-hit bricks, which the dynamic
+	// difficulty may swap (the explosive barrel lands only on such bricks).
 	static LevelBase level_prefab(string path)
 	{
 		string bricks = string.Join(",", LEVEL_BRICK_CELLS.Select(cell => string.Format(
-			"{{\"m_world_object_type\":{0},\"m_vitality\":{1},\"m_visaul_variant\":0,\"m_resource_id\":{2},\"m_column\":{3},\"m_row\":{4}}}",
+			"{{\"m_world_object_type\":{0},\"m_vitality\":{1},\"m_visaul_variant\":0,\"m_resource_id\":{2},\"m_column\":{3},\"m_row\":{4}," +
+			"\"m_dynamic_difficulty_data\":{{\"m_variant\":0,\"m_is_valid\":true}}}}",
 			(int)WorldObjectType.Brick, (int)Vitality.One, BRICK_1X1_RESOURCE_ID, cell[0], cell[1])));
 		LevelBase level = prefab<LevelBase>(path, "{\"m_starting_balls\":3,\"m_world_object_data\":[" + bricks + "]}");
 		ScoreDefinition score = level.gameObject.AddComponent<ScoreDefinition>();
@@ -1015,11 +1017,11 @@ public static class Host
 		{
 			JsonUtility.FromJsonOverwrite(string.Format("{{\"{0}\":{{\"m_id\":{1}}}}}", entry[4], entry[0]), world_object_manager);
 			WorldObjectBase world_object = (WorldObjectBase)world_object_prefab_method.MakeGenericMethod((Type)entry[2]).Invoke(null, new object[] { entry[1], entry[3], null });
-			visual_definition(visuals, world_object.WorldObjectType, (Footprint)entry[3], Vitality.One);
+			visual_definition(visuals, world_object.WorldObjectType, (Footprint)entry[3], Vitality.One, world_object is WorldObjectEnemy ? ENEMY_MESH_RESOURCE_ID : -1);
 			// A ball passes through an elemental, taking its power-up.
 			world_object.GetComponent<BoxCollider2D>().isTrigger = world_object is WorldObjectElemental;
 		}
-		visual_definition(visuals, WorldObjectType.Enemy, Footprint._1x1, Vitality.Two);
+		visual_definition(visuals, WorldObjectType.Enemy, Footprint._1x1, Vitality.Two, ENEMY_MESH_RESOURCE_ID);
 		visual_definition(visuals, WorldObjectType.Anisotropic, Footprint._1x1, Vitality.Two);
 		visual_definition(visuals, WorldObjectType.Lock, Footprint._1x1, Vitality.Invulnerable);
 		visual_definition(visuals, WorldObjectType.Turret, Footprint._1x1, Vitality.Invulnerable);
@@ -1143,9 +1145,13 @@ public static class Host
 	public const int PROJECTILE_SLIME_SPIT_RESOURCE_ID = 1163;
 	public const int AIR_JET_1X1_RESOURCE_ID = 1164;
 	public const int AIR_JET_MESH_RESOURCE_ID = 1165;
+	public const int ENEMY_MESH_RESOURCE_ID = 1166;
 
-	/// <summary>How long an enemy idles between its attacks; the slime boss's hit points; the air jet's reach and strength.</summary>
+	/// <summary>How long an enemy idles between its attacks and between its walks, and how fast it walks (cells a second); the
+	/// slime boss's hit points; the air jet's reach and strength.</summary>
 	public const float ENEMY_ATTACK_COOLDOWN = 1f;
+	public const float ENEMY_PATROL_COOLDOWN = 2f;
+	public const float ENEMY_MOVE_SPEED = 2f;
 	public const Vitality BOSS_SLIME_VITALITY = Vitality.Six;
 	public const int AIR_JET_RANGE = 8;
 	public const float AIR_JET_WIND_STRENGTH = 30f;
@@ -1158,14 +1164,15 @@ public static class Host
 		records.Add(new KeyValuePair<int, string>(PROJECTILE_SLIME_SPIT_RESOURCE_ID, "Projectiles/SlimeSpit"));
 		records.Add(new KeyValuePair<int, string>(AIR_JET_1X1_RESOURCE_ID, "WorldObjects/AirJet_1x1"));
 		records.Add(new KeyValuePair<int, string>(AIR_JET_MESH_RESOURCE_ID, "Meshes/AirJet"));
+		records.Add(new KeyValuePair<int, string>(ENEMY_MESH_RESOURCE_ID, "Meshes/Enemy"));
 	}
 
-	// The enemies' AI in the default kingdom's behaviours (an enemy idles, then fires at the paddle while a ball is in play), the
-	// slime boss (it spits slime at the paddle, which slows it), and the air jet with its wind.
+	// The enemies' AI in the default kingdom's behaviours (an enemy idles, then fires at the paddle while a ball is in play or
+	// walks its patrol), the slime boss (it spits slime at the paddle, which slows it), and the air jet with its wind.
 	static void enemy_prefabs()
 	{
 		Transform behaviours = Resources.Load<GameObject>("Kingdoms/DefaultBehaviours").transform;
-		ai_state_machine("AI/Enemy_1x1", WorldObjectType.Enemy, ProjectileType.Turret_00);
+		enemy_patrol(ai_state_machine("AI/Enemy_1x1", WorldObjectType.Enemy, ProjectileType.Turret_00));
 		ai_definition(behaviours, WorldObjectType.Enemy, Footprint._1x1, Vitality.One, ENEMY_AI_RESOURCE_ID);
 		ai_definition(behaviours, WorldObjectType.Enemy, Footprint._1x1, Vitality.Two, ENEMY_AI_RESOURCE_ID);
 
@@ -1241,6 +1248,25 @@ public static class Host
 			"\"m_duration\":{{\"m_value_easy\":0.5,\"m_value_hard\":0.5}},\"m_cooldown_time_min\":{{\"m_value_easy\":{2},\"m_value_hard\":{2}}},\"m_cooldown_time_max\":{{\"m_value_easy\":{2},\"m_value_hard\":{2}}}}}",
 			(int)AIStateType.LaunchProjectile, (int)AIStateType.Idle, cooldown));
 		return machine;
+	}
+
+	// An enemy's animated mesh, with the clip it walks to; and the patrol its AI's idle branches to now and then: it walks, a cell
+	// at a time, to the next of the waypoints its level gives it (with none, it stays).
+	static void enemy_patrol(AIStateMachine machine)
+	{
+		GameObject mesh = new GameObject("EnemyMesh");
+		Resources.Register("Meshes/Enemy", mesh);
+		AnimationClip walk = animation_clip(add<MeshAnimated>(mesh).Animation, "Walk");
+
+		GameObject moving = child(machine.transform, "Moving");
+		AnimationControllerSimple walking = add<AnimationControllerSimple>(moving, "{\"m_clip_animation\":" + reference(walk) + ",\"m_is_clip_movement\":true}");
+		ai_state<AIStateMovement>(moving.transform, null, string.Format(System.Globalization.CultureInfo.InvariantCulture,
+			"{{\"m_state_type\":{0},\"m_move_type\":{1},\"m_move_speed\":{{\"m_value_easy\":{2},\"m_value_hard\":{2}}},\"m_animation_controller_active\":{3}," +
+			"\"m_state_branches\":[{{\"m_weight\":{{\"m_value_easy\":1,\"m_value_hard\":1}},\"m_state_type\":{4}}}],\"m_duration\":{{\"m_value_easy\":0,\"m_value_hard\":0}}," +
+			"\"m_cooldown_time_min\":{{\"m_value_easy\":{5},\"m_value_hard\":{5}}},\"m_cooldown_time_max\":{{\"m_value_easy\":{5},\"m_value_hard\":{5}}}}}",
+			(int)AIStateType.Moving, (int)MovementType.Patrol, ENEMY_MOVE_SPEED, reference(walking), (int)AIStateType.Idle, ENEMY_PATROL_COOLDOWN));
+		append_entry(machine.transform.Find("Idle").GetComponent<AIStateBase>(), "m_state_branches",
+			string.Format("{{\"m_weight\":{{\"m_value_easy\":1,\"m_value_hard\":1}},\"m_state_type\":{0}}}", (int)AIStateType.Moving));
 	}
 
 	// A state of an AI: its values only (its animation controllers stay empty: the state plays none).

@@ -13,22 +13,11 @@ public class PreLevelPowerUpTests
 		return MonoBehaviourSingleton<WorldObjectManager>.Instance.get_world_objects(type).Count;
 	}
 
-	// The level's designer marks its bricks as ones the dynamic difficulty may swap: only such bricks take a barrel.
-	static void mark_bricks_swappable(int index)
-	{
-		LevelBase level = Resources.Load<GameObject>(Host.level_path(index)).GetComponent<LevelBase>();
-		foreach (WorldObjectSaveData data in level.WorldObjectData)
-		{
-			JsonUtility.FromJsonOverwrite("{\"m_dynamic_difficulty_data\":{\"m_variant\":0,\"m_is_valid\":true}}", data);
-		}
-	}
-
 	[Fact]
 	public void a_queued_explosive_barrel_turns_bricks_into_explosives_when_the_level_starts()
 	{
 		Scene.reset();
 		Scene.boot();
-		mark_bricks_swappable(0);
 		PreLaunchPowerUpTests.queue<PowerUpExplosiveBarrel>();
 
 		Host.start_level(0);
