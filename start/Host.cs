@@ -205,6 +205,7 @@ public static class Host
 		ui_prefab<PopupSettings>();
 		register_popup_story_progression();
 		register_widget_debug();
+		register_unlock_level_popups();
 
 		Camera camera = create<Camera>("Main Camera", "{\"m_orthographic\":true}");
 		camera.tag = "MainCamera";
@@ -245,8 +246,13 @@ public static class Host
 	// The HUD and the toaster stay up during play: they do not pause the world as screens and popups do.
 	const string NOT_PAUSING_WORLD = "{\"m_pauses_world\":false}";
 
-	/// <summary>The number of levels of the boot scene's one kingdom.</summary>
-	public const int LEVEL_COUNT = 10;
+	/// <summary>The number of levels of the boot scene's one kingdom: plain levels enough to reach every progression the A/B
+	/// defaults unlock something at (up to 38), then the roadblock, then one more level.</summary>
+	public const int LEVEL_COUNT = 41;
+
+	/// <summary>The roadblock's place among the levels, and the gems that open it.</summary>
+	public const int ROADBLOCK_INDEX = 39;
+	public const int ROADBLOCK_PRICE = 50;
 
 	/// <summary>The resource id of the first level's prefab; the others follow.</summary>
 	public const int LEVEL_RESOURCE_ID_BASE = 1000;
@@ -256,13 +262,15 @@ public static class Host
 		return string.Format("Levels/Level_{0:000}", index + 1);
 	}
 
-	// The levels LevelManager lists, in the plainest form: destroy-all levels of the one kingdom, each with its prefab's id.
+	// The levels LevelManager lists, in the plainest form: destroy-all levels of the one kingdom, and its roadblock, each with
+	// its prefab's id.
 	static string levels_json()
 	{
 		List<string> levels = new List<string>();
 		for (int i = 0; i < LEVEL_COUNT; i++)
 		{
-			levels.Add(string.Format("{{\"m_unique_id\":\"Level_{0:000}\",\"m_level_type\":0,\"m_default_index\":{1},\"m_par\":3,\"m_resource_id\":{{\"m_id\":{2}}}}}", i + 1, i, LEVEL_RESOURCE_ID_BASE + i));
+			levels.Add(string.Format("{{\"m_unique_id\":\"Level_{0:000}\",\"m_level_type\":{3},\"m_default_index\":{1},\"m_par\":3,\"m_resource_id\":{{\"m_id\":{2}}}}}",
+				i + 1, i, LEVEL_RESOURCE_ID_BASE + i, (int)(i == ROADBLOCK_INDEX ? LevelType.UnlockLevel : LevelType.DestroyAll)));
 		}
 		return "{\"m_level_definitions\":[" + string.Join(",", levels) + "]}";
 	}
@@ -412,6 +420,19 @@ public static class Host
 		popup_list.onChangeTarget = widget;
 		popup_list.onChangeMethod = "on_menu_item_selected";
 		child(widget.transform.Find("m_label_info"), "Background").AddComponent<UISprite>();
+	}
+
+	// The roadblock's popups: the one that offers to open it (its price, and the friends who helped), and the one that says it is open.
+	static void register_unlock_level_popups()
+	{
+		PopupUnlockLevel popup = ui_prefab<PopupUnlockLevel>();
+		List<string> friends = new List<string>();
+		for (int i = 0; i < LevelLock.NUM_FRIENDS; i++)
+		{
+			friends.Add(reference(add<WidgetFacebookFriend>(child(popup.transform, "WidgetFacebookFriend" + i))));
+		}
+		JsonUtility.FromJsonOverwrite("{\"m_widgets_friend\":[" + string.Join(",", friends) + "]}", popup);
+		ui_prefab<PopupUnlockLevelComplete>();
 	}
 
 	static AnimationClip animation_clip(Animation animation, string name)
@@ -857,7 +878,14 @@ public static class Host
 
 		for (int i = 0; i < LEVEL_COUNT; i++)
 		{
-			level_prefab(level_path(i));
+			if (i == ROADBLOCK_INDEX)
+			{
+				prefab<LevelLock>(level_path(i), "{\"m_price\":" + ROADBLOCK_PRICE + "}");
+			}
+			else
+			{
+				level_prefab(level_path(i));
+			}
 		}
 		world_object_prefab<WorldObjectBrick>("WorldObjects/Brick_1x1", Footprint._1x1);
 		create_world_object_prefabs();

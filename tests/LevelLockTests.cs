@@ -6,20 +6,14 @@ using Xunit;
 // Job 29: a roadblock level (LevelLock) opens when its wait ends or when it is paid for with gems.
 public class LevelLockTests : LoggedTest
 {
-	const int PRICE = 50;
+	const int PRICE = Host.ROADBLOCK_PRICE;
 
-	// The boot scene with its first level made a roadblock, its prefab a LevelLock, as the level list and prefab would hold.
+	// A player who has played every level before the roadblock.
 	public LevelLockTests()
 	{
 		Scene.reset();
-		Host.build_boot_scene();
-		JsonUtility.FromJsonOverwrite("{\"m_level_type\":" + (int)LevelType.UnlockLevel + "}", MonoBehaviourSingleton<LevelManager>.Instance.LevelDefinitions[0]);
-		Host.prefab<LevelLock>(Host.level_path(0), "{\"m_price\":" + PRICE + "}");
-		PlayerLoop.Run(3);
-		// LevelManager.setup prepared the roadblock during the boot, before the network date was known (Main.LastConfirmedDate
-		// was still the default date then): the wait starts afresh now, as for a player who reaches the roadblock in play.
-		Levels.LevelLock.debug_reset(Levels.LevelDefinitions[0]);
-		Host.ui_prefab<PopupUnlockLevel>();
+		Scene.boot();
+		Levels.debug_set_current_progression_index(Host.ROADBLOCK_INDEX);
 		Host.ui_prefab<PopupCurrencyPremium>();
 	}
 
@@ -29,10 +23,10 @@ public class LevelLockTests : LoggedTest
 
 	static PlayerResourceManager Resources { get { return MonoBehaviourSingleton<PlayerResourceManager>.Instance; } }
 
-	static void click_roadblock_pin()
+	internal static void click_roadblock_pin()
 	{
 		WidgetMapPip pip = Host.create<WidgetMapPip>("Pip");
-		pip.populate(Levels.LevelDefinitions[0]);
+		pip.populate(Levels.LevelDefinitions[Host.ROADBLOCK_INDEX]);
 		pip.on_click();
 		PlayerLoop.Run(2);
 	}
@@ -48,7 +42,7 @@ public class LevelLockTests : LoggedTest
 		PlayerLoop.Run(2);
 
 		Assert.Equal(80 - PRICE, Resources.get_amount(PlayerResourceType.CurrencyPremium));
-		Assert.Equal(1, Levels.CurrentProgressionIndex);
+		Assert.Equal(Host.ROADBLOCK_INDEX + 1, Levels.CurrentProgressionIndex);
 		Assert.True(Levels.LevelLock == null);
 		Assert.True(PopupUnlockLevelComplete.Pending);
 		Assert.Empty(m_errors);
@@ -64,7 +58,7 @@ public class LevelLockTests : LoggedTest
 		PlayerLoop.Run(2);
 
 		Assert.Equal(PRICE - 1, Resources.get_amount(PlayerResourceType.CurrencyPremium));
-		Assert.Equal(0, Levels.CurrentProgressionIndex);
+		Assert.Equal(Host.ROADBLOCK_INDEX, Levels.CurrentProgressionIndex);
 		Assert.True(Popups.get<PopupCurrencyPremium>().IsShowing);
 		Assert.Empty(m_errors);
 	}
@@ -78,7 +72,7 @@ public class LevelLockTests : LoggedTest
 		Levels.LevelLock.debug_end_early(1f);
 		PlayerLoop.Run(180);
 
-		Assert.Equal(1, Levels.CurrentProgressionIndex);
+		Assert.Equal(Host.ROADBLOCK_INDEX + 1, Levels.CurrentProgressionIndex);
 		Assert.Equal(0, Resources.get_amount(PlayerResourceType.CurrencyPremium));
 		Assert.Empty(m_errors);
 	}

@@ -9,33 +9,20 @@ public class OutOfBallsTests
 {
 	static PopupManager popups { get { return MonoBehaviourSingleton<PopupManager>.Instance; } }
 
-	const int LIGHTNING_BALL_PROGRESSION_INDEX = 3;
-
-	// A player in the A/B test variant where the lightning ball unlocks at LIGHTNING_BALL_PROGRESSION_INDEX, who has reached it
-	// (the boot scene's 10 levels are fewer than the default's 15).
+	// A player who has reached the level that unlocks the lightning ball.
 	static void run_with_lightning_ball_unlocked(System.Action play)
 	{
-		ABTestManager.ABVariableData variant = new ABTestManager.ABVariableData { LeanplumName = ABVariables.POWER_UP_REQUIRED_PROGRESSION_INDEX_LIGHTNING_BALL.Name,
-			LocalName = ABVariables.POWER_UP_REQUIRED_PROGRESSION_INDEX_LIGHTNING_BALL.Name, LeanplumValue = LIGHTNING_BALL_PROGRESSION_INDEX };
-		ABTestManager.all_ab_variable_data.Add(variant);
-		try
-		{
-			Scene.reset();
-			Scene.boot();
-			MonoBehaviourSingleton<LevelManager>.Instance.debug_set_current_progression_index(LIGHTNING_BALL_PROGRESSION_INDEX);
-			Assert.True(MonoBehaviourSingleton<PowerUpManager>.Instance.get_power_up<PowerUpLightningBall>().IsUnlocked);
-			play();
-		}
-		finally
-		{
-			ABTestManager.all_ab_variable_data.Remove(variant);
-		}
+		Scene.reset();
+		Scene.boot();
+		MonoBehaviourSingleton<LevelManager>.Instance.debug_set_current_progression_index(ABVariables.POWER_UP_REQUIRED_PROGRESSION_INDEX_LIGHTNING_BALL.Value);
+		Assert.True(MonoBehaviourSingleton<PowerUpManager>.Instance.get_power_up<PowerUpLightningBall>().IsUnlocked);
+		play();
 	}
 
 	// The level starts; the player closes the popups of the power-ups unlocked on the way, and the ball waits on the paddle.
-	static LevelBase start_level()
+	internal static LevelBase start_level(int index = 0)
 	{
-		LevelBase level = Host.start_level(0);
+		LevelBase level = Host.start_level(index);
 		for (int i = 0; i < 10 && popups.is_any_active(); i++)
 		{
 			UIBase top = UIManager.Instance.debug_get_top_ui();

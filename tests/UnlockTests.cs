@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Jobs 24 and 29: the power-up unlocked popup shown on the map once progression reaches a power-up's unlock level, and a
-// roadblock level (LevelLock) opened by the friends who accept the request to help unlock it.
+// Jobs 24 and 29: a power-up's gift when play reaches its unlock level, the power-up unlocked popup shown on the map then, and
+// a roadblock level (LevelLock) opened by the friends who accept the request to help unlock it.
 public class UnlockTests : IDisposable
 {
 	readonly List<string> m_errors = new List<string>();
@@ -78,24 +78,39 @@ public class UnlockTests : IDisposable
 		Assert.Empty(m_errors);
 	}
 
-	// A new device signed in to Facebook with these friends, booted until the friends are loaded; with `roadblock` its first
-	// level is a roadblock (its prefab a LevelLock) whose wait starts now.
+	[Fact]
+	public void winning_the_level_before_the_lightning_balls_unlock_level_gifts_the_lightning_ball()
+	{
+		Scene.reset();
+		Scene.boot();
+		int unlock_index = MonoBehaviourSingleton<PowerUpManager>.Instance.get_power_up<PowerUpLightningBall>().RequiredProgressionIndex;
+		Levels.debug_set_current_progression_index(unlock_index - 1);
+		Assert.Equal(0, Resources.get_amount(PlayerResourceType.PowerUpLightningBall));
+
+		OutOfBallsTests.start_level(unlock_index - 1);
+		MonoBehaviourSingleton<BallManager>.Instance.debug_launch_ball(Vector2.up);
+		LevelEndTests.destroy_all_bricks();
+		PlayerLoop.RunUntil(() => LevelCelebration.IsPlaying, 300);
+
+		Assert.Equal(unlock_index, Levels.CurrentProgressionIndex);
+		Assert.Equal(Host.POWER_UP_UNLOCK_GIFT_AMOUNT, Resources.get_amount(PlayerResourceType.PowerUpLightningBall));
+	}
+
+	// A new device signed in to Facebook with these friends, booted until the friends are loaded; with `roadblock` its player
+	// has played every level before the roadblock and taps the roadblock's pin: its wait starts now.
 	static void boot_as(string user_id, bool roadblock, params string[] friend_ids)
 	{
 		FB.sign_in_for_test(user_id, "token");
 		FB.add_friend_for_test(null, null);
 		foreach (string id in friend_ids) FB.add_friend_for_test(id, "Friend " + id);
 		Scene.reset();
-		Host.build_boot_scene();
+		Scene.boot();
+		PlayerLoop.RunUntil(() => GCFacebookManager.Instance.FriendsLoaded, 100);
 		if (roadblock)
 		{
-			JsonUtility.FromJsonOverwrite("{\"m_level_type\":" + (int)LevelType.UnlockLevel + "}", Levels.LevelDefinitions[0]);
-			Host.prefab<LevelLock>(Host.level_path(0), "{\"m_price\":50}");
-			Host.ui_prefab<PopupUnlockLevel>();
+			Levels.debug_set_current_progression_index(Host.ROADBLOCK_INDEX);
+			LevelLockTests.click_roadblock_pin();
 		}
-		PlayerLoop.Run(3);
-		if (roadblock) Levels.LevelLock.debug_reset(Levels.LevelDefinitions[0]);
-		PlayerLoop.RunUntil(() => GCFacebookManager.Instance.FriendsLoaded, 100);
 	}
 
 	// The user's inbox, opened once the requests are polled, with every request picked and accepted.
@@ -116,10 +131,6 @@ public class UnlockTests : IDisposable
 	{
 		string[] friends = { "5002", "5003", "5004" };
 		boot_as("5001", true, friends);
-		WidgetMapPip pip = Host.create<WidgetMapPip>("Pip");
-		pip.populate(Levels.LevelDefinitions[0]);
-		pip.on_click();
-		PlayerLoop.Run(2);
 		Popups.get<PopupUnlockLevel>().on_facebook_click();
 		PlayerLoop.Run(5);
 		PopupFacebookRequest request = Popups.get<PopupFacebookRequest>();
@@ -138,11 +149,11 @@ public class UnlockTests : IDisposable
 
 		// The asker, back at the roadblock, accepts the three agreements: the roadblock opens without gems or waiting.
 		boot_as("5001", true, friends);
-		Assert.Equal(0, Levels.CurrentProgressionIndex);
+		Assert.Equal(Host.ROADBLOCK_INDEX, Levels.CurrentProgressionIndex);
 		accept_all_requests();
 		PlayerLoop.Run(120);
 
-		Assert.Equal(1, Levels.CurrentProgressionIndex);
+		Assert.Equal(Host.ROADBLOCK_INDEX + 1, Levels.CurrentProgressionIndex);
 		Assert.True(Levels.LevelLock == null);
 		Assert.True(PopupUnlockLevelComplete.Pending);
 		Assert.Equal(0, Resources.get_amount(PlayerResourceType.UnlockLevel));
