@@ -221,6 +221,7 @@ public static class Host
 		ui_prefab<PopupSettings>("{\"m_privacy_url\":\"" + PRIVACY_URL + "\"}");
 		register_popup_story_progression();
 		register_widget_debug();
+		register_unlock_level_popups();
 
 		Camera camera = create<Camera>("Main Camera", "{\"m_orthographic\":true}");
 		camera.tag = "MainCamera";
@@ -266,8 +267,13 @@ public static class Host
 	// The HUD and the toaster stay up during play: they do not pause the world as screens and popups do.
 	const string NOT_PAUSING_WORLD = "{\"m_pauses_world\":false}";
 
-	/// <summary>The number of levels of the boot scene's one kingdom.</summary>
-	public const int LEVEL_COUNT = 10;
+	/// <summary>The number of levels of the boot scene's one kingdom: plain levels enough to reach every progression the A/B
+	/// defaults unlock something at (up to 38), then the roadblock, then one more level.</summary>
+	public const int LEVEL_COUNT = 41;
+
+	/// <summary>The roadblock's place among the levels, and the gems that open it.</summary>
+	public const int ROADBLOCK_INDEX = 39;
+	public const int ROADBLOCK_PRICE = 50;
 
 	/// <summary>The resource id of the first level's prefab; the others follow.</summary>
 	public const int LEVEL_RESOURCE_ID_BASE = 1000;
@@ -277,13 +283,15 @@ public static class Host
 		return string.Format("Levels/Level_{0:000}", index + 1);
 	}
 
-	// The levels LevelManager lists, in the plainest form: destroy-all levels of the one kingdom, each with its prefab's id.
+	// The levels LevelManager lists, in the plainest form: destroy-all levels of the one kingdom, and its roadblock, each with
+	// its prefab's id.
 	static string levels_json()
 	{
 		List<string> levels = new List<string>();
 		for (int i = 0; i < LEVEL_COUNT; i++)
 		{
-			levels.Add(string.Format("{{\"m_unique_id\":\"Level_{0:000}\",\"m_level_type\":0,\"m_default_index\":{1},\"m_par\":3,\"m_resource_id\":{{\"m_id\":{2}}}}}", i + 1, i, LEVEL_RESOURCE_ID_BASE + i));
+			levels.Add(string.Format("{{\"m_unique_id\":\"Level_{0:000}\",\"m_level_type\":{3},\"m_default_index\":{1},\"m_par\":3,\"m_resource_id\":{{\"m_id\":{2}}}}}",
+				i + 1, i, LEVEL_RESOURCE_ID_BASE + i, (int)(i == ROADBLOCK_INDEX ? LevelType.UnlockLevel : LevelType.DestroyAll)));
 		}
 		return "{\"m_level_definitions\":[" + string.Join(",", levels) + "]}";
 	}
@@ -433,6 +441,19 @@ public static class Host
 		popup_list.onChangeTarget = widget;
 		popup_list.onChangeMethod = "on_menu_item_selected";
 		child(widget.transform.Find("m_label_info"), "Background").AddComponent<UISprite>();
+	}
+
+	// The roadblock's popups: the one that offers to open it (its price, and the friends who helped), and the one that says it is open.
+	static void register_unlock_level_popups()
+	{
+		PopupUnlockLevel popup = ui_prefab<PopupUnlockLevel>();
+		List<string> friends = new List<string>();
+		for (int i = 0; i < LevelLock.NUM_FRIENDS; i++)
+		{
+			friends.Add(reference(add<WidgetFacebookFriend>(child(popup.transform, "WidgetFacebookFriend" + i))));
+		}
+		JsonUtility.FromJsonOverwrite("{\"m_widgets_friend\":[" + string.Join(",", friends) + "]}", popup);
+		ui_prefab<PopupUnlockLevelComplete>();
 	}
 
 	static AnimationClip animation_clip(Animation animation, string name)
@@ -885,14 +906,14 @@ public static class Host
 		prefab<KingdomDefinitionBehaviours>("Kingdoms/DefaultBehaviours");
 	}
 
-	// A world object's looks for one vitality: a sprite per hit point left.
-	public static WorldObjectVisualDefinition visual_definition(Transform visuals, WorldObjectType type, Footprint footprint, Vitality vitality)
+	// A world object's looks for one vitality: a sprite per hit point left, with its mesh when it has one.
+	public static WorldObjectVisualDefinition visual_definition(Transform visuals, WorldObjectType type, Footprint footprint, Vitality vitality, int mesh_id = -1)
 	{
 		List<string> mappings = new List<string>();
 		for (int hp = 1; hp <= (int)vitality; hp++)
 		{
 			Sprite sprite = Resources.Load<Sprite>(string.Format("Sprites/{0}{1}_HP{2}", type, footprint, hp));
-			mappings.Add(string.Format("{{\"m_hp_threshold\":{0},\"m_mesh_id\":{{\"m_id\":-1}},\"m_sprite\":{1}}}", hp, "{\"instanceID\":" + sprite.GetInstanceID() + "}"));
+			mappings.Add(string.Format("{{\"m_hp_threshold\":{0},\"m_mesh_id\":{{\"m_id\":{1}}},\"m_sprite\":{2}}}", hp, mesh_id, "{\"instanceID\":" + sprite.GetInstanceID() + "}"));
 		}
 		WorldObjectVisualDefinition definition = child(visuals, string.Format("{0}{1}_{2}", type, footprint, vitality)).AddComponent<WorldObjectVisualDefinition>();
 		JsonUtility.FromJsonOverwrite(string.Format("{{\"m_world_object_type\":{0},\"m_footprint\":{1},\"m_vitality\":{2},\"m_variants\":[{{\"m_variant\":0,\"m_mappings\":[{3}]}}]}}",
@@ -915,13 +936,14 @@ public static class Host
 		level_manager.FailZone.size = new Vector2(20f, 1f);
 		level_manager.FailZone.isTrigger = true;
 
+		// LootManager hears a brick's murder before WorldObjectManager returns the brick to its pool: the loot starts at the brick.
+		create<LootManager>("LootManager", "{\"m_loot_path_min_row\":2,\"m_loot_path_radius\":1,\"m_loot_path_duration\":1,\"m_loot_homing_factor\":0.5}");
 		create<WorldObjectManager>("WorldObjectManager", string.Format("{{\"m_doomed_queue_rate_min\":0.05,\"m_doomed_queue_rate_max\":0.1,\"m_brick_1x1\":{{\"m_id\":{0}}}}}", BRICK_1X1_RESOURCE_ID));
 		BallManager ball_manager = create<BallManager>("BallManager", string.Format("{{\"m_min_launch_touch_y\":0.5,\"m_ball_resource_id\":{{\"m_id\":{0}}},\"m_ball_boost_decay_modifier\":{{\"m_value_easy\":1,\"m_value_hard\":1}}}}", BALL_RESOURCE_ID));
 		BallTrajectory trajectory = (BallTrajectory)typeof(BallManager).GetField("m_ball_trajectory", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ball_manager);
 		JsonUtility.FromJsonOverwrite("{\"m_circle_cast_radius\":0.15,\"m_duration\":1,\"m_max_distance\":10,\"m_fade_distance\":2," +
 			"\"m_power_up_visuals\":[{\"m_power_up_effect_type\":0},{\"m_power_up_effect_type\":1},{\"m_power_up_effect_type\":2},{\"m_power_up_effect_type\":3}]}", trajectory);
 		create<ScoreManager>("ScoreManager", string.Format("{{\"m_default_points\":10,\"m_points_incremental_units\":10,\"m_bonus_per_ball\":500,\"m_bonus_perfect\":1000,\"m_tier_two_percent\":0.5,\"m_tier_three_percent\":0.8,\"m_points_per_vitality\":[{{\"m_points\":{0},\"m_world_object_type\":0,\"m_vitality\":1}}]}}", BRICK_POINTS));
-		create<LootManager>("LootManager", "{\"m_loot_path_min_row\":2,\"m_loot_path_radius\":1,\"m_loot_path_duration\":1,\"m_loot_homing_factor\":0.5}");
 		create<ProjectileManager>("ProjectileManager", "{\"m_random_target_x_min\":-4,\"m_random_target_x_max\":4}");
 		create<VillagerManager>("VillagerManager");
 		create<CameraShaker>("CameraShaker");
@@ -956,7 +978,14 @@ public static class Host
 
 		for (int i = 0; i < LEVEL_COUNT; i++)
 		{
-			level_prefab(level_path(i));
+			if (i == ROADBLOCK_INDEX)
+			{
+				prefab<LevelLock>(level_path(i), "{\"m_price\":" + ROADBLOCK_PRICE + "}");
+			}
+			else
+			{
+				level_prefab(level_path(i));
+			}
 		}
 		world_object_prefab<WorldObjectBrick>("WorldObjects/Brick_1x1", Footprint._1x1);
 		create_world_object_prefabs();
@@ -991,11 +1020,13 @@ public static class Host
 		paddle.gameObject.SetActive(true);
 	}
 
-	// A level in its plainest form: a destroy-all level (no objectives given) of a few one-hit bricks.
+	// A level in its plainest form: a destroy-all level (no objectives given) of a few one-hit bricks, which the dynamic
+	// difficulty may swap (the explosive barrel lands only on such bricks).
 	static LevelBase level_prefab(string path)
 	{
 		string bricks = string.Join(",", LEVEL_BRICK_CELLS.Select(cell => string.Format(
-			"{{\"m_world_object_type\":{0},\"m_vitality\":{1},\"m_visaul_variant\":0,\"m_resource_id\":{2},\"m_column\":{3},\"m_row\":{4}}}",
+			"{{\"m_world_object_type\":{0},\"m_vitality\":{1},\"m_visaul_variant\":0,\"m_resource_id\":{2},\"m_column\":{3},\"m_row\":{4}," +
+			"\"m_dynamic_difficulty_data\":{{\"m_variant\":0,\"m_is_valid\":true}}}}",
 			(int)WorldObjectType.Brick, (int)Vitality.One, BRICK_1X1_RESOURCE_ID, cell[0], cell[1])));
 		LevelBase level = prefab<LevelBase>(path, "{\"m_starting_balls\":3,\"m_world_object_data\":[" + bricks + "]}");
 		ScoreDefinition score = level.gameObject.AddComponent<ScoreDefinition>();
@@ -1030,8 +1061,8 @@ public static class Host
 	}
 
 	/// <summary>
-	/// Starts a level from the map as the player does (a tap on its pin, then Play on PopupLevelReady) and runs frames until
-	/// it is set up with its first ball waiting on the paddle. Call after the boot (e.g. Scene.boot()).
+	/// Starts a level through LevelManager (prep_level, then load_pending_level, without the map's pin or PopupLevelReady) and
+	/// runs frames until it is set up with its first ball waiting on the paddle. Call after the boot (e.g. Scene.boot()).
 	/// </summary>
 	public static LevelBase start_level(int index)
 	{
@@ -1114,11 +1145,11 @@ public static class Host
 		{
 			JsonUtility.FromJsonOverwrite(string.Format("{{\"{0}\":{{\"m_id\":{1}}}}}", entry[4], entry[0]), world_object_manager);
 			WorldObjectBase world_object = (WorldObjectBase)world_object_prefab_method.MakeGenericMethod((Type)entry[2]).Invoke(null, new object[] { entry[1], entry[3], null });
-			visual_definition(visuals, world_object.WorldObjectType, (Footprint)entry[3], Vitality.One);
+			visual_definition(visuals, world_object.WorldObjectType, (Footprint)entry[3], Vitality.One, world_object is WorldObjectEnemy ? ENEMY_MESH_RESOURCE_ID : -1);
 			// A ball passes through an elemental, taking its power-up.
 			world_object.GetComponent<BoxCollider2D>().isTrigger = world_object is WorldObjectElemental;
 		}
-		visual_definition(visuals, WorldObjectType.Enemy, Footprint._1x1, Vitality.Two);
+		visual_definition(visuals, WorldObjectType.Enemy, Footprint._1x1, Vitality.Two, ENEMY_MESH_RESOURCE_ID);
 		visual_definition(visuals, WorldObjectType.Anisotropic, Footprint._1x1, Vitality.Two);
 		visual_definition(visuals, WorldObjectType.Lock, Footprint._1x1, Vitality.Invulnerable);
 		visual_definition(visuals, WorldObjectType.Turret, Footprint._1x1, Vitality.Invulnerable);
@@ -1246,9 +1277,13 @@ public static class Host
 	public const int PROJECTILE_SLIME_SPIT_RESOURCE_ID = 1163;
 	public const int AIR_JET_1X1_RESOURCE_ID = 1164;
 	public const int AIR_JET_MESH_RESOURCE_ID = 1165;
+	public const int ENEMY_MESH_RESOURCE_ID = 1166;
 
-	/// <summary>How long an enemy idles between its attacks; the slime boss's hit points; the air jet's reach and strength.</summary>
+	/// <summary>How long an enemy idles between its attacks and between its walks, and how fast it walks (cells a second); the
+	/// slime boss's hit points; the air jet's reach and strength.</summary>
 	public const float ENEMY_ATTACK_COOLDOWN = 1f;
+	public const float ENEMY_PATROL_COOLDOWN = 2f;
+	public const float ENEMY_MOVE_SPEED = 2f;
 	public const Vitality BOSS_SLIME_VITALITY = Vitality.Six;
 	public const int AIR_JET_RANGE = 8;
 	public const float AIR_JET_WIND_STRENGTH = 30f;
@@ -1261,14 +1296,15 @@ public static class Host
 		records.Add(new KeyValuePair<int, string>(PROJECTILE_SLIME_SPIT_RESOURCE_ID, "Projectiles/SlimeSpit"));
 		records.Add(new KeyValuePair<int, string>(AIR_JET_1X1_RESOURCE_ID, "WorldObjects/AirJet_1x1"));
 		records.Add(new KeyValuePair<int, string>(AIR_JET_MESH_RESOURCE_ID, "Meshes/AirJet"));
+		records.Add(new KeyValuePair<int, string>(ENEMY_MESH_RESOURCE_ID, "Meshes/Enemy"));
 	}
 
-	// The enemies' AI in the default kingdom's behaviours (an enemy idles, then fires at the paddle while a ball is in play), the
-	// slime boss (it spits slime at the paddle, which slows it), and the air jet with its wind.
+	// The enemies' AI in the default kingdom's behaviours (an enemy idles, then fires at the paddle while a ball is in play or
+	// walks its patrol), the slime boss (it spits slime at the paddle, which slows it), and the air jet with its wind.
 	static void enemy_prefabs()
 	{
 		Transform behaviours = Resources.Load<GameObject>("Kingdoms/DefaultBehaviours").transform;
-		ai_state_machine("AI/Enemy_1x1", WorldObjectType.Enemy, ProjectileType.Turret_00);
+		enemy_patrol(ai_state_machine("AI/Enemy_1x1", WorldObjectType.Enemy, ProjectileType.Turret_00));
 		ai_definition(behaviours, WorldObjectType.Enemy, Footprint._1x1, Vitality.One, ENEMY_AI_RESOURCE_ID);
 		ai_definition(behaviours, WorldObjectType.Enemy, Footprint._1x1, Vitality.Two, ENEMY_AI_RESOURCE_ID);
 
@@ -1343,6 +1379,25 @@ public static class Host
 			"\"m_duration\":{{\"m_value_easy\":0.5,\"m_value_hard\":0.5}},\"m_cooldown_time_min\":{{\"m_value_easy\":{2},\"m_value_hard\":{2}}},\"m_cooldown_time_max\":{{\"m_value_easy\":{2},\"m_value_hard\":{2}}}}}",
 			(int)AIStateType.LaunchProjectile, (int)AIStateType.Idle, cooldown));
 		return machine;
+	}
+
+	// An enemy's animated mesh, with the clip it walks to; and the patrol its AI's idle branches to now and then: it walks, a cell
+	// at a time, to the next of the waypoints its level gives it (with none, it stays).
+	static void enemy_patrol(AIStateMachine machine)
+	{
+		GameObject mesh = new GameObject("EnemyMesh");
+		Resources.Register("Meshes/Enemy", mesh);
+		AnimationClip walk = animation_clip(add<MeshAnimated>(mesh).Animation, "Walk");
+
+		GameObject moving = child(machine.transform, "Moving");
+		AnimationControllerSimple walking = add<AnimationControllerSimple>(moving, "{\"m_clip_animation\":" + reference(walk) + ",\"m_is_clip_movement\":true}");
+		ai_state<AIStateMovement>(moving.transform, null, string.Format(System.Globalization.CultureInfo.InvariantCulture,
+			"{{\"m_state_type\":{0},\"m_move_type\":{1},\"m_move_speed\":{{\"m_value_easy\":{2},\"m_value_hard\":{2}}},\"m_animation_controller_active\":{3}," +
+			"\"m_state_branches\":[{{\"m_weight\":{{\"m_value_easy\":1,\"m_value_hard\":1}},\"m_state_type\":{4}}}],\"m_duration\":{{\"m_value_easy\":0,\"m_value_hard\":0}}," +
+			"\"m_cooldown_time_min\":{{\"m_value_easy\":{5},\"m_value_hard\":{5}}},\"m_cooldown_time_max\":{{\"m_value_easy\":{5},\"m_value_hard\":{5}}}}}",
+			(int)AIStateType.Moving, (int)MovementType.Patrol, ENEMY_MOVE_SPEED, reference(walking), (int)AIStateType.Idle, ENEMY_PATROL_COOLDOWN));
+		append_entry(machine.transform.Find("Idle").GetComponent<AIStateBase>(), "m_state_branches",
+			string.Format("{{\"m_weight\":{{\"m_value_easy\":1,\"m_value_hard\":1}},\"m_state_type\":{0}}}", (int)AIStateType.Moving));
 	}
 
 	// A state of an AI: its values only (its animation controllers stay empty: the state plays none).
