@@ -831,6 +831,11 @@ public static class Host
 		PopupGenericMessage message = loaded_ui_prefab<PopupGenericMessage>();
 		JsonUtility.FromJsonOverwrite("{\"m_message_label\":[" + reference(child(message.transform, "Message").AddComponent<UILabel>()) + "]}", message);
 
+		// The settings' music and sound "off" marks, shown while each is muted.
+		Transform settings = loaded_ui_prefab<HUDBottom>().transform.Find("m_display_settings");
+		JsonUtility.FromJsonOverwrite("{\"m_music_off\":[" + reference(child(settings, "m_music_off").AddComponent<UISprite>()) + "],\"m_sfx_off\":[" +
+			reference(child(settings, "m_sfx_off").AddComponent<UISprite>()) + "]}", settings.parent.GetComponent<HUDBottom>());
+
 		Transform in_level = loaded_ui_prefab<HUDTop>().transform.Find("m_display_in_level");
 		in_level.gameObject.SetActive(false);
 		GameObject progress = child(in_level, "WidgetObjectiveProgress");

@@ -22,19 +22,11 @@ public class LevelLockTests : LoggedTest
 
 	static PlayerResourceManager Resources { get { return MonoBehaviourSingleton<PlayerResourceManager>.Instance; } }
 
-	internal static void click_roadblock_pin()
-	{
-		WidgetMapPip pip = Host.create<WidgetMapPip>("Pip");
-		pip.populate(Levels.LevelDefinitions[Host.ROADBLOCK_INDEX]);
-		pip.on_click();
-		PlayerLoop.Run(2);
-	}
-
 	[Fact]
 	public void paying_gems_unlocks_the_roadblock_and_advances_the_progression()
 	{
 		Resources.add_amount(PlayerResourceType.CurrencyPremium, 80, PlayerResourceSource.DebugMenu);
-		click_roadblock_pin();
+		Scene.tap_pin(Host.ROADBLOCK_INDEX);
 		Assert.True(Popups.get<PopupUnlockLevel>().IsShowing);
 
 		Popups.get<PopupUnlockLevel>().on_unlock_click();
@@ -51,7 +43,7 @@ public class LevelLockTests : LoggedTest
 	public void without_enough_gems_the_roadblock_stays_and_gems_are_offered()
 	{
 		Resources.add_amount(PlayerResourceType.CurrencyPremium, PRICE - 1, PlayerResourceSource.DebugMenu);
-		click_roadblock_pin();
+		Scene.tap_pin(Host.ROADBLOCK_INDEX);
 
 		Popups.get<PopupUnlockLevel>().on_unlock_click();
 		PlayerLoop.Run(2);
@@ -65,7 +57,7 @@ public class LevelLockTests : LoggedTest
 	[Fact]
 	public void the_roadblock_opens_by_itself_when_the_wait_ends()
 	{
-		click_roadblock_pin();
+		Scene.tap_pin(Host.ROADBLOCK_INDEX);
 		Assert.True(Levels.LevelLock.TimeRemainingSeconds > 0f);
 
 		// The debug menu's roadblock timer brings the end of the wait nearer.

@@ -8,22 +8,13 @@ public class LevelStartTests
 	static PlayerResourceManager resources { get { return MonoBehaviourSingleton<PlayerResourceManager>.Instance; } }
 	static PopupManager popups { get { return MonoBehaviourSingleton<PopupManager>.Instance; } }
 
-	// The map's pin of a level, as ScreenMap's kingdom widget populates it.
-	static WidgetMapPip pin(int index)
-	{
-		WidgetMapPip pip = Host.create<WidgetMapPip>("Pip" + index);
-		pip.populate(levels.LevelDefinitions[index]);
-		return pip;
-	}
-
 	[Fact]
 	public void a_tap_on_the_current_level_pin_preps_the_level_and_shows_level_ready()
 	{
 		Scene.reset();
 		Scene.boot();
 
-		pin(0).on_click();
-		PlayerLoop.Run(2);
+		Scene.tap_pin(0);
 
 		Assert.Same(levels.LevelDefinitions[0], levels.PendingLevelDefinition);
 		Assert.NotNull(levels.PendingLevel);
@@ -36,8 +27,7 @@ public class LevelStartTests
 		Scene.reset();
 		Scene.boot();
 
-		pin(3).on_click();
-		PlayerLoop.Run(2);
+		Scene.tap_pin(3);
 
 		Assert.Null(levels.PendingLevelDefinition);
 		Assert.True(popups.is_active<PopupGenericMessage>());
@@ -51,8 +41,7 @@ public class LevelStartTests
 		Scene.boot();
 		resources.remove_all(PlayerResourceType.Lives, PlayerResourceSource.DebugMenu);
 
-		pin(0).on_click();
-		PlayerLoop.Run(2);
+		Scene.tap_pin(0);
 
 		Assert.True(popups.is_active<PopupLives>());
 		Assert.False(popups.is_active<PopupLevelReady>());
@@ -64,8 +53,7 @@ public class LevelStartTests
 		Scene.reset();
 		Scene.boot_tutorials_read();
 		int lives = resources.get_amount(PlayerResourceType.Lives);
-		pin(0).on_click();
-		PlayerLoop.Run(2);
+		Scene.tap_pin(0);
 
 		popups.get<PopupLevelReady>().on_play_click();
 		PlayerLoop.RunUntil(() => MonoBehaviourSingleton<BallManager>.Instance.BallState == BallState.PendingLaunch, 400);

@@ -51,11 +51,8 @@ public class LivesTests : LoggedTest
 	{
 		Resources.set_amount(PlayerResourceType.Lives, 0, PlayerResourceSource.DebugMenu);
 		Resources.add_amount(PlayerResourceType.CurrencyPremium, 100, PlayerResourceSource.DebugMenu);
-		WidgetMapPip pip = Host.create<WidgetMapPip>("Pip");
-		pip.populate(MonoBehaviourSingleton<LevelManager>.Instance.LevelDefinitions[0]);
 
-		pip.on_click();
-		PlayerLoop.Run(2);
+		Scene.tap_pin(0);
 		PopupLives popup = MonoBehaviourSingleton<PopupManager>.Instance.get<PopupLives>();
 		Assert.True(popup.IsShowing);
 		popup.GetComponentInChildren<WidgetProductPlayerResource>().on_purchase_click();

@@ -9,13 +9,6 @@ public class MetaTests
 	static PopupManager Popups { get { return MonoBehaviourSingleton<PopupManager>.Instance; } }
 	static TutorialManager Tutorials { get { return MonoBehaviourSingleton<TutorialManager>.Instance; } }
 
-	static void open_map()
-	{
-		Screens.get<ScreenLogin>().on_play_click();
-		PlayerLoop.RunUntil(() => Screens.is_instantiated<ScreenMap>() && Screens.get<ScreenMap>().IsShowing && !ScreenMap.IsLoading, 600);
-		PlayerLoop.Run(5);
-	}
-
 	// The app goes to the background: the game saves.
 	static void pause_app()
 	{
@@ -73,8 +66,7 @@ public class MetaTests
 	{
 		Scene.reset();
 		Scene.boot();
-		Host.ui_prefab<PopupUnlockLevelComplete>();
-		open_map();
+		Scene.open_map();
 		PopupStoryProgression story = Popups.get<PopupStoryProgression>();
 		Assert.True(story.IsShowing);
 
@@ -96,7 +88,7 @@ public class MetaTests
 	{
 		Scene.reset();
 		Scene.boot();
-		open_map();
+		Scene.open_map();
 		PopupStoryProgression story = Popups.get<PopupStoryProgression>();
 		story.dismiss();
 		PlayerLoop.Run(3);

@@ -8,15 +8,6 @@ public class NavigationTests
 	static ScreenManager Screens { get { return MonoBehaviourSingleton<ScreenManager>.Instance; } }
 	static PopupManager Popups { get { return MonoBehaviourSingleton<PopupManager>.Instance; } }
 
-	// A tap on Play on the login screen, then frames until the map has loaded.
-	static ScreenMap open_map()
-	{
-		Screens.get<ScreenLogin>().on_play_click();
-		PlayerLoop.RunUntil(() => Screens.is_instantiated<ScreenMap>() && Screens.get<ScreenMap>().IsShowing && !ScreenMap.IsLoading, 600);
-		PlayerLoop.Run(5);
-		return Screens.get<ScreenMap>();
-	}
-
 	static void back_key()
 	{
 		Input.QueueKey(KeyCode.Escape);
@@ -29,7 +20,7 @@ public class NavigationTests
 		Scene.reset();
 		Scene.boot();
 
-		ScreenMap map = open_map();
+		ScreenMap map = Scene.open_map();
 
 		Assert.True(map.IsShowing);
 		Assert.False(Screens.get<ScreenLogin>().IsShowing);
@@ -65,7 +56,7 @@ public class NavigationTests
 	{
 		Scene.reset();
 		Scene.boot();
-		ScreenMap map = open_map();
+		ScreenMap map = Scene.open_map();
 		Popups.get<PopupStoryProgression>().dismiss();
 		PlayerLoop.Run(2);
 		Popups.get<PopupSettings>().show();

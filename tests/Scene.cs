@@ -10,8 +10,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Builds what a scene or a prefab would hold for a test: a fresh run of the game with its own persistentDataPath, objects with
-/// their components and inspector values (through the start's Host), and prefabs registered with Resources.
+/// A fresh run of the game for a test, with its own persistentDataPath, booted from the start's Host, and the player's first
+/// steps on the map.
 /// </summary>
 public static class Scene
 {
@@ -37,8 +37,12 @@ public static class Scene
 		reset_statics(typeof(Main).Assembly);
 	}
 
+	// What each static auto-property held at the first reset, before the game ran: its initializer's value or its default.
+	static readonly Dictionary<FieldInfo, object> s_initial_values = new Dictionary<FieldInfo, object>();
+
 	// A new run starts with no handlers on the game's static events (its scripts subscribe for the app's lifetime), its static
-	// auto-properties at their defaults, and with the save state not yet loaded: the first read loads it from the run's own folder.
+	// auto-properties at their initial values (a collection new and empty), and with the save state not yet loaded: the first
+	// read loads it from the run's own folder.
 	static void reset_statics(Assembly assembly)
 	{
 		foreach (Type type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
@@ -49,10 +53,12 @@ public static class Scene
 				{
 					field.SetValue(null, initial_handlers(field));
 				}
-				// Static auto-properties (LevelCelebration.IsPlaying, the popups' Pending flags...) start at their default again.
+				// Static auto-properties (LevelCelebration.IsPlaying, the popups' Pending flags, GCCloudSaveManager.header...) start again.
 				else if (field.Name.EndsWith(">k__BackingField") && !field.IsInitOnly)
 				{
-					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+					if (!s_initial_values.ContainsKey(field)) s_initial_values[field] = field.GetValue(null);
+					object value = s_initial_values[field];
+					field.SetValue(null, value is System.Collections.IEnumerable && !(value is string) && !(value is Array) ? Activator.CreateInstance(value.GetType()) : value);
 				}
 			}
 		}
@@ -90,47 +96,31 @@ public static class Scene
 	}
 
 	/// <summary>
-	/// A new object in the scene with a plain component (no placeholders) whose serialized fields are then set from JSON.
+	/// A tap on Play on the login screen, then frames until the world map has loaded.
 	/// </summary>
-	public static T create<T>(string name, string json = null, Transform parent = null) where T : Component
+	public static ScreenMap open_map()
 	{
-		GameObject go = new GameObject(name);
-		if (parent != null) go.transform.SetParent(parent, false);
-		return add<T>(go, json);
-	}
-
-	public static T add<T>(GameObject go, string json = null) where T : Component
-	{
-		T component = go.GetComponent<T>();
-		if (component == null) component = go.AddComponent<T>();
-		if (json != null) JsonUtility.FromJsonOverwrite(json, component);
-		return component;
+		ScreenManager screens = MonoBehaviourSingleton<ScreenManager>.Instance;
+		screens.get<ScreenLogin>().on_play_click();
+		PlayerLoop.RunUntil(() => screens.is_instantiated<ScreenMap>() && screens.get<ScreenMap>().IsShowing && !ScreenMap.IsLoading, 600);
+		PlayerLoop.Run(5);
+		return screens.get<ScreenMap>();
 	}
 
 	/// <summary>
-	/// A prefab registered under a Resources path: out of the scene until it is instantiated.
+	/// A tap on the map's pin of a level, as a player taps it: the map opened from the login screen, and the popups it shows
+	/// first (the story, pending popups) closed with the back key.
 	/// </summary>
-	public static GameObject prefab(string path, string name = null)
+	public static void tap_pin(int index)
 	{
-		GameObject go = new GameObject(name ?? path.Substring(path.LastIndexOf('/') + 1));
-		Resources.Register(path, go);
-		return go;
-	}
-
-	/// <summary>
-	/// Main, with its recycling bin, for scenes that do not boot: Main.Awake holds the world paused until the boot (Main.Start)
-	/// ends, so Main is disabled (no Start) and the world unpaused.
-	/// </summary>
-	public static Main main(out Transform recycling_bin)
-	{
-		recycling_bin = new GameObject("RecyclingBin").transform;
-		GameObject main_object = new GameObject("Main");
-		main_object.SetActive(false);
-		Main main = add<Main>(main_object, "{\"m_recycling_bin\":" + Host.reference(recycling_bin) + "}");
-		main.enabled = false;
-		main_object.SetActive(true);
-		Main.unpause_world(main);
-		return main;
+		ScreenMap map = open_map();
+		for (int i = 0; i < 100 && MonoBehaviourSingleton<PopupManager>.Instance.is_any_active(); i++)
+		{
+			Input.QueueKey(KeyCode.Escape);
+			PlayerLoop.Run(30);
+		}
+		map.GetComponentsInChildren<WidgetMap>().Select(m => m.get_pip(index)).First(p => p != null).on_click();
+		PlayerLoop.Run(2);
 	}
 }
 

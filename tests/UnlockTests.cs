@@ -5,41 +5,19 @@ using Xunit;
 
 // Jobs 24 and 29: a power-up's gift when play reaches its unlock level, the power-up unlocked popup shown on the map then, and
 // a roadblock level (LevelLock) opened by the friends who accept the request to help unlock it.
-public class UnlockTests : IDisposable
+public class UnlockTests : LoggedTest
 {
-	readonly List<string> m_errors = new List<string>();
-
-	public UnlockTests()
+	public override void Dispose()
 	{
-		Application.logMessageReceived += on_log;
-	}
-
-	public void Dispose()
-	{
-		Application.logMessageReceived -= on_log;
+		base.Dispose();
 		FB.sign_in_for_test(null, null);
 		FB.add_friend_for_test(null, null);
-	}
-
-	void on_log(string condition, string stack_trace, LogType type)
-	{
-		if (type == LogType.Exception || type == LogType.Error) m_errors.Add(condition + "\n" + stack_trace);
 	}
 
 	static LevelManager Levels { get { return MonoBehaviourSingleton<LevelManager>.Instance; } }
 	static PopupManager Popups { get { return MonoBehaviourSingleton<PopupManager>.Instance; } }
 	static SocialManager Social { get { return MonoBehaviourSingleton<SocialManager>.Instance; } }
 	static PlayerResourceManager Resources { get { return MonoBehaviourSingleton<PlayerResourceManager>.Instance; } }
-
-	// The world map, opened from the login screen.
-	static ScreenMap open_map()
-	{
-		ScreenManager screens = MonoBehaviourSingleton<ScreenManager>.Instance;
-		screens.get<ScreenLogin>().on_play_click();
-		PlayerLoop.RunUntil(() => screens.is_instantiated<ScreenMap>() && screens.get<ScreenMap>().IsShowing && !ScreenMap.IsLoading, 600);
-		PlayerLoop.Run(5);
-		return screens.get<ScreenMap>();
-	}
 
 	// The story the map opens with on a first visit, paged through to its end.
 	static void read_the_story()
@@ -59,7 +37,7 @@ public class UnlockTests : IDisposable
 	{
 		Scene.reset();
 		Scene.boot();
-		open_map();
+		Scene.open_map();
 		read_the_story();
 		PowerUpBase barrel = MonoBehaviourSingleton<PowerUpManager>.Instance.get_power_up<PowerUpExplosiveBarrel>();
 
@@ -94,6 +72,7 @@ public class UnlockTests : IDisposable
 
 		Assert.Equal(unlock_index, Levels.CurrentProgressionIndex);
 		Assert.Equal(Host.POWER_UP_UNLOCK_GIFT_AMOUNT, Resources.get_amount(PlayerResourceType.PowerUpLightningBall));
+		Assert.Empty(m_errors);
 	}
 
 	// A new device signed in to Facebook with these friends, booted until the friends are loaded; with `roadblock` its player
@@ -109,7 +88,7 @@ public class UnlockTests : IDisposable
 		if (roadblock)
 		{
 			Levels.debug_set_current_progression_index(Host.ROADBLOCK_INDEX);
-			LevelLockTests.click_roadblock_pin();
+			Scene.tap_pin(Host.ROADBLOCK_INDEX);
 		}
 	}
 

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -7,26 +5,13 @@ using Xunit;
 // once its life span is over; the span does not run while the world is paused.
 public class VisualEffectTests
 {
-	const int METEOR_IMPACT_ID = 201;
-	const float LIFE_SPAN = 0.5f;
-
-	// What the scene holds: Main with its recycling bin, the ResourceManager and the resource records, the
-	// VisualEffectsManager with its impact table, and the effect's prefab.
+	// A level under way (the world running), with the host's VisualEffectsManager, its impact table and the effects' prefabs.
 	static VisualEffectsManager build_scene(out Transform recycling_bin)
 	{
 		Scene.reset();
-
-		Scene.main(out recycling_bin);
-		Host.register_resource_records(new Dictionary<int, string> { { METEOR_IMPACT_ID, "Effects/ImpactMeteor" } });
-		Scene.create<ResourceManager>("ResourceManager");
-
-		VisualEffectsManager manager = Scene.create<VisualEffectsManager>("VisualEffectsManager",
-			"{\"m_impact_effects\":[{\"m_resource_id\":{\"m_id\":" + METEOR_IMPACT_ID + "},\"m_type\":" + (int)VisualEffectImpactType.Meteor + "}]}");
-
-		GameObject prefab = Scene.prefab("Effects/ImpactMeteor");
-		Scene.add<VisualEffectBase>(prefab, "{\"m_life_span\":" + LIFE_SPAN.ToString(CultureInfo.InvariantCulture) + "}");
-
-		return manager;
+		recycling_bin = Scene.boot_tutorials_read().RecyclingBin;
+		Host.start_level(0);
+		return MonoBehaviourSingleton<VisualEffectsManager>.Instance;
 	}
 
 	static int frames(float seconds)
@@ -44,15 +29,15 @@ public class VisualEffectTests
 		VisualEffectBase effect = manager.spawn_visual_effect(VisualEffectImpactType.Meteor, impact);
 
 		Assert.NotNull(effect);
-		Assert.Equal(METEOR_IMPACT_ID, effect.ResourceID);
+		Assert.Equal(Host.EFFECT_METEOR_IMPACT_RESOURCE_ID, effect.ResourceID);
 		Assert.True(effect.gameObject.activeSelf);
 		Assert.Equal(impact, effect.Position);
 
-		PlayerLoop.Run(frames(LIFE_SPAN * 0.5f));
+		PlayerLoop.Run(frames(effect.LifeSpan * 0.5f));
 		Assert.True(effect.gameObject.activeSelf);
 		Assert.False(MonoBehaviourSingleton<ResourceManager>.Instance.resource_exists_in_pool(effect));
 
-		PlayerLoop.Run(frames(LIFE_SPAN * 0.5f) + 2);
+		PlayerLoop.Run(frames(effect.LifeSpan * 0.5f) + 2);
 		Assert.False(effect.gameObject.activeSelf);
 		Assert.Same(recycling_bin, effect.transform.parent);
 		Assert.True(MonoBehaviourSingleton<ResourceManager>.Instance.resource_exists_in_pool(effect));
@@ -74,13 +59,13 @@ public class VisualEffectTests
 		VisualEffectBase effect = manager.spawn_visual_effect(VisualEffectImpactType.Meteor, Vector3.zero);
 		Main.pause_world(manager);
 
-		PlayerLoop.Run(frames(LIFE_SPAN * 3.0f));
+		PlayerLoop.Run(frames(effect.LifeSpan * 3.0f));
 		Assert.True(effect.gameObject.activeSelf);
 		Assert.False(MonoBehaviourSingleton<ResourceManager>.Instance.resource_exists_in_pool(effect));
 
 		Main.unpause_world(manager);
 
-		PlayerLoop.Run(frames(LIFE_SPAN) + 2);
+		PlayerLoop.Run(frames(effect.LifeSpan) + 2);
 		Assert.False(effect.gameObject.activeSelf);
 		Assert.True(MonoBehaviourSingleton<ResourceManager>.Instance.resource_exists_in_pool(effect));
 	}
