@@ -1074,6 +1074,15 @@ public static class Host
 		LevelManager level_manager = MonoBehaviourSingleton<LevelManager>.Instance;
 		level_manager.prep_level(level_manager.LevelDefinitions[index]);
 		level_manager.load_pending_level();
+		return run_until_level_ready();
+	}
+
+	/// <summary>
+	/// Runs frames until the level being started is set up, its first ball waiting on the paddle and the world running.
+	/// </summary>
+	public static LevelBase run_until_level_ready()
+	{
+		LevelManager level_manager = MonoBehaviourSingleton<LevelManager>.Instance;
 		PlayerLoop.RunUntil(() => level_manager.CurrentLevel != null && MonoBehaviourSingleton<BallManager>.Instance.BallState == BallState.PendingLaunch && !Main.IsWorldPaused, 400);
 		return level_manager.CurrentLevel;
 	}

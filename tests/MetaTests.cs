@@ -153,11 +153,8 @@ public class MetaTests
 			Assert.Equal(2, LevelManager.Instance.CurrentProgressionIndex);
 			Assert.Equal(2, AdManager.Instance.LevelsCompleted);
 
-			MonoBehaviourSingleton<UIManager>.Instance.debug_toggle_widget_debug();
-			WidgetDebug widget = UIManager.WidgetDebug;
-			widget.on_debug_click();
-			DebugToolTests.pick(widget, "Cloud Save...");
-			DebugToolTests.pick(widget, "Save Type: BoASave");
+			WidgetDebug widget = DebugToolTests.open_menu();
+			DebugToolTests.pick(widget, "Cloud Save...", "Save Type: BoASave");
 			DebugToolTests.pick(widget, DebugToolTests.menu_items(widget).Single(item => item.StartsWith("ID: " + posted + " ")));
 
 			Assert.Equal(1, LevelManager.Instance.CurrentProgressionIndex);

@@ -30,7 +30,7 @@ public class OutOfBallsTests
 			top.dismiss();
 			PlayerLoop.Run(30);
 		}
-		PlayerLoop.RunUntil(() => MonoBehaviourSingleton<BallManager>.Instance.BallState == BallState.PendingLaunch && !Main.IsWorldPaused, 400);
+		Host.run_until_level_ready();
 		Assert.Equal(BallState.PendingLaunch, MonoBehaviourSingleton<BallManager>.Instance.BallState);
 		return level;
 	}

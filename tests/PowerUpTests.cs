@@ -27,9 +27,7 @@ public class PowerUpTests
 		level_ready_widget<T>().on_toggle_click();
 		Assert.True(power_ups.is_queued<T>());
 		MonoBehaviourSingleton<PopupManager>.Instance.get<PopupLevelReady>().on_play_click();
-		LevelManager levels = MonoBehaviourSingleton<LevelManager>.Instance;
-		PlayerLoop.RunUntil(() => levels.CurrentLevel != null && MonoBehaviourSingleton<BallManager>.Instance.BallState == BallState.PendingLaunch && !Main.IsWorldPaused, 400);
-		return levels.CurrentLevel;
+		return Host.run_until_level_ready();
 	}
 
 	[Fact]

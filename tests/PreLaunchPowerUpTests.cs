@@ -60,7 +60,7 @@ public class PreLaunchPowerUpTests
 		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(power_ups.get_power_up<T>().PlayerResourceType, 1, PlayerResourceSource.Shop);
 		Host.start_level(0);
 		MonoBehaviourSingleton<PopupManager>.Instance.get<PopupPowerUpUnlocked>().dismiss();
-		PlayerLoop.RunUntil(() => balls.BallState == BallState.PendingLaunch && !Main.IsWorldPaused, 400);
+		Host.run_until_level_ready();
 
 		UIManager.Toaster.ToastPowerUpPreLaunch.GetComponentsInChildren<WidgetPowerUp>().First(w => w.PowerUp is T).on_toggle_click();
 		Assert.True(power_ups.is_queued<T>());
