@@ -147,7 +147,7 @@ public class StatusEffectController
     public float remaining_time(StatusEffectType status_effect)
     {
         if (StatusEffectType.Invalid == status_effect) return 0;
-        return m_status_effects.Where(x => x != null && x.Description.StatusEffectType == status_effect).Max(x => x.RemainingTime);
+        return m_status_effects.Where(x => x != null && x.Description.StatusEffectType == status_effect).Select(x => x.RemainingTime).DefaultIfEmpty(0.0f).Max();
     }
 
     public void set_up()
