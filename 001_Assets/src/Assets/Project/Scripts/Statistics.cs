@@ -291,10 +291,13 @@ public static class Statistics
     /// <param name="state">The state the ball has transitioned to.</param>
     private static void on_ball_state_changed_listener(BallState state)
     {
-        if (MonoBehaviourSingleton<LevelManager>.Instance.CurrentLevelDefinition == null || state != BallState.InPlay)
+        if (MonoBehaviourSingleton<LevelManager>.Instance.CurrentLevelDefinition == null || state == BallState.InPlay || !s_ball_was_in_play)
         {
+            s_ball_was_in_play = state == BallState.InPlay;
             return;
         }
+
+        s_ball_was_in_play = false;
 
         // Track total play time.
         increment_value(TOTAL_PLAY_TIME_SAVE_KEY, MonoBehaviourSingleton<BallManager>.Instance.PlayTime);
@@ -675,6 +678,11 @@ public static class Statistics
     /// Tracks the power ups the player has collected on the current level.
     /// </summary>
     private static Dictionary<PlayerResourceType, int> s_current_level_power_ups = new Dictionary<PlayerResourceType, int>(9);
+
+    /// <summary>
+    /// Tracks whether the ball was last in play so its lifetime is recorded when it leaves play.
+    /// </summary>
+    private static bool s_ball_was_in_play = false;
 
     #endregion
     #endregion
