@@ -239,6 +239,7 @@ public abstract class WorldObjectBase : MonoBehaviour, IPoolResource
 	}
 	public bool assign_root_cell(Cell root_cell)
 	{
+		this.remove_from_cell();
 		this.m_cells = new Cell[this.NumColumns, this.NumRows];
 		if(!this.update_root_cell(root_cell))
 			return false;
