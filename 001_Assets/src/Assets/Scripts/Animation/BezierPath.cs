@@ -250,6 +250,11 @@ public class BezierPath : MonoBehaviour
 
         if (Playing)
         {
+            if (m_options.Start == null && (m_options.JitterStart != Vector3.zero || m_jitter_start != Vector3.zero))
+            {
+                m_points[0] = m_transforms[0].transform.localPosition;
+            }
+
             if (m_options.JitterStart != Vector3.zero)
             {
                 MathHelper.jitter(ref m_points[0], m_options.JitterStart);
@@ -296,6 +301,7 @@ public class BezierPath : MonoBehaviour
         m_options.execute_on_play_event();
 
         refresh_start();
+        refresh_end();
         apply_waypoint_jitter();
 
         float dt = 1f / (Duration > 0f ? Duration : 1f);
@@ -334,7 +340,7 @@ public class BezierPath : MonoBehaviour
         else if (m_options.FaceNextPoint)
         {
             Vector3 scale = m_target.localScale;
-            m_target.localScale = new Vector3(Mathf.Abs(scale.x) * direction.x < position.x ? -1f : 1f, scale.y, scale.z);
+            m_target.localScale = new Vector3(Mathf.Abs(scale.x) * (direction.x < 0f ? -1f : 1f), scale.y, scale.z);
         }
     }
 
