@@ -35,14 +35,14 @@ public class MeshEffectFlicker : MonoBehaviour
     {
         while (true)
         {
-            float r = Mathf.Max(0f, m_base_color.r + m_delta_r * Random.Range(-1, 1));
-            float g = Mathf.Max(0f, m_base_color.g + m_delta_g * Random.Range(-1, 1));
-            float b = Mathf.Max(0f, m_base_color.b + m_delta_b * Random.Range(-1, 1));
+            float r = Mathf.Max(0f, m_base_color.r + m_delta_r * Random.Range(-1f, 1f));
+            float g = Mathf.Max(0f, m_base_color.g + m_delta_g * Random.Range(-1f, 1f));
+            float b = Mathf.Max(0f, m_base_color.b + m_delta_b * Random.Range(-1f, 1f));
             float dt = Random.Range(m_dt_min, m_dt_max);
 
             while (Mathf.Abs(r - m_material.color.r) > TOLERANCE
-                   && Mathf.Abs(g - m_material.color.g) > TOLERANCE
-                   && Mathf.Abs(b - m_material.color.b) > TOLERANCE)
+                   || Mathf.Abs(g - m_material.color.g) > TOLERANCE
+                   || Mathf.Abs(b - m_material.color.b) > TOLERANCE)
             {
                 m_material.color = new Color(Mathf.Lerp(m_material.color.r, r, dt),
                                              Mathf.Lerp(m_material.color.g, g, dt),
