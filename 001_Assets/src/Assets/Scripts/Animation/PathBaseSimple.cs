@@ -210,7 +210,8 @@ public class PathBaseSimple
         {
             if (m_current_time >= m_duration)
             {
-                m_is_pinging = true;
+                m_is_pinging = !m_is_pinging;
+                m_current_time -= m_duration;
                 evaluate(1f);
             }
             else if (m_current_time <= 0f)
