@@ -397,7 +397,7 @@ public class DynamicDifficultyManager : MonoBehaviourSingleton<DynamicDifficulty
     }
 
     private Boolean is_optimal(WorldObjectBase world_object) {
-        WorldObjectAssistPoints assist_points = m_world_object_assist_points.Find(x => x.WorldObjectType == world_object.WorldObjectType);
+        WorldObjectAssistPoints assist_points = m_world_object_assist_points.Find(x => x.WorldObjectType == world_object.WorldObjectType && x.Vitality == world_object.Vitality);
         if (assist_points == null) {
             return true;
         }
