@@ -230,7 +230,7 @@ public static class GameHelper
         }
 
         // destroy empty game objects if we can
-        components = obj.GetComponents<MonoBehaviour>();
+        components = obj.GetComponents<Component>();
         if (components.Length == 1 && obj.transform.childCount == 0)
         {
             UnityEngine.Object.Destroy(obj);
@@ -604,9 +604,9 @@ public static class GameHelper
             if (!Main.IsWorldPaused)
             {
                 if (target == null || !target.gameObject.activeInHierarchy) yield break;
-                target.localPosition = Vector3.Lerp(start_position, end_position, t);
                 time += Time.deltaTime;
                 t = time / duration;
+                target.localPosition = Vector3.Lerp(start_position, end_position, t);
             }
 
             yield return new WaitForEndOfFrame();
