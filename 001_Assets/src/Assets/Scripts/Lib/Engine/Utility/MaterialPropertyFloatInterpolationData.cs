@@ -34,5 +34,7 @@ public class MaterialPropertyFloatInterpolationData {
 			}
 			yield return new WaitForEndOfFrame();
 		}
+		if (target == null) yield break;
+		target.SetFloat(PropertyName, Mathf.Lerp(StartValue, EndValue, Curve.Evaluate(1f)));
 	}
 }
