@@ -165,7 +165,7 @@ public static class MathHelper {
 		multiple = Mathf.Abs(multiple);
 		if (ceiled == multiple) return ceiled;
 		if (ceiled % multiple == 0) return ceiled;
-		return ((ceiled / multiple) + 1) * multiple;
+		return ((ceiled / multiple) + (ceiled > 0 ? 1 : 0)) * multiple;
 	}
 
 	public static int floor_to_multiple(float value, int multiple) {
@@ -174,7 +174,7 @@ public static class MathHelper {
 		multiple = Mathf.Abs(multiple);
 		if (floored == multiple) return floored;
 		if (floored % multiple == 0) return floored;
-		return (floored / multiple) * multiple;
+		return ((floored / multiple) - (floored < 0 ? 1 : 0)) * multiple;
 	}
 
 	public static DateTime floor_to_time(DateTime date, int hour, int minutes = 0, int seconds = 0) {
