@@ -241,5 +241,11 @@ public class ScoreManager : MonoBehaviourSingleton<ScoreManager>
 		LootBase.on_loot_acquired_event += on_loot_acquired_listener;
 		WorldObjectBase.on_world_object_murder_complete_event += on_world_object_murder_complete_listener;
 	}
+	private void OnDestroy()
+	{
+		LevelBase.on_all_objectives_complete_event -= on_all_objectives_complete_listener;
+		LootBase.on_loot_acquired_event -= on_loot_acquired_listener;
+		WorldObjectBase.on_world_object_murder_complete_event -= on_world_object_murder_complete_listener;
+	}
 	#endregion
 }
