@@ -83,6 +83,7 @@ MonoBehaviourSingleton<ProjectileManager>
         target = get_projectile_target(origin_position, launcher_data);
         if (target != null) {
           spawn_payload.Direction = (Vector2)(target.position - origin_position);
+          return_projectile_target(target);
         }
       } break;
       case ProjectileDirection.Random: {
