@@ -581,7 +581,7 @@ public static class SaveStateExporter
             values_list.Add(kvp.Value);
             strings_list.Add(kvp.Key);
 
-            strings_bytes_total += kvp.Key.Length;
+            strings_bytes_total += System.Text.Encoding.UTF8.GetByteCount(kvp.Key);
         }
 
         // 4 is the size of the beginning integer that determiens how many tokens will be read
@@ -618,7 +618,7 @@ public static class SaveStateExporter
         {
             // check how many chars the string has and write that value
             // into the raw data of the serialized dictionaries.
-            int string_length = strings_list[string_index].Length;
+            int string_length = System.Text.Encoding.UTF8.GetByteCount(strings_list[string_index]);
             byte[] string_length_bytes = BitConverter.GetBytes(string_length);
 
             Buffer.BlockCopy(string_length_bytes, 0, serialized_dictionaries, value_list_byte_index, 4);
@@ -626,7 +626,7 @@ public static class SaveStateExporter
 
             // ensure that the same number of chars is mapped out to allow
             // for parsing the data back out in deserialization.
-            byte[] raw_string_data = System.Text.Encoding.ASCII.GetBytes(strings_list[string_index]);
+            byte[] raw_string_data = System.Text.Encoding.UTF8.GetBytes(strings_list[string_index]);
             Buffer.BlockCopy(raw_string_data, 0, serialized_dictionaries, value_list_byte_index, string_length);
 
             value_list_byte_index += raw_string_data.Length;
@@ -650,8 +650,9 @@ public static class SaveStateExporter
         int num_tags = BitConverter.ToInt32(raw_save_data, save_data_byte_index);
 
         // bail if the file was corrupt.
-        if (num_tags < 0 || (num_tags > raw_save_data.Length / SaveStateExporter.FILE_HEADER_SIZE))
+        if (num_tags < 0 || (num_tags > (raw_save_data.Length - save_data_byte_index) / (SaveStateExporter.get_size_of_type<T>() + 4)))
         {
+            dictionary = null;
             return;
         }
 
@@ -684,7 +685,7 @@ public static class SaveStateExporter
             save_data_byte_index += string_length;
 
             // append it to our list of currently serialized tags
-            parsed_strings[token_index] = System.Text.Encoding.ASCII.GetString(parsed_chars);
+            parsed_strings[token_index] = System.Text.Encoding.UTF8.GetString(parsed_chars);
         }
 
         // deserialize the numeric types into the dictionaries
@@ -707,7 +708,7 @@ public static class SaveStateExporter
     {
         if (dictionary == null)
         {
-            return null;
+            return new byte[0];
         }
 
         byte[] serialized_dictionaries = null;
@@ -735,8 +736,8 @@ public static class SaveStateExporter
             keys_list.Add(kvp.Key);
             strings_list.Add(kvp.Value);
 
-            keys_bytes_total += (uint)kvp.Key.Length;
-            strings_bytes_total += (uint)kvp.Value.Length;
+            keys_bytes_total += (uint)System.Text.Encoding.UTF8.GetByteCount(kvp.Key);
+            strings_bytes_total += (uint)System.Text.Encoding.UTF8.GetByteCount(kvp.Value);
         }
 
         // 4 is the size of the beginning integer to determine how many tokens will be read
@@ -762,7 +763,7 @@ public static class SaveStateExporter
             // Prepend the length of the string written as an int to the byte array.
             // We need the strings lengths later to correctly read the data back
             // back from the file.
-            uint string_length = (uint)strings_list[string_index].Length;
+            uint string_length = (uint)System.Text.Encoding.UTF8.GetByteCount(strings_list[string_index]);
             byte[] string_length_bytes = BitConverter.GetBytes(string_length);
 
             Buffer.BlockCopy(string_length_bytes, 0, serialized_dictionaries, value_list_byte_index, 4);
@@ -770,7 +771,7 @@ public static class SaveStateExporter
 
             // append the actual string as bytes, ensuring that we advance
             // our raw array by the correct number of bytes in the string
-            byte[] raw_string_data = System.Text.Encoding.ASCII.GetBytes(strings_list[string_index]);
+            byte[] raw_string_data = System.Text.Encoding.UTF8.GetBytes(strings_list[string_index]);
             Buffer.BlockCopy(raw_string_data, 0, serialized_dictionaries, value_list_byte_index, (int)string_length);
 
             value_list_byte_index += raw_string_data.Length;
@@ -784,7 +785,7 @@ public static class SaveStateExporter
             // Prepend the length of the string written as an int to the byte array.
             // We need the strings lengths later to correctly read the data back
             // back from the file.
-            int key_length = keys_list[keys_index].Length;
+            int key_length = System.Text.Encoding.UTF8.GetByteCount(keys_list[keys_index]);
             byte[] key_length_bytes = BitConverter.GetBytes(key_length);
 
             Buffer.BlockCopy(key_length_bytes, 0, serialized_dictionaries, value_list_byte_index, 4);
@@ -792,7 +793,7 @@ public static class SaveStateExporter
 
             // append the actual string as bytes, ensuring that we advance
             // our raw array by the correct number of bytes in the string
-            byte[] raw_key_data = System.Text.Encoding.ASCII.GetBytes(keys_list[keys_index]);
+            byte[] raw_key_data = System.Text.Encoding.UTF8.GetBytes(keys_list[keys_index]);
             Buffer.BlockCopy(raw_key_data, 0, serialized_dictionaries, value_list_byte_index, key_length);
 
             value_list_byte_index += raw_key_data.Length;
@@ -815,8 +816,9 @@ public static class SaveStateExporter
         int num_tags = BitConverter.ToInt32(raw_save_data, save_data_byte_index);
 
         // bail if the file was corrupt.
-        if (num_tags < 0 || (num_tags > raw_save_data.Length / SaveStateExporter.FILE_HEADER_SIZE))
+        if (num_tags < 0 || (num_tags > (raw_save_data.Length - save_data_byte_index) / 8))
         {
+            dictionary = null;
             return;
         }
 
@@ -840,7 +842,7 @@ public static class SaveStateExporter
             save_data_byte_index += string_length;
 
             // append it to our list of currently serialized tags
-            string parsed_string = System.Text.Encoding.ASCII.GetString(parsed_chars);
+            string parsed_string = System.Text.Encoding.UTF8.GetString(parsed_chars);
             parsed_strings[string_index] = parsed_string;
         }
 
@@ -860,7 +862,7 @@ public static class SaveStateExporter
             save_data_byte_index += key_length;
 
             // append it to our list of currently serialized tags
-            string parsed_string = System.Text.Encoding.ASCII.GetString(parsed_chars);
+            string parsed_string = System.Text.Encoding.UTF8.GetString(parsed_chars);
             parsed_keys[key_index] = parsed_string;
 
         }
