@@ -37,6 +37,11 @@ public class WidgetScoreProgress : WidgetPlayerResource
 	
 	protected void init()
 	{
+		if(MonoBehaviourSingleton<LevelManager>.Instance.CurrentLevel == null)
+		{
+			return;
+		}
+
 		ScoreTier tier = ScoreTier.One;
 		
 		for(int i = 0; i < m_displays_tier.Length; i++)
