@@ -282,6 +282,7 @@ public class PopupWatchVideos : PopupBase
 		}
 
 		m_current_multiplier = Mathf.Max(1, m_current_multiplier - 1);
+		m_remaining_multiplier_time = m_time_out;
 		NGUITools.SetActive(m_slider_timer, false);
 
 		refresh();
