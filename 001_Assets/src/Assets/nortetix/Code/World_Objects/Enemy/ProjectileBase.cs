@@ -108,7 +108,7 @@ public class ProjectileBase : MovingObjectBase, IPoolResource
 			return;
 		}
 
-		if(m_effect_description.StatusEffectSource != StatusEffectSource.Damage)
+		if(m_effect_description == null || m_effect_description.StatusEffectSource != StatusEffectSource.Damage)
 		{
 			return;
 		}
@@ -148,7 +148,7 @@ public class ProjectileBase : MovingObjectBase, IPoolResource
 
 	public void apply_projectile_effect(ProjectileEffectTypeDescription projectile_effect)
     {
-		if(projectile_effect.StatusEffectSource != StatusEffectSource.Damage)
+		if(projectile_effect == null || projectile_effect.StatusEffectSource != StatusEffectSource.Damage)
         {
 			return;
         }
@@ -410,7 +410,7 @@ public class ProjectileBase : MovingObjectBase, IPoolResource
 				return;
 			}
 
-			if (to_target.sqrMagnitude <= ProximityDistanceInCells)
+			if (to_target.sqrMagnitude <= ProximityDistanceInCells * ProximityDistanceInCells)
 			{
 				m_proximity_distance_reached = true;
 
