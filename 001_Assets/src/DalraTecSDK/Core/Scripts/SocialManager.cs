@@ -332,7 +332,7 @@ public class SocialManager : MonoBehaviourSingleton<SocialManager>
 					continue;
 				}
 
-				int num_levels_completed = GCLeaderboards.get_user_num_levels_completed(user_id);
+				int num_levels_completed = UnityEngine.Mathf.Min(GCLeaderboards.get_user_num_levels_completed(user_id), m_friends_at_progression_index.Count - 1);
 
 				if (m_friends_at_progression_index[num_levels_completed] == null)
 				{
