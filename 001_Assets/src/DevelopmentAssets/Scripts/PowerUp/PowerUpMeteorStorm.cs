@@ -146,5 +146,12 @@ public class PowerUpMeteorStorm : PowerUpBase
         LevelManager.on_level_quit_event += on_level_quit_event;
     }
 
+    void OnDestroy()
+    {
+        LevelBase.on_all_objectives_complete_event -= on_all_objectives_complete_listener;
+        LevelManager.on_level_setup_complete_event -= on_level_setup_complete_listener;
+        LevelManager.on_level_quit_event -= on_level_quit_event;
+    }
+
     #endregion
 }
