@@ -139,7 +139,7 @@ public class AIStateMovement : AIStateBase
 				m_waypoint_index_step *= -1;
 			}
 
-			m_waypoint_cell_index += m_waypoint_index_step;
+			m_waypoint_cell_index = Mathf.Clamp( m_waypoint_cell_index + m_waypoint_index_step, 0, Enemy.Waypoints.Count - 1 );
 			m_patrol_target = LevelCells.get_cell( Enemy.Waypoints[m_waypoint_cell_index] );
 		}
 
@@ -326,6 +326,7 @@ public class AIStateMovement : AIStateBase
 
 			if ( m_move_type == MovementType.Patrol && m_target_cell != m_patrol_target )
 			{
+				clear_pending_cells();
 				find_patrol_cell();
 			}
 			else
