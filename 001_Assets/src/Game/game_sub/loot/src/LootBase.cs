@@ -44,8 +44,7 @@ public class LootBase : MovingObjectBase, IPoolResource
 		
 		if (m_trail_renderer != null)
 		{
-			m_trail_time = 0;
-			m_trail_renderer.time = m_trail_time;
+			m_trail_renderer.time = 0;
 		}
 
 		if (on_loot_acquired_event != null)
