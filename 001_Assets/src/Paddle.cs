@@ -299,6 +299,7 @@ public class Paddle : MonoBehaviourSingleton<Paddle>
 
         m_status_effects.reset();
         IsMagnetic = false;
+        m_attached_balls.Clear();
         BallBounces = 0;
 
         Vector2 size = m_paddle_collider.size;
@@ -309,6 +310,7 @@ public class Paddle : MonoBehaviourSingleton<Paddle>
     private void on_level_quit_listener(LevelQuitSource source)
     {
         m_pending_loot.Clear();
+        m_attached_balls.Clear();
         m_fx_explosive_barrel.SetActive(false);
     }
 
