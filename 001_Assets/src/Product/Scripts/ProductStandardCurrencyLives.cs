@@ -76,7 +76,7 @@ public class ProductStandardPlayerResource : ProductStandard
 			break;
 		}
 		
-		if(resource_amount_table == null || (int)(m_variant - 1) >= resource_amount_table.Length) return;
+		if(resource_amount_table == null || (int)(m_variant - 1) < 0 || (int)(m_variant - 1) >= resource_amount_table.Length) return;
 
 		this.adjust_price(resource_amount_table[(int)(m_variant - 1)].Value);
 	}
