@@ -133,7 +133,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
         while (m_popup_stack.Count > 0)
         {
             PopupBase popup = GameHelper.last(m_popup_stack);
-            if (!popup.InputDisabled)
+            if (popup.InputDisabled)
             {
                 yield break;
             }
