@@ -82,7 +82,7 @@ public class WorldObjectBossYeti : WorldObjectEnemy
             m_ai_state_machine.set_fallback_state(AIStateType.BB);
             return;
         }
-        if (CurrentHP <= m_hp_threshold_enrage && m_can_enrage && !m_has_enraged)
+        if (CurrentHP <= m_hp_threshold_enrage && m_can_enrage && !m_has_enraged && !m_has_berserked)
         {
             m_has_enraged = true;
             set_ai_state(AIStateType.A);
