@@ -18,7 +18,7 @@ public class WorldObjectSaveDataLoot
   {
     m_loot_table_variant = save_data.LootTableVariant;
     m_player_resource_type = save_data.PlayerResourceType;
-    m_is_valid = true;
+    m_is_valid = save_data.IsValid;
   }
 
   public WorldObjectSaveDataLoot(LootTableEntryData loot_data)
