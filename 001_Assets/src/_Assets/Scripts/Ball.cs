@@ -290,7 +290,7 @@ public class Ball : MovingObjectBase, IPoolResource
         
         if (current < minimum_radians || (is_paddle && m_base_velocity.y < 0f))
         {
-            float vertical_direction = Mathf.Sign(m_base_velocity.y);
+            float vertical_direction = is_paddle ? 1f : Mathf.Sign(m_base_velocity.y);
 
             m_base_velocity.x = Mathf.Cos(minimum_radians);
             m_base_velocity.y = Mathf.Sin(minimum_radians) * vertical_direction;
