@@ -197,6 +197,9 @@ public class AnimClipGroup : MonoBehaviour
 		{
 			var setting = clip_settings.get_setting(AnimationClip);
 			
+			if (setting == null)
+				continue;
+			
 			if (activate_game_object)
 			{
 				if (setting.ActivateOnStart)
@@ -294,10 +297,9 @@ public class AnimClipGroup : MonoBehaviour
 		
 		m_anim_clip_settings = new List<AnimClipSettings>(GetComponentsInChildren<AnimClipSettings>(true));
 		
-		m_anim_clip_settings.RemoveAll(x => x.get_setting(AnimationClip) == null);
-		
 		if (m_animation_clip != null)
 		{
+			m_anim_clip_settings.RemoveAll(x => x.get_setting(AnimationClip) == null);
 			Name = m_animation_clip.name;
 			scan_for_new_animations(m_animation_clip);
 		}
