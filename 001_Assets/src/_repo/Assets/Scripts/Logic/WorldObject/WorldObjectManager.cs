@@ -143,6 +143,12 @@ public class WorldObjectManager : MonoBehaviourSingleton<WorldObjectManager>
         {
             StopAllCoroutines();
             m_doomed_coroutine_active.Clear();
+
+            foreach(KeyValuePair<DamageType, List<WorldObjectBase>> entry in m_doomed_objects)
+            {
+                if(entry.Key != damage_type)
+                    StartCoroutine(doomed_object_coroutine(entry.Value, new DamageEventData() { Culprit = this, DamageType = entry.Key, Amount = int.MaxValue }));
+            }
         }
 
         DamageEventData damage_event_data = new DamageEventData()
@@ -259,6 +265,9 @@ public class WorldObjectManager : MonoBehaviourSingleton<WorldObjectManager>
     public void load_world_objects(LevelBase level)
     {
         StopAllCoroutines();
+        m_doomed_coroutine_active.Clear();
+        m_doomed_objects.Clear();
+        m_num_objects_doomed = 0;
 
         pool_all_world_objects();
 
@@ -375,12 +384,6 @@ public class WorldObjectManager : MonoBehaviourSingleton<WorldObjectManager>
 
     WorldObjectBase load_object_save_data(WorldObjectSaveData data)
     {
-        WorldObjectBase world_object = MonoBehaviourSingleton<ResourceManager>.Instance.create<WorldObjectBase>(
-                                           data.ResourceID, m_temp_object_container, true);
-
-        if(world_object == null)
-            return null;
-
         if(!is_world_object_type_available(data.WorldObjectType, MonoBehaviourSingleton<LevelManager>.Instance.CurrentLevelDefinition.Index))
         {
             Footprint footprint = fetch_footprint(data.ResourceID);
@@ -388,6 +391,12 @@ public class WorldObjectManager : MonoBehaviourSingleton<WorldObjectManager>
 
             data.change_world_object_type(resource_id, WorldObjectType.Brick, Vitality.One);
         }
+
+        WorldObjectBase world_object = MonoBehaviourSingleton<ResourceManager>.Instance.create<WorldObjectBase>(
+                                           data.ResourceID, m_temp_object_container, true);
+
+        if(world_object == null)
+            return null;
 
         if(!world_object.apply_data(data))
         {
