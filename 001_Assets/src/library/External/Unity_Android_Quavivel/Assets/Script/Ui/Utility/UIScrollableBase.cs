@@ -327,6 +327,7 @@ public class UIScrollableBase : MonoBehaviour
         m_widget_grid.Reposition();
 
 		m_scroll_index = 0;
+		m_limit		   = 0;
 		m_num_data 	   = m_data != null ? m_data.Length : 0;
 		m_num_widgets  = m_widgets.Length;
 		
