@@ -82,7 +82,7 @@ public class PowerUpSlowField : PowerUpTimed
 		play_activation_animation(true);
 		m_visual_effect.SetActive(true);
 
-		yield return new WaitForSeconds(TimeRemaining - m_animation_state.length);
+		yield return new WaitForSeconds(TimeRemaining - (m_animation_state != null ? m_animation_state.length : 0.0f));
 
 		while (Main.IsWorldPaused)
 		{
@@ -115,6 +115,8 @@ public class PowerUpSlowField : PowerUpTimed
 
 		m_collider = GetComponent<BoxCollider2D>();
 
+		BallManager.on_ball_state_changed_event += on_ball_state_changed_event;
+
 		Animation[] animations = GetComponentsInChildren<Animation>(true);
 		if(animations.Length == 0)
         {
@@ -123,7 +125,5 @@ public class PowerUpSlowField : PowerUpTimed
 
 		m_animation = animations[0];
 		m_animation_state = m_animation[m_animation.clip.name];
-
-		BallManager.on_ball_state_changed_event += on_ball_state_changed_event;
 	}
 }
