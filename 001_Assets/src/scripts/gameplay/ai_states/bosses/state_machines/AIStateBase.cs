@@ -91,13 +91,13 @@ public class AIStateBase : MonoBehaviour
 	{
 		get
 		{
-			if(m_loop_current < m_num_loops)
-			{
-				return AIStateBase.Status.Loop;
-			}
-			else if(m_state_current_time == -1.0f)
+			if(m_state_current_time == -1.0f)
 			{
 				return AIStateBase.Status.Finished;
+			}
+			else if(m_loop_current > 0 && m_loop_current < m_num_loops)
+			{
+				return AIStateBase.Status.Loop;
 			}
 
 			return AIStateBase.Status.Updating;
@@ -293,7 +293,7 @@ public class AIStateBase : MonoBehaviour
 			}
 			else
 			{
-				active_duration -= m_state_current_time;
+				active_duration -= m_animation_controller_pre.Duration;
 				start_time -= m_animation_controller_pre.Duration;
 			}
 		}
