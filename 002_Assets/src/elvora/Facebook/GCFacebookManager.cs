@@ -271,7 +271,7 @@ public class GCFacebookManager : MonoBehaviour {
 			if(dict == null){ continue; }
 
 			GCFacebookFriend friend = null;
-			if (CurrentUser.Id == facebook_id) {
+			if (CurrentUser != null && CurrentUser.Id == facebook_id) {
 				friend = CurrentUser;
 			} else {
 				friend = get_friend (facebook_id);
@@ -302,6 +302,7 @@ public class GCFacebookManager : MonoBehaviour {
 		FB.Logout ();
 
 		CoroutineManager.Instance.stop_coroutine (s_coroutine_object, "gcfacebook_manager_poll_app_requests_coroutine");
+		m_app_requests_started = false;
 		m_current_user = null;
 		m_friends.Clear ();
 		CoroutineManager.Instance.start_coroutine (s_coroutine_object, "gcfacebook_manager_poll_for_logout_coroutine", poll_for_logout_coroutine ());
@@ -737,6 +738,7 @@ public class GCFacebookManager : MonoBehaviour {
             if (temp_val.Count == 0)
             {
                 on_friends_loaded_event();
+                FriendsLoaded = true;
                 return;
             }
         }
