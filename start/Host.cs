@@ -549,7 +549,7 @@ public static class Host
 		{
 			ball_loot.Add(string.Format(loot, (int)LootTableVariant.Celebration_Ball_A + i));
 		}
-		add<LevelCelebration>(go, string.Format("{{\"m_max_duration\":{0},\"m_loot_options_ball\":[{1}],\"m_explosion_options\":[{{\"m_level_type\":{2},\"m_delay\":0.3,\"m_loot_options\":[{3}]}}]}}",
+		add<LevelCelebration>(go, string.Format(System.Globalization.CultureInfo.InvariantCulture, "{{\"m_max_duration\":{0},\"m_loot_options_ball\":[{1}],\"m_explosion_options\":[{{\"m_level_type\":{2},\"m_delay\":0.3,\"m_loot_options\":[{3}]}}]}}",
 			LEVEL_CELEBRATION_MAX_DURATION, string.Join(",", ball_loot), (int)LevelType.DestroyAll, string.Join(",", explosion_loot)));
 		go.SetActive(true);
 	}
@@ -557,9 +557,9 @@ public static class Host
 	// The popups that end a level, won, lost or abandoned, those that start it again, and the power-up unlocked on the way.
 	static void register_level_end_popups()
 	{
-		ui_prefab<PopupLevelWon>("{\"m_dismiss_delay\":" + LEVEL_END_POPUP_DELAY + "}");
+		ui_prefab<PopupLevelWon>("{\"m_dismiss_delay\":" + LEVEL_END_POPUP_DELAY.ToString(System.Globalization.CultureInfo.InvariantCulture) + "}");
 		leaderboard_friends(ui_prefab<PopupLevelComplete>("{\"m_delay\":0.2,\"m_frame_delta\":0.05}"));
-		ui_prefab<PopupLevelLose>("{\"m_dismiss_delay\":" + LEVEL_END_POPUP_DELAY + "}");
+		ui_prefab<PopupLevelLose>("{\"m_dismiss_delay\":" + LEVEL_END_POPUP_DELAY.ToString(System.Globalization.CultureInfo.InvariantCulture) + "}");
 		leaderboard_friends(ui_prefab<PopupLevelFailed>());
 		ui_prefab<PopupQuitLevel>();
 		leaderboard_friends(ui_prefab<PopupLevelReady>());
