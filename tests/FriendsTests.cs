@@ -78,6 +78,28 @@ public class FriendsTests : LoggedTest
 	}
 
 	[Fact]
+	public void a_friend_list_scrolled_then_opened_again_still_scrolls_to_the_friends_past_its_widgets()
+	{
+		boot_as("1050", "1051", "1052", "1053", "1054", "1055", "1056");
+		ask_friends_for_lives();
+		PopupFacebookRequest popup = Popups.get<PopupFacebookRequest>();
+		UIScrollableBase list = popup.GetComponent<UIScrollableBase>();
+		list.ScrollViewTransform.localPosition = new Vector3(0f, 250f, 0f);
+		PlayerLoop.Run(2);
+		popup.dismiss();
+		PlayerLoop.Run(5);
+
+		popup.show();
+		PlayerLoop.Run(5);
+		list.ScrollViewTransform.localPosition = new Vector3(0f, 250f, 0f);
+		PlayerLoop.Run(2);
+
+		Assert.Equal(Host.FACEBOOK_LIST_WIDGETS + 1, list.Data.Length);
+		Assert.Contains(popup.GetComponentsInChildren<WidgetScrollable>(true), widget => widget.Data == list.Data[Host.FACEBOOK_LIST_WIDGETS]);
+		Assert.Empty(m_errors);
+	}
+
+	[Fact]
 	public void once_the_daily_request_limit_is_spent_asking_shows_the_limit_reached()
 	{
 		string[] friends = Enumerable.Range(0, ABVariables.FACEBOOK_REQUEST_LIMIT_PER_DAY.Value).Select(i => (1101 + i).ToString()).ToArray();
