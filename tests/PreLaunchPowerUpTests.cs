@@ -108,6 +108,24 @@ public class PreLaunchPowerUpTests
 	}
 
 	[Fact]
+	public void a_touch_in_the_next_level_does_not_relaunch_the_ball_the_magnet_paddle_held_when_the_level_was_quit()
+	{
+		start_with<PowerUpMagnetPaddle>();
+		Ball held = balls.LaunchBall;
+		balls.debug_launch_ball(Vector2.up);
+		PlayerLoop.RunUntil(() => !held.Collider.enabled, 1000);
+		MonoBehaviourSingleton<LevelManager>.Instance.quit_level(LevelQuitSource.LevelAbandoned);
+
+		Host.start_level(0);
+		Ball ball = GameplayTests.launch_ball(new Vector2(-1f, 4f));
+		Vector2 aim = ball.Velocity.normalized;
+		Input.QueueTouch(new Touch { position = Camera.main.WorldToScreenPoint(new Vector2(3f, -4f)), phase = TouchPhase.Began });
+		PlayerLoop.Run(2);
+
+		Assert.Equal(aim.x, ball.Velocity.normalized.x, 2);
+	}
+
+	[Fact]
 	public void a_queued_slow_field_slows_the_ball_inside_it()
 	{
 		start_with<PowerUpSlowField>();
