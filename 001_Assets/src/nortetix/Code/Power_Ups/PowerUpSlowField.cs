@@ -126,4 +126,9 @@ public class PowerUpSlowField : PowerUpTimed
 		m_animation = animations[0];
 		m_animation_state = m_animation[m_animation.clip.name];
 	}
+
+	private void OnDestroy()
+	{
+		BallManager.on_ball_state_changed_event -= on_ball_state_changed_event;
+	}
 }
