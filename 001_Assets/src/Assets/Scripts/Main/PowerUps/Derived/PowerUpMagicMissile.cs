@@ -99,4 +99,9 @@ public class PowerUpMagicMissile : PowerUpBase
     {
         BallManager.on_ball_state_changed_event += on_ball_state_changed_listener;
     }
+
+    void OnDestroy()
+    {
+        BallManager.on_ball_state_changed_event -= on_ball_state_changed_listener;
+    }
 }
