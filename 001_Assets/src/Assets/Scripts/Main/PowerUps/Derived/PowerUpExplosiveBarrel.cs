@@ -124,4 +124,9 @@ public class PowerUpExplosiveBarrel : PowerUpBase
     {
         LevelManager.on_level_quit_event += on_level_quit_event;
     }
+
+    void OnDestroy()
+    {
+        LevelManager.on_level_quit_event -= on_level_quit_event;
+    }
 }
