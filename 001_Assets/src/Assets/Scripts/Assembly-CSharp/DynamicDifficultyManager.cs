@@ -199,7 +199,7 @@ public class DynamicDifficultyManager : MonoBehaviourSingleton<DynamicDifficulty
             return 0;
         }
 
-        WorldObjectAssistPoints world_object_assist_points = m_world_object_assist_points.Find(x => x.WorldObjectType == entry.WorldObjectType);
+        WorldObjectAssistPoints world_object_assist_points = m_world_object_assist_points.Find(x => x.WorldObjectType == entry.WorldObjectType && x.Vitality == entry.Vitality);
         if (world_object_assist_points == null) {
             return 0;
         }
