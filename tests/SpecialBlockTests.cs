@@ -57,6 +57,24 @@ public class SpecialBlockTests
 	}
 
 	[Fact]
+	public void an_explosive_chain_cut_short_by_leaving_the_level_sets_off_nothing_in_the_next_attempt()
+	{
+		start_level_with(
+			world_object(WorldObjectType.Explosive, Host.EXPLOSIVE_1X1_RESOURCE_ID, 12, 5),
+			world_object(WorldObjectType.Explosive, Host.EXPLOSIVE_1X1_RESOURCE_ID, 13, 5),
+			world_object(WorldObjectType.Explosive, Host.EXPLOSIVE_1X1_RESOURCE_ID, 3, 5),
+			world_object(WorldObjectType.Explosive, Host.EXPLOSIVE_1X1_RESOURCE_ID, 4, 5));
+		hit(at(3, 5));
+		MonoBehaviourSingleton<LevelManager>.Instance.quit_level(LevelQuitSource.LevelAbandoned);
+
+		Host.start_level(0);
+		hit(at(3, 5));
+		PlayerLoop.Run(60);
+
+		Assert.Equal(2, world_objects.get_spawned_object_count(WorldObjectType.Explosive));
+	}
+
+	[Fact]
 	public void a_switch_destroyed_unlocks_its_lock()
 	{
 		string lock_target = "{\"m_world_object_type\":" + (int)WorldObjectType.Lock + ",\"m_vitality\":0,\"m_visaul_variant\":0,\"m_column\":10,\"m_row\":5}";
