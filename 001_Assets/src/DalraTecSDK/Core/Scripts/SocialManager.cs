@@ -295,6 +295,11 @@ public class SocialManager : MonoBehaviourSingleton<SocialManager>
 
 	private void on_leaderboard_data_loaded_listener()
 	{
+		if (GCFacebookManager.Instance.CurrentUser == null)
+		{
+			return;
+		}
+
 		if (m_friends_at_progression_index == null)
 		{
 			int num_levels = MonoBehaviourSingleton<LevelManager>.Instance.LevelDefinitions.Count;
