@@ -150,6 +150,36 @@ public class FriendsTests : LoggedTest
 		Assert.Empty(m_errors);
 	}
 
+	[Fact]
+	public void a_friend_who_completed_every_level_shows_on_the_last_level()
+	{
+		GCLeaderboards.post_score("3102", Enumerable.Range(1, Host.LEVEL_COUNT).ToDictionary(i => string.Format("Level_{0:000}", i), i => 1000));
+		boot_as("3101", "3102");
+		PlayerLoop.RunUntil(() => Social.IsLeaderboardLoaded, 100);
+
+		Assert.True(Social.IsLeaderboardLoaded);
+		Assert.Equal("3102", Social.get_friend_for_progression_index(Host.LEVEL_COUNT - 1).Id);
+		Assert.Empty(m_errors);
+	}
+
+	// Logged out before the friends' data asked for at login has loaded; a friend asks for lives; logged in again.
+	[Fact]
+	public void logging_out_while_the_friends_data_loads_and_in_again_receives_new_requests()
+	{
+		boot_as("3201", "3202");
+		Popups.get<PopupFacebookInfo>().on_logout_click();
+		PlayerLoop.Run(30);
+
+		FB.sign_in_for_test("3202", "token");
+		FB.AppRequest("Lives", null, string.Empty, new[] { "3201" }, "{\"AppRequestType\":\"Lives\"}", "Lives");
+		FB.sign_in_for_test("3201", "token", "Player 3201");
+		Popups.get<PopupFacebookConnecting>().show();
+		PlayerLoop.RunUntil(() => GCFacebookManager.Instance.Requests.Count > 0, 200);
+
+		Assert.Equal("3202", GCFacebookManager.Instance.Requests.Single().FriendUID);
+		Assert.Empty(m_errors);
+	}
+
 	// The text of a leaderboard widget's label.
 	static string label(WidgetFacebookFriend widget, string name)
 	{
