@@ -98,7 +98,7 @@ public class TutorialManager : MonoBehaviourSingleton<TutorialManager>
         if (has_completed_tutorial<T>())
             return;
 
-        TutorialBase instance = UIPrefabReferences.instantiate<T>() as TutorialBase;
+        TutorialBase instance = UIPrefabReferences.instantiate<T>();
         if (instance == null)
             return;
 

@@ -6,7 +6,7 @@ public class PopupTimed : PopupBase
 	protected override void on_show_start()
 	{
 		base.on_show_start();
-		GameHelper.wait_to_call(this, dismiss, (float)m_dismiss_delay);
+		GameHelper.wait_to_call(this, dismiss, m_dismiss_delay);
 	}
 
 	// Variables

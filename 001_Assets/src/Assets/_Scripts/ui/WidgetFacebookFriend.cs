@@ -43,7 +43,7 @@ public class WidgetFacebookFriend : MonoBehaviour
 		
 		if (m_texture_picture != null)
 		{
-			m_texture_picture.mainTexture = m_friend.Picture as Texture;
+			m_texture_picture.mainTexture = m_friend.Picture;
 			
 			if (m_friend.PictureLoaded == false)
 			{				

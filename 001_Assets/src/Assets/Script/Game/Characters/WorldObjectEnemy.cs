@@ -82,7 +82,7 @@ public class WorldObjectEnemy : WorldObjectBase
 	}
 	public virtual void on_animation_active_complete(AIStateBase ai_state)
 	{
-		switch((AIStateType)ai_state.AIStateType)
+		switch(ai_state.AIStateType)
 		{
 		case AIStateType.Die:
 			{

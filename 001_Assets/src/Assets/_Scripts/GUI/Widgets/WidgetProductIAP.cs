@@ -103,7 +103,7 @@ public class WidgetProductIAP : WidgetProductBase
 		int start_index = Mathf.Max(0, m_label_price.text.IndexOfAny("0123456789".ToCharArray()));
 		string symbol = m_label_price.text.Substring(0, start_index);
 		
-		m_label_appraisal.text = symbol + Mathf.Ceil((float)Product.Appraisal).ToString("0.00");
+		m_label_appraisal.text = symbol + Mathf.Ceil(Product.Appraisal).ToString("0.00");
 	}
 
 	private void add_listeners()

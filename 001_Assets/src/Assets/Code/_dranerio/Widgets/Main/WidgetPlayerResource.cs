@@ -94,7 +94,7 @@ public class WidgetPlayerResource : MonoBehaviour
     {
         get
         {
-            return m_display_value_base + (int)Mathf.RoundToInt(m_display_value_counter);
+            return m_display_value_base + Mathf.RoundToInt(m_display_value_counter);
         }
         private set
         {

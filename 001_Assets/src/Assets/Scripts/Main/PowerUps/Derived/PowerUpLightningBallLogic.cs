@@ -78,8 +78,8 @@ public class PowerUpLightningBallLogic : MonoBehaviour
 		{
 			Culprit = this,
             Amount = m_bolt_damage,
-            Direction = world_object.Center - (Vector3)m_ball.Position,
-            Normal = ((Vector3)m_ball.Position - world_object.Center).normalized,
+            Direction = world_object.Center - m_ball.Position,
+            Normal = (m_ball.Position - world_object.Center).normalized,
             ContactPoint = world_object.Center,
 		};
 
