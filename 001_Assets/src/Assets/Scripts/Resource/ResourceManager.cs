@@ -248,9 +248,7 @@ public class ResourceManager : MonoBehaviourSingleton<ResourceManager>
 			return null;
 		}
 
-		T resource_obj = Resources.Load(resource_path) as T;
-
-		return resource_obj;
+		return Resources.Load(resource_path) as T;
 	}
 
 	/// <summary>
