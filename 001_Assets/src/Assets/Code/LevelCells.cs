@@ -43,8 +43,8 @@ public class LevelCells
     public static Cell get_cell(Vector2 world_position)
     {
         world_position -= LevelCells.CENTER;
-        int x = Mathf.RoundToInt((world_position.x / 0.75f) - (0.5f) + (NUM_COLUMNS / 2f));
-        int y = Mathf.RoundToInt((world_position.y / 0.75f) - (0.5f) + (NUM_ROWS / 2f));
+        int x = Mathf.RoundToInt((world_position.x / Cell.SIZE) - (0.5f) + (NUM_COLUMNS / 2f));
+        int y = Mathf.RoundToInt((world_position.y / Cell.SIZE) - (0.5f) + (NUM_ROWS / 2f));
         return get_cell(x, y);
     }
 

@@ -53,7 +53,7 @@ public class ProjectileMinotaurCharge : ProjectileMeshAnimated
 
     int num_to_destroy          = Mathf.CeilToInt(Radius*2.0f*(4.0f/3.0f));
     num_to_destroy             *= num_to_destroy;
-    int num_world_objects       = Mathf.Min(238, num_to_destroy);
+    int num_world_objects       = Mathf.Min(LevelCells.TOTAL_CELLS, num_to_destroy);
     m_world_objects_to_destroy  = new Collider2D[num_world_objects];
 
     if (Collider != null && Collider.rigidbody2D != null) {

@@ -223,7 +223,7 @@ public class LevelEditorCanvas : MonoBehaviourSingleton<LevelEditorCanvas>
         Color color = (this.LevelEditorMode == LevelEditorMode.Art) ? Color.cyan : Color.white;
 
         // Draw the full play area no matter what
-        draw_grid(color, LevelCells.get_cell(0, 0).Position, 14, 17);
+        draw_grid(color, LevelCells.get_cell(0, 0).Position, LevelCells.NUM_COLUMNS, LevelCells.NUM_ROWS);
 
         if (this.Brush == null)
         {

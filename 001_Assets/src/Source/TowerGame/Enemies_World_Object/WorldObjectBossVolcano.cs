@@ -143,9 +143,9 @@ public class WorldObjectBossVolcano : WorldObjectEnemy, IWorldObjectSpawner
 
     private Cell find_minion_spawn_point(Footprint footprint)
     {
-        List<Cell> scratch_cells = new List<Cell>(238);
-        for (int c = 0; c < 14; ++c)
-        for (int r = 1; r < 17; ++r)
+        List<Cell> scratch_cells = new List<Cell>(LevelCells.TOTAL_CELLS);
+        for (int c = 0; c < LevelCells.NUM_COLUMNS; ++c)
+        for (int r = 1; r < LevelCells.NUM_ROWS; ++r)
         {
             Cell current_cell = LevelCells.get_cell(c, r);
             if (CellAvailability.Available == LevelCells.is_space_available(current_cell, footprint))

@@ -185,7 +185,7 @@ public class WorldObjectBossSlime : WorldObjectBossSlimeBase
         }
         Cell cell = LevelCells.get_cell(base.Position);
         int columnsToLeft = cell.Column;
-        int columnsToRight = 14 - base.NumColumns - cell.Column;
+        int columnsToRight = LevelCells.NUM_COLUMNS - base.NumColumns - cell.Column;
         WorldObjectBossSlimeDoppelganger rightDoppelganger = null;
         WorldObjectBossSlimeDoppelganger leftDoppelganger = null;
         if (columnsToLeft <= columnsToRight)

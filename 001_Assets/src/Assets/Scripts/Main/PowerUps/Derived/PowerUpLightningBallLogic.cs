@@ -30,7 +30,7 @@ public class PowerUpLightningBallLogic : MonoBehaviour
 	private bool fire_bolt(float range)
 	{
 		int layer_mask = 1 << LayerDefinitions.Projectile | 1 << LayerDefinitions.WorldObject;
-		int num_candidates = Physics2D.OverlapCircleNonAlloc(m_ball.Position, range * 0.75f, m_bolt_candidates, layer_mask);
+		int num_candidates = Physics2D.OverlapCircleNonAlloc(m_ball.Position, range * Cell.CELL_TO_UNITY, m_bolt_candidates, layer_mask);
         if(num_candidates == 0)
         {
             return false;
@@ -164,7 +164,7 @@ public class PowerUpLightningBallLogic : MonoBehaviour
 			}
 		}
 
-		const int max_num_candidates = 238;
+		const int max_num_candidates = LevelCells.TOTAL_CELLS;
 		int target_num_candidates = Mathf.Min(max_num_candidates, Mathf.CeilToInt(max_range * max_range));
 		m_bolt_candidates = new Collider2D[target_num_candidates];
 		m_distance_comparer = new DistanceComparer(m_ball);
