@@ -10,7 +10,7 @@ public class PopupFacebookInbox : PopupFacebookScrollable
 		var resource_ids   = new Dictionary<PlayerResourceType, List<string>>(m_scrollable_base.Data.Length);
 		var friend_request = new List<GCFacebookRequest>                     (m_scrollable_base.Data.Length);
 		
-		int num = 0;
+		int lives_accepted = 0;
 
 		for (int i = 0; i < m_scrollable_base.Data.Length; i++)
 		{
@@ -35,7 +35,7 @@ public class PopupFacebookInbox : PopupFacebookScrollable
 				}
 				else if (resource_type == PlayerResourceType.Lives)
 				{
-					num++;
+					lives_accepted++;
 				}
 			}
 			else
@@ -67,16 +67,16 @@ public class PopupFacebookInbox : PopupFacebookScrollable
 
 		float flyoff_delay = 0.0f;
 
-		// if num is greater than 0, it means we need to reward the lives that's accepted
-		if (num > 0)
+		// if lives_accepted is greater than 0, it means we need to reward the lives that's accepted
+		if (lives_accepted > 0)
 		{
 			disable_input(this);
 
-			num = Mathf.Min(num, MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount_max(PlayerResourceType.Lives));
+			lives_accepted = Mathf.Min(lives_accepted, MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount_max(PlayerResourceType.Lives));
 
-			MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.Lives, num, PlayerResourceSource.Facebook);
+			MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.Lives, lives_accepted, PlayerResourceSource.Facebook);
 			
-			flyoff_delay = MonoBehaviourSingleton<FlyoffManager>.Instance.show_popup_resource_flyoffs(this, PlayerResourceType.Lives, num, 0.0f, m_button_accept.transform);
+			flyoff_delay = MonoBehaviourSingleton<FlyoffManager>.Instance.show_popup_resource_flyoffs(this, PlayerResourceType.Lives, lives_accepted, 0.0f, m_button_accept.transform);
 		}
 
 		GameHelper.wait_to_call(this, dismiss, flyoff_delay);

@@ -50,11 +50,11 @@ public static class SystemInfoHelper {
 		}
 
 		for( int i = 0; i < parts.Length; ++i ) {
-			int num = 0;
-			int.TryParse(parts[i], out num);
-			if( osparts[i] < num ) {
+			int version_part = 0;
+			int.TryParse(parts[i], out version_part);
+			if( osparts[i] < version_part ) {
 				return false;
-			} else if( osparts[i] > num ) {
+			} else if( osparts[i] > version_part ) {
 				return true;
 			}
 		}

@@ -31,9 +31,9 @@ public class PopupOutOfBalls : PopupProducts
 
 	protected override void fetch_widgets_product()
 	{
-		bool flag = MonoBehaviourSingleton<LevelManager>.Instance.CurrentProgressionIndex >= ABVariables.TAPJOY_REQUIRED_PROGRESSION_INDEX.Value && ((ABVariable<bool>)ABVariables.TAPJOY_IMPULSE_BUTTON_AVAILABILITY).Value && m_display_tapjoy != null;
-		NGUITools.SetActive(m_display_default, !flag);
-		NGUITools.SetActive(m_display_tapjoy, flag);
+		bool show_tapjoy = MonoBehaviourSingleton<LevelManager>.Instance.CurrentProgressionIndex >= ABVariables.TAPJOY_REQUIRED_PROGRESSION_INDEX.Value && ((ABVariable<bool>)ABVariables.TAPJOY_IMPULSE_BUTTON_AVAILABILITY).Value && m_display_tapjoy != null;
+		NGUITools.SetActive(m_display_default, !show_tapjoy);
+		NGUITools.SetActive(m_display_tapjoy, show_tapjoy);
 		base.fetch_widgets_product();
 	}
 

@@ -55,10 +55,10 @@ public class WorldObjectSaveData : WorldObjectSaveDataCommon
         m_loot_data = new WorldObjectSaveDataLoot(component);
     }
 
-    ProjectileLauncherData component1 = world_object.GetComponent<ProjectileLauncherData>();
+    ProjectileLauncherData projectile_launcher_data = world_object.GetComponent<ProjectileLauncherData>();
 
-    if (component1 != null)
-      m_projectile_data = new WorldObjectSaveDataProjectile(component1);
+    if (projectile_launcher_data != null)
+      m_projectile_data = new WorldObjectSaveDataProjectile(projectile_launcher_data);
 
     WorldObjectSwitch wobj_switch = world_object as WorldObjectSwitch;
 
@@ -76,9 +76,9 @@ public class WorldObjectSaveData : WorldObjectSaveDataCommon
 
       foreach (WorldObjectSaveDataSpawnable spawnable in world_object_spawner.SpawnableData)
       {
-        WorldObjectSaveDataSpawnable spawnable2 = new WorldObjectSaveDataSpawnable(spawnable);
+        WorldObjectSaveDataSpawnable spawnable_copy = new WorldObjectSaveDataSpawnable(spawnable);
 
-        m_spawnable_data.Add(spawnable2);
+        m_spawnable_data.Add(spawnable_copy);
       }
     }
 
