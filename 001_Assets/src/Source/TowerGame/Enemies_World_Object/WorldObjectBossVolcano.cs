@@ -144,10 +144,10 @@ public class WorldObjectBossVolcano : WorldObjectEnemy, IWorldObjectSpawner
     private Cell find_minion_spawn_point(Footprint footprint)
     {
         List<Cell> scratch_cells = new List<Cell>(LevelCells.TOTAL_CELLS);
-        for (int c = 0; c < LevelCells.NUM_COLUMNS; ++c)
-        for (int r = 1; r < LevelCells.NUM_ROWS; ++r)
+        for (int column = 0; column < LevelCells.NUM_COLUMNS; ++column)
+        for (int row = 1; row < LevelCells.NUM_ROWS; ++row)
         {
-            Cell current_cell = LevelCells.get_cell(c, r);
+            Cell current_cell = LevelCells.get_cell(column, row);
             if (CellAvailability.Available == LevelCells.is_space_available(current_cell, footprint))
                 scratch_cells.Add(current_cell);
         }

@@ -32,22 +32,22 @@ public class KingdomDefinitionVisuals : MonoBehaviour, IPoolResource
 
 	public Sprite get_canvas(CanvasVariant canvas_variant)
     {
-		var d = Array.Find(m_definitions_canvas, x => x.CanvasVariant == canvas_variant);
-		if (d == null)
+		var definition = Array.Find(m_definitions_canvas, x => x.CanvasVariant == canvas_variant);
+		if (definition == null)
         {
 			return null;
 		}
-		return d.Sprite;
+		return definition.Sprite;
     }
 
 	public ResourceID get_border(BorderVariant border_variant)
     {
-		var d = Array.Find(m_definitions_border, x => x.BorderVariant == border_variant);
-		if (d == null)
+		var definition = Array.Find(m_definitions_border, x => x.BorderVariant == border_variant);
+		if (definition == null)
         {
 			return null;
 		}
-		return d.ResourceID;
+		return definition.ResourceID;
 	}
 
 	public Footprint get_first_available_footprint(WorldObjectType world_object_type)

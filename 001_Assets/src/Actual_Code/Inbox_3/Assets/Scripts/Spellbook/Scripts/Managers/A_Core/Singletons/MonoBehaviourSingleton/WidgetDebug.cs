@@ -914,9 +914,9 @@ public class WidgetDebug : MonoBehaviour
 
 		for (int i = 0; i < variable_data.Count; i++)
 		{
-			var v = variable_data[i];
+			var variable = variable_data[i];
 
-			menu.insert_into_menu(v.LeanplumName, () => {on_leanplum_variable_menu(v);});
+			menu.insert_into_menu(variable.LeanplumName, () => {on_leanplum_variable_menu(variable);});
 		}
 
 		open_sub_menu(menu);
@@ -1366,11 +1366,11 @@ public class WidgetDebug : MonoBehaviour
 		}
 
 		m_popup_list.items = new List<string>();
-		var d = new List<string>(m_current_menu.FunctionDictionary.Keys);
+		var function_names = new List<string>(m_current_menu.FunctionDictionary.Keys);
 		
-		for (int i = m_function_index; i < d.Count && m_popup_list.items.Count < NUM_ITEMS; ++i)
+		for (int i = m_function_index; i < function_names.Count && m_popup_list.items.Count < NUM_ITEMS; ++i)
 		{
-			m_popup_list.items.Add(d[i]);
+			m_popup_list.items.Add(function_names[i]);
 		}
 		
 		if (GameHelper.last<string>(m_popup_list.items) != BACK_SELECTION && m_current_menu.Populate != create_main_menu)
