@@ -64,7 +64,7 @@ public class PowerUpMeteorStorm : PowerUpBase
     [SerializeField] private float m_min_meteor_speed = 0f;
     [SerializeField] private float m_max_meteor_speed = 0f;
 
-    private List<WeightedCell> m_weighted_cells = new List<WeightedCell>(14 * 17);
+    private List<WeightedCell> m_weighted_cells = new List<WeightedCell>(LevelCells.NUM_COLUMNS * LevelCells.NUM_ROWS);
     private int m_meteors_to_spawn = 0;
 
 	protected override bool on_activate ()
@@ -77,9 +77,9 @@ public class PowerUpMeteorStorm : PowerUpBase
     private void build_cell_list()
     {
         m_weighted_cells.Clear();
-        for (int i = 0; i < 14; ++i)
+        for (int i = 0; i < LevelCells.NUM_COLUMNS; ++i)
         {
-            for (int j = 0; j < 17; ++j)
+            for (int j = 0; j < LevelCells.NUM_ROWS; ++j)
             {
                 WeightedCell weighted_cell = new WeightedCell(this, LevelCells.get_cell(i, j));
                 if (weighted_cell == null || weighted_cell.Cell == null || weighted_cell.Weight == 0) { continue; }
