@@ -174,8 +174,7 @@ public static class GameHelper
     {
         if (source.Count > 0)
         {
-            T obj = source[0];
-            return obj;
+            return source[0];
         }
 
         return default(T);
@@ -185,9 +184,7 @@ public static class GameHelper
     {
         if (source.Count > 0)
         {
-            int index = source.Count - 1;
-            T obj = source[index];
-            return obj;
+            return source[source.Count - 1];
         }
 
         return default(T);
