@@ -412,8 +412,8 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
     {
         if (info.m_reward_amount <= 0)
         {
-            RewardFailedInfo info2 = new RewardFailedInfo(info.m_provider_name, "Reward was 0");
-            on_incentivized_reward_failed_listener(ref info2);
+            RewardFailedInfo failed_info = new RewardFailedInfo(info.m_provider_name, "Reward was 0");
+            on_incentivized_reward_failed_listener(ref failed_info);
             return;
         }
         m_waiting_for_web_redirect = false;
@@ -490,8 +490,8 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
         }
         else if (title == "Video Ad" && message == "Did you watch\nthe video ad?")
         {
-            RewardGrantedInfo info2 = new RewardGrantedInfo("RandomVideoProvider", 1, "default_video");
-            on_incentivized_reward_granted_listener(ref info2);
+            RewardGrantedInfo info = new RewardGrantedInfo("RandomVideoProvider", 1, "default_video");
+            on_incentivized_reward_granted_listener(ref info);
         }
     }
 
@@ -504,8 +504,8 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
         }
         else if (title == "Video Ad" && message == "Did you watch\nthe video ad?")
         {
-            RewardFailedInfo info2 = new RewardFailedInfo("RandomVideoProvider", "debug user decline");
-            on_incentivized_reward_failed_listener(ref info2);
+            RewardFailedInfo info = new RewardFailedInfo("RandomVideoProvider", "debug user decline");
+            on_incentivized_reward_failed_listener(ref info);
         }
     }
 
