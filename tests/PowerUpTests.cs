@@ -47,6 +47,20 @@ public class PowerUpTests
 	}
 
 	[Fact]
+	public void a_ball_power_up_activated_while_no_ball_is_out_keeps_its_charge()
+	{
+		Scene.reset();
+		Scene.boot();
+		resources.add_amount(PlayerResourceType.PowerUpFireball, 1, PlayerResourceSource.Shop);
+		int fireballs = resources.get_amount(PlayerResourceType.PowerUpFireball);
+		Assert.Null(MonoBehaviourSingleton<BallManager>.Instance.LaunchBall);
+
+		power_ups.get_power_up<PowerUpFireball>().activate();
+
+		Assert.Equal(fireballs, resources.get_amount(PlayerResourceType.PowerUpFireball));
+	}
+
+	[Fact]
 	public void a_locked_power_up_with_none_owned_is_not_queued_and_says_at_which_level_it_unlocks()
 	{
 		Scene.reset();

@@ -40,6 +40,11 @@ public abstract class PowerUpBall : PowerUpBase
 
     #region Functions
 
+    protected override bool can_activate()
+    {
+        return MonoBehaviourSingleton<BallManager>.Instance.LaunchBall != null;
+    }
+
     protected override bool on_activate()
     {
         Ball ball = MonoBehaviourSingleton<BallManager>.Instance.LaunchBall;

@@ -58,6 +58,11 @@ public abstract class PowerUpBase : MonoBehaviour, IComparable<PowerUpBase>
     public void activate()
     {
         // check that we can activate
+        if (!can_activate())
+        {
+            return;
+        }
+
         // decrement the powerup ammo
         if (!MonoBehaviourSingleton<PlayerResourceManager>.Instance.remove_amount(PlayerResourceType, 1, PlayerResourceSource.PowerUpActivation))
         {
@@ -86,6 +91,11 @@ public abstract class PowerUpBase : MonoBehaviour, IComparable<PowerUpBase>
         {
             on_power_up_activation_complete_event(this);
         }
+    }
+
+    protected virtual bool can_activate()
+    {
+        return true;
     }
 
     protected abstract bool on_activate();
