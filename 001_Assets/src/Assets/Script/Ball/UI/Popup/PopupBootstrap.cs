@@ -24,11 +24,13 @@ public class PopupBootstrap : PopupBase
 			{
 				if (!m_kingdom_set)
 				{
+					MonoBehaviourSingleton<KingdomManager>.Instance.set_kingdom_type(MonoBehaviourSingleton<KingdomManager>.Instance.KingdomDefinitions[i].KingdomType);
 					m_kingdom_set = true;
 					refresh();
 				}
 				else
 				{
+					MonoBehaviourSingleton<LevelManager>.Instance.PendingLevelDefinition.editor_override_level_type((LevelType)Enum.GetValues(typeof(LevelType)).GetValue(i));
 					dismiss();
 				}
 				break;
